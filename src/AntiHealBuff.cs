@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using cfg.Fighter;
+using UnityEngine;
+
+/// <summary>
+/// 禁疗效果：持续期间禁止回复生命
+/// 使用 FighterEntity.CanHeal 属性实现
+/// </summary>
+public class AntiHealBuff : IBuffEffect
+{
+    private float _reduction;
+
+    private GameObject _fx;
+
+    public int BuffId => Detail.IdBuff;
+    public BuffDetail Detail { get; }
+    public FighterEntity Target { get; }
+    public FighterEntity Owner { get; }
+    public float Duration { get; set; }
+    public List<string> Tags { get; } = new List<string>();
+    public int StackCount { get; set; } = 1;
+
+    public AntiHealBuff(BuffDetail detail, FighterEntity target, FighterEntity owner, float duration)
+    {
+        Detail = detail;
+        Target = target;
+        Owner = owner;
+        Duration = duration;
+    }
+
+    public void Apply()
+    {
+_fx = FxManager.Instance.PlayEffect(Detail.FxPath, Target);
+        // A plain flag with no count of overlapping anti-heal buffs.
+        Target.CanHeal = false;
+    }
+
+    public void Remove()
+    {
+FxManager.Instance.ReturnEffect(_fx);
+        // Healing is re-enabled on any removal, even if another anti-heal buff remains on the
+        // target.
+        Target.CanHeal = true;
+    }
+
+    public bool Update(float deltaTime) => false;
+
+    public bool Stack(int stackCount)
+    {
+        // Stores the count only; Duration is unchanged.
+        StackCount = stackCount;
+        return true;
+    }
+}

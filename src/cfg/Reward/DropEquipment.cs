@@ -1,0 +1,46 @@
+namespace cfg.Reward
+{
+public sealed partial class DropEquipment :  Luban.BeanBase 
+{
+    /// <summary>
+    /// Both fields must be JSON numbers. Weight is read as a float, so fractional weights such as
+    /// 0.5 are kept.
+    /// </summary>
+    public DropEquipment(SimpleJSON.JSONNode _buf) 
+    {
+        if(!_buf["id"].IsNumber) throw new Luban.SerializationException(); Id = _buf["id"]; 
+        if(!_buf["weight"].IsNumber) throw new Luban.SerializationException(); Weight = _buf["weight"]; 
+        PostInit();
+    }
+
+    /// <summary>
+    /// A static factory used by loaders that deserialize lists of this record.
+    /// </summary>
+    public static DropEquipment DeserializeDropEquipment(SimpleJSON.JSONNode _buf)
+    {
+        return new Reward.DropEquipment(_buf);
+    }
+
+    public readonly int Id;
+    public readonly float Weight;
+
+    public const int __ID__ = 1469014752;
+    public override int GetTypeId() => __ID__;
+
+    public void ResolveRef(Tables tables)
+    {
+        PostResolveRef();
+    }
+
+    public override string ToString()
+    {
+        return "{ "
+        + "id:" + Id + ","
+        + "weight:" + Weight + ","
+        + "}";
+    }
+
+    partial void PostInit();
+    partial void PostResolveRef();
+}
+}
