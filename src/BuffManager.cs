@@ -398,6 +398,14 @@ public class BuffManager : MonoBehaviour
         return buffs.Count > 0;
     }
 
+    /// <summary>
+    /// 实体当前的 Buff 数量（每个施加者的同一 Buff 单独计数）
+    /// </summary>
+    public int GetActiveBuffCount(FighterEntity target)
+    {
+        return _entityBuffs.TryGetValue(target, out var buffs) ? buffs.Count : 0;
+    }
+
     public bool HasAnyDebuff(FighterEntity target)
     {
         if (!_entityBuffs.TryGetValue(target, out var buffs))

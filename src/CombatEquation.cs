@@ -430,17 +430,17 @@ public static class CombatEquation
     /// <param name="tickCount"></param>
     /// <returns></returns>
     public static float CalculateDamageAfterDefence(FighterEntity target, FighterEntity owner, float damage,
-        SkillDetail skillDetail, int tickCount, bool truDmg = false)
+        SkillDetail skillDetail, int tickCount = 0, bool truDmg = false)
     {
         // Uses Unity's overloaded bool test, so a destroyed target also returns 0.
         if (!target) return 0f;
         var passiveAssignState = skillDetail.Type == 1
-            ? PassiveTrigger.TriggerPhyDamageOwerNum
-            : PassiveTrigger.TriggerApDamageOwerNum;
+            ? PassiveTrigger.OnCalculateAttack
+            : PassiveTrigger.OnCalculateAbility;
 
         var truePassiveAssignState = skillDetail.Type == 1
-            ? PassiveTrigger.TriggerPhyDamageTargetByOwnerNum
-            : PassiveTrigger.TriggerApDamageTargetByOwnerNum;
+            ? PassiveTrigger.OnCalculateAttackHit
+            : PassiveTrigger.OnCalculateAbilityHit;
 
         float ignorePhysDefPerc = owner.CalPassiveIgnorePhysDef(skillDetail, owner, target, tickCount);
         float ignoreMagicDefPerc = owner.CalPassiveIgnoreMagicDef(skillDetail, owner, target, tickCount);
@@ -523,11 +523,11 @@ public static class CombatEquation
         breakdown.Damages = new List<DamageEntry>(breakdown.Damages); // 创建副本避免修改原集合
 
         var passiveAssignState = skillDetail.Type == 1
-            ? PassiveTrigger.TriggerPhyDamageOwerNum
-            : PassiveTrigger.TriggerApDamageOwerNum;
+            ? PassiveTrigger.OnCalculateAttack
+            : PassiveTrigger.OnCalculateAbility;
         var truePassiveAssignState = skillDetail.Type == 1
-            ? PassiveTrigger.TriggerPhyDamageTargetByOwnerNum
-            : PassiveTrigger.TriggerApDamageTargetByOwnerNum;
+            ? PassiveTrigger.OnCalculateAttackHit
+            : PassiveTrigger.OnCalculateAbilityHit;
         
         float ignorePhysDefPerc = owner.CalPassiveIgnorePhysDef(skillDetail, owner, target, tickCount);
         float ignoreMagicDefPerc = owner.CalPassiveIgnoreMagicDef(skillDetail, owner, target, tickCount);
@@ -647,8 +647,8 @@ public static class CombatEquation
         breakdown.Damages = new List<DamageEntry>(breakdown.Damages);
 
         var truePassiveAssignState = skillDetail.Type == 1
-            ? PassiveTrigger.TriggerPhyDamageTargetByOwnerNum
-            : PassiveTrigger.TriggerApDamageTargetByOwnerNum;
+            ? PassiveTrigger.OnCalculateAttackHit
+            : PassiveTrigger.OnCalculateAbilityHit;
         
         float baseDefence = level * (GlobalConfig.CombatEquationAlpha + GlobalConfig.CombatEquationBeta);
         float reductPercent = Math.Max(0, 1 - target.CurStat.DamageReductionBonus);
@@ -724,8 +724,8 @@ public static class CombatEquation
         if (!target) return 0f;
 
         var passiveAssignState = skillDetail.Type == 1
-            ? PassiveTrigger.TriggerPhyDamageTargetByOwnerNum
-            : PassiveTrigger.TriggerApDamageTargetByOwnerNum;
+            ? PassiveTrigger.OnCalculateAttackHit
+            : PassiveTrigger.OnCalculateAbilityHit;
 
         // 计算防御减伤份比
         float TargetDefence = skillDetail.IsPhysical
@@ -792,12 +792,12 @@ public static class CombatEquation
 
         // 根据技能类型确定被动触发键
         var passiveTriggerKey = skillType == 1 // 1为物理 2为魔法
-            ? PassiveTrigger.TriggerPhyDamageOwerNum
-            : PassiveTrigger.TriggerApDamageOwerNum;
+            ? PassiveTrigger.OnCalculateAttack
+            : PassiveTrigger.OnCalculateAbility;
         
         var truePassiveAssignState = skillType == 1
-            ? PassiveTrigger.TriggerPhyDamageTargetByOwnerNum
-            : PassiveTrigger.TriggerApDamageTargetByOwnerNum; // 目标需要被动触发条件
+            ? PassiveTrigger.OnCalculateAttackHit
+            : PassiveTrigger.OnCalculateAbilityHit; // 目标需要被动触发条件
 
         float ignorePhysDefPerc = owner.CalPassiveIgnorePhysDef(skillType, owner, target, tickCount);
         float ignoreMagicDefPerc = owner.CalPassiveIgnoreMagicDef(skillType, owner, target, tickCount);

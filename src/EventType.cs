@@ -176,5 +176,8 @@ public enum EventType
     /// <summary>
     /// This is the last member, so adding new events after it keeps all existing numbers unchanged.
     /// </summary>
-    SettingSeasonChanged
+    SettingSeasonChanged,
+
+    // A tower battle's result (TowerManager); no listener yet
+    RecordTowerBattle
 }

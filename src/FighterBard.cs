@@ -28,7 +28,7 @@ public class FighterBard : FighterEntity
         {
             SetMp(0);
             _attackState = AttackState.AttackHit;
-            if (Team == FighterTeam.Player)
+            if (Team == TeamSide.Left)
             {
                 CombatManager.Instance.AddAbilityCount(_characterIndex, BattleTeamIndex);
             }

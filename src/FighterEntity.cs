@@ -1131,7 +1131,7 @@ public class  FighterEntity : MonoBehaviour {
     FaceSkillTargetEnemy(_attackDetail);
 
     // The entity itself is the audio key, so pause, resume and stop can find the clip later.
-    if (_curAttackAudio.CastType == SkillAudioCastType.AttackAction) {
+    if (_curAttackAudio.CastType == SkillAudioCastType.SkillStart) {
       _currentAttackAudioKey = this; 
       AudioManager.Instance.PlaySkillAudio(_curAttackAudio.AudioInputs, BattleTeamIndex, _currentAttackAudioKey,1f);
     }
@@ -1259,7 +1259,7 @@ public class  FighterEntity : MonoBehaviour {
     // 施放技能前触发被动
     ApplyPassiveSkills(PassiveTrigger.OnPreCastingAbility);
     
-    if (_curAbilityAudio.CastType == SkillAudioCastType.AbilityAction) {
+    if (_curAbilityAudio.CastType == SkillAudioCastType.SkillStart) {
       _currentAbilityAudioKey = this; 
       AudioManager.Instance.PlaySkillAudio(_curAbilityAudio.AudioInputs, BattleTeamIndex, _currentAbilityAudioKey,1f);
     } 
@@ -2493,6 +2493,13 @@ public class  FighterEntity : MonoBehaviour {
     return BuffManager.Instance.HasBuff(this, buffID);
   }
 
+  /// <summary>
+  /// 当前身上生效的 Buff 数量（同一 Buff 来自不同施加者分别计数）
+  /// </summary>
+  public int GetActiveBuffCount() {
+    return BuffManager.Instance.GetActiveBuffCount(this);
+  }
+
   private void RemoveAllBuffs() {
     BuffManager.Instance.CleanupEntityData(this);
   }
@@ -2607,14 +2614,14 @@ public class  FighterEntity : MonoBehaviour {
     SkillCastManager.Instance.ExecuteSkill(this, skillDetail, tickCount, isAbility);
   }
 
-  public virtual void AddMinion(FighterEntity minion, bool isAbility) {
+  public virtual void AddMinion(FighterEntity minion, bool isAbility = false) {
     if (minion == null || !minion)
       return;
 
     _minions.Enqueue(minion);
   }
 
-  public virtual bool CanSpawnMinion(bool isAbility) {
+  public virtual bool CanSpawnMinion(bool isAbility = false) {
     return GetMinionAliveCount(isAbility) < 2;
   }
 
@@ -2708,7 +2715,7 @@ public class  FighterEntity : MonoBehaviour {
   }
 
   public void AddOrUpdateTempStat(int passiveId, StatisticType statType, float value, float duration,
-    bool canRefreshTime, bool canStackValue) {
+    bool canRefreshTime = true, bool canStackValue = false) {
     var key = (passiveId, statType);
     
     if (_tempStatEffects.TryGetValue(key, out var existingEffect)) {
@@ -3002,7 +3009,7 @@ public class  FighterEntity : MonoBehaviour {
   
   public void OnSkillEveryHit(FighterEntity target, bool isAbility, bool isCritical, int tickCount, HitParam? hitInfo = null) {
     ApplyPassiveSkills(target, PassiveTrigger.OnEveryAnyAttackHit, tickCount, hitInfo);
-    ApplyPassiveSkills(target, isAbility ? PassiveTrigger.OnEveryAbilityHit : PassiveTrigger.OnEveryAttackHit, tickCount, hitInfo);
+    ApplyPassiveSkills(target, isAbility ? PassiveTrigger.OnEveryAbilityTick : PassiveTrigger.OnEveryAttackTick, tickCount, hitInfo);
     if (isCritical) {
       ApplyPassiveSkills(target, PassiveTrigger.OnDamageHitCritical, tickCount, hitInfo);
       if (!isAbility) {
@@ -3244,7 +3251,7 @@ public class  FighterEntity : MonoBehaviour {
     }
   }
   
-  public (float flat, float percent) GetTrueReduct(PassiveTrigger trig, FighterEntity owner, FighterEntity target, int tickCount) {
+  public (float flatReduct, float percentReduce) GetTrueReduct(PassiveTrigger trig, FighterEntity owner, FighterEntity target, int tickCount) {
     if (!RecursionGuard.Enter(nameof(GetTrueReduct), target != null ? target.GetInstanceID() : 0)) {
       return (0f, 0f);
     }
@@ -3272,7 +3279,7 @@ public class  FighterEntity : MonoBehaviour {
     }
   }
 
-  public (float flat, float percent) GetPassiveReduct(PassiveTrigger trig, FighterEntity owner,
+  public (float flatReduct, float percentReduce) GetPassiveReduct(PassiveTrigger trig, FighterEntity owner,
     FighterEntity target, int tickCount) {
     if (!RecursionGuard.Enter(nameof(GetPassiveReduct), target != null ? target.GetInstanceID() : 0)) {
       return (0f, 0f);

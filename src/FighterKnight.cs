@@ -18,7 +18,7 @@ public class FighterKnight : FighterEntity
         // Knockback points from the start position toward the target and is cleared in
         // OnAbilityEnd.
         KnockBackDirection = (LockedTarget.transform.position - transform.position).normalized;
-        if (Team == EntityTeamType.Mine)
+        if (Team == TeamSide.Left)
         {
             CombatManager.Instance.AddAbilityCount(_characterIndex, BattleTeamIndex);
         }

@@ -58,7 +58,7 @@ public static class FighterPowerCalculator
     /// <returns>基础属性的战力值</returns>
     public static int CalculateBaseFighterPower(FighterObject fighterObject)
     {
-        if (fighterObject == null || fighterObject.Type == cfg.Fighter.CharacterTypes.TypeNone)
+        if (fighterObject == null || fighterObject.Type == cfg.Fighter.CharacterTypes.None)
         {
             return 0;
         }
@@ -78,7 +78,7 @@ public static class FighterPowerCalculator
     /// <returns>综合战力值</returns>
     public static int CalculateTotalFighterPower(FighterObject fighterObject)
     {
-        if (fighterObject == null || fighterObject.Type == cfg.Fighter.CharacterTypes.TypeNone)
+        if (fighterObject == null || fighterObject.Type == cfg.Fighter.CharacterTypes.None)
         {
             return 0;
         }

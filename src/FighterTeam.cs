@@ -10,6 +10,9 @@ using cfg.Fighter;
 [Serializable]
 public class FighterTeam
 {
+    // 己方队伍人数上限（战斗面板按槽位 0..3 统计伤害）
+    public const int OWN_TEAM_SIZE = 4;
+
     public string id; // 队伍唯一编号
     public TeamState State;
 

@@ -47,7 +47,7 @@ public class FighterWindrider : FighterEntity
         {
             SetMp(0f);
             _attackState = AttackState.AttackHit;
-            if (Team == EntityTeamType.Mine)
+            if (Team == TeamSide.Left)
             {
                 CombatManager.Instance.AddAbilityCount(_characterIndex, BattleTeamIndex);
             }

@@ -54,7 +54,7 @@ public class FighterWorldroot : FighterEntity
         {
             SetMp(0f);
             _attackState = AttackState.AttackHit;
-            if (Team == EntityTeamType.Mine)
+            if (Team == TeamSide.Left)
             {
                 CombatManager.Instance.AddAbilityCount(_characterIndex, BattleTeamIndex);
             }

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using BattleEngine.Logic;
 using cfg.Fighter;
 using cfg.Item;
 using cfg.Skill;
-using ServerProtobuff;
 
 
 #region 物品相关
@@ -892,7 +890,7 @@ public class EquipmentStat
         return (value * rate, rare);
     }
 
-    public static float GetLevelBonus(EquipAttr attr, int equipLevel, int equipRare, int type)
+    public static float GetLevelBonus(EquipAttr attr, int equipLevel, int equipRare, int type = 0)
     {
         return CalculateLevelBonus(attr, equipLevel, type);
     }

@@ -4,7 +4,6 @@ using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using FairyGUI;
 using UnityEngine;
-using UnityEditor;
 using cfg.Camp;
 
 using cfg.Fighter;

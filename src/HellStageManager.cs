@@ -1,6 +1,4 @@
 #pragma warning disable CS8625 // Cannot convert null literal to non-nullable reference type.
-using Actor;
-using Modules.Challenge;
 using System;
 using System.Collections.Generic;
 
@@ -394,7 +392,7 @@ public class HellStageManager : BaseStageManager
 			_ownTeamNum = _currentTeamIds.Count - 1;
 		}
 
-		EventManager.Instance.InvokeEvent(EventType.StageComplete,
+		EventManager.Instance.InvokeEvent(EventType.OnStageCompleted,
 			new Dictionary<string, object>()
 			{
 				{ "IsWin", isWin },

@@ -417,7 +417,7 @@ public class ItemManager : MonoBehaviour
         var goldNum = (int)(allGroup.SellCost * (1f + buildingDetail.BmSellBonus) *
                             GlobalConfig.EquipRareSellBonus[equip.Rare]);
         PlayerDataManager.Instance.AddGold(goldNum);
-        EventManager.Instance.InvokeEvent(EventType.EquipmentSold, new Dictionary<string, object>
+        EventManager.Instance.InvokeEvent(EventType.OnSellEquipment, new Dictionary<string, object>
         {
             { "Source", "BlacksmithAutoSell" },
             { "Amount", 1 },
@@ -439,7 +439,7 @@ public class ItemManager : MonoBehaviour
 
         EventManager.Instance.InvokeEvent(EventType.RefreshCharacterBaseInfo);
         EventManager.Instance.InvokeEvent(EventType.RefreshEquipment);
-        EventManager.Instance.InvokeEvent(EventType.ItemChange, new Dictionary<string, object>
+        EventManager.Instance.InvokeEvent(EventType.OnDismantleEquipment, new Dictionary<string, object>
         {
             { "Source", "BlacksmithAutoDisassemble" },
             { "Amount", 1 },

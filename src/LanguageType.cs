@@ -66,4 +66,6 @@ public enum LanguageType
     el,
     //Malay
     ms,
+    //No known language; last, so no saved number shifts
+    Unknow,
 }

@@ -6,21 +6,13 @@ using cfg.Camp;
 using System;
 using System.Collections;
 using UnityEngine.PlayerLoop;
-using cfg.Equipment;
 using System.Collections.Generic;
-using cfg.Battle;
 using Idle.Manager;
-using Main.Idle.UI;
 using UnityEngine.Rendering;
 
 using cfg.Fighter;
-using cfg.Tavern;
 using cfg.Quest;
-using cfg.Tips;
 
-using cfg.Treasure;
-using cfg.tag;
-using Idle.Control.UI.Event;
 
 using UnityEngine.UI;
 using DG.Tweening;

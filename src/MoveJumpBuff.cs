@@ -73,7 +73,7 @@ public class MoveJumpBuff : IBuffEffect
         Vector3 currentPos = Target.transform.position;
 
         // 检查是否在地面上
-        if (CheckIsGrounded(currentPos.y) && Target.Stage == FighterStage.Idle)// 地面跳跃
+        if (CheckIsGrounded(currentPos.y) && Target.Stage == State.Idle)// 地面跳跃
         {
             // 计算水平移动距离
             float horizontalMove = Mathf.Abs(currentPos.x - _lastPos.x);

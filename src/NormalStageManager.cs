@@ -1,6 +1,4 @@
 #pragma warning disable CS8625 // Cannot convert null literal to non-nullable reference type.
-using Actor;
-using Modules.Challenge;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -311,7 +309,7 @@ public class NormalStageManager : BaseStageManager
 			enemyIds.Add(enemyDetail.Enemy3ID);
 			enemyIds.Add(enemyDetail.Enemy4ID);
 		}
-		EventManager.Instance.InvokeEvent(EventType.StageComplete,
+		EventManager.Instance.InvokeEvent(EventType.OnStageCompleted,
 			new Dictionary<string, object>()
 			{
 				{ "IsWin", isWin },
@@ -346,7 +344,7 @@ public class NormalStageManager : BaseStageManager
 
 	private void RecordEnterStage()
 	{
-		EventManager.Instance.InvokeEvent(EventType.EnterStage,
+		EventManager.Instance.InvokeEvent(EventType.OnEnterStage,
 			new Dictionary<string, object>()
 			{
 				{ "Stage", _chapterDetail.IdChapter }

@@ -562,7 +562,7 @@ public class OnlineRewardManager : MonoBehaviour
                 // Item（type=301 MiscItemTable）
                 int itemId = (int)dp.Param["Index"];
                 int count = (int)dp.Param["Amount"];
-                ItemManager.Instance.AddItem(itemId, count, save: true);
+                ItemManager.Instance.AddItem(itemId, count, refresh: true);
 
             }
             else if (dp.Index == 302)
@@ -591,7 +591,7 @@ public class OnlineRewardManager : MonoBehaviour
                 if (forgeLevel > eqLevel) eqLevel = forgeLevel;
                 EquipmentStat stat = EquipmentStat.GetFactoryStatWithLevelRareBonus(eqId, eqLevel, eqRare);
                 EquipmentObject obj = new EquipmentObject(eqId, eqLevel, eqRare, stat, passiveSkillId, 0);
-                ItemManager.Instance.AddEquipment(obj, save: true);
+                ItemManager.Instance.AddEquipment(obj, refreshItem: true);
 
             }
             else if (dp.Index == 401)
@@ -629,7 +629,7 @@ public class OnlineRewardManager : MonoBehaviour
                 // type=101 DailyRewardItemTable：{Index:B=物品Id, Amount:B=数量}
                 int itemId = (int)dp.Param["Index"];
                 int count = (int)dp.Param["Amount"];
-                ItemManager.Instance.AddItem(itemId, count, save: true);
+                ItemManager.Instance.AddItem(itemId, count, refresh: true);
             }
             else if (dp.Index == 102)
             {
@@ -663,7 +663,7 @@ public class OnlineRewardManager : MonoBehaviour
                         Level = eligible.Level,
                         MaxStat = maxStat
                     };
-                    ItemManager.Instance.AddEquipment(eligible, save: true);
+                    ItemManager.Instance.AddEquipment(eligible, refreshItem: true);
                 }
             }
         }

@@ -16,6 +16,14 @@ using cfg.Fighter;
 /// </summary>
 public class PanelBattle: MonoBehaviour
 {
+    // BattleReward.Mode of a stage's reward panel (the "Mode" controller page). A hell stage shows
+    // the equipment level before/after like a boss (BATTLE_REWARD_DISPLAY_MODE.SingleUpgrade = 1).
+    public enum BattleMode
+    {
+        Normal = 0,
+        Hell = 1,
+    }
+
     private GComponent _menu;
     private List<GComponent> _charComps = new List<GComponent>();
     private int _showTeamIndex = 0;
@@ -2104,7 +2112,7 @@ public class PanelBattle: MonoBehaviour
             return -1;
         // Only own-team fighters of the shown team that were bound in the current setup get a
         // slot; all others return -1.
-        if (entity.Team != FighterTeam.TeamIndex.Own)
+        if (entity.Team != TeamSide.Left)
             return -1;
         if (entity.BattleTeamIndex != _showTeamIndex)
             return -1;

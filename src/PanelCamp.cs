@@ -432,7 +432,7 @@ public class PanelCamp:MonoBehaviour
         _menu.AddChild(itemComp);
         itemComp.SetXY(pos.x,pos.y);
         
-        if(waypoint == OptionalWaypoint.None)
+        if(waypoint == OptionalWaypoint.Shop)
         {
             // A zero cost shows Status page 1 instead of the coin amount.
             itemComp.GetController("Status").selectedIndex = cost == 0 ? 1 : 0;

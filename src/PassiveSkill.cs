@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
-using cfg.Buff;
 using cfg.Fighter;
 using cfg.Passive;
 using DG.Tweening;
@@ -381,7 +380,7 @@ public class PassiveSkill
 		}
 		// DontStack jumps straight to StartWith, not StartWith minus one, so effects always scale
 		// by the configured starting stacks.
-		if (_detail.StackType == StackType.DontStack)
+		if (_detail.StackType == StackType.NoStack)
 		{
 			// Reset if the new target is not attacked last time
 			_stackCount = _stackStartCount;
@@ -405,7 +404,7 @@ public class PassiveSkill
             _stackCount = Mathf.Min(_stackCount, _detail.MaxStack);
             stackTrigger = true;
         }
-        if (_detail.StackType == StackType.DontStack)
+        if (_detail.StackType == StackType.NoStack)
         {
             // Reset if the new target is not attacked last time
             _stackCount = _stackStartCount;
@@ -431,7 +430,7 @@ public class PassiveSkill
             _stackCount++;
             _stackCount = Mathf.Min(_stackCount, _detail.MaxStack);
         }
-        else if (_detail.StackType == StackType.DontStack)
+        else if (_detail.StackType == StackType.NoStack)
         {
             // Reset if the new target is not attacked last time
             _stackCount = _stackStartCount;
@@ -1123,7 +1122,7 @@ public class PassiveSkill
 		{
 			target.AddPermanentBoost(_instanceId, statType, finalValue);
 		}
-		else if (_detail.StackType != StackType.DontStack)
+		else if (_detail.StackType != StackType.NoStack)
 		{
 			target.AddPermanentBoost(_instanceId, statType, finalValue);
 		}
@@ -1222,7 +1221,7 @@ public class PassiveSkill
 		}
 		else
 		{
-			dir = (entity.Team == BelongTeamType.Left ? -1f : 1f);
+			dir = (entity.Team == TeamSide.Left ? -1f : 1f);
 		}
 
 		var targetX = Mathf.Clamp(entity.transform.position.x + dir * slideDist, -10f, 10f);
@@ -2047,7 +2046,7 @@ public class PassiveSkill
         }
         else
         {
-            dir = (self.Team == BelongTeamType.Left ? -1f : 1f);
+            dir = (self.Team == TeamSide.Left ? -1f : 1f);
         }
 
         float targetX = Mathf.Clamp(self.transform.position.x + dir * knockBackDist * 1f,

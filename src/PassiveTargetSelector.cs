@@ -1,4 +1,3 @@
-using cfg.Affix;
 using cfg.Passive;
 using cfg.Skill;
 using System.Collections.Generic;

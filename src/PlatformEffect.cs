@@ -718,7 +718,7 @@ public class ReviveEffect : BaseSkillEffect
         if (state != null)
         {
             // 根据施法者的阵营索引，直接获取对应阵营的实体列表（左侧:0，右侧:1）
-            var team = caster.Team == Team.Left ? state.LeftFighters : state.RightFighters;
+            var team = caster.Team == TeamSide.Left ? state.LeftFighters : state.RightFighters;
 
             foreach (var fighter in team)
             {

@@ -221,7 +221,7 @@ public class ProjectileEntity : MonoBehaviour
                             {
                                 DamageBreakdown = hitBreakdown,
                                 IsCritical = IsCritical,
-                                IsAbility = SkillDetail.Type == (int)SkillType.Burst,
+                                IsAbility = SkillDetail.Type == (int)SkillType.Ability,
                                 HitFrame = Tick,
                                 Attacker = Owner,
                                 IsLongRange = true,
@@ -306,7 +306,7 @@ public class ProjectileEntity : MonoBehaviour
 
                         var hitParam = new HitParam()
                         {
-                            IsAbility = SkillDetail.Type == (int)SkillType.Burst,
+                            IsAbility = SkillDetail.Type == (int)SkillType.Ability,
                             DamageBreakdown = hitBreakdown,
                             IsCritical = IsCritical,
                             HitFrame = Tick,

@@ -1,10 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 using System;
-using Effect;
 using cfg;
-using cfg.Effect;
-using cfg.Damage;
 using cfg.Fighter;
 using System.Collections.Generic;
 

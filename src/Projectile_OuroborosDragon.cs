@@ -63,7 +63,7 @@ public class Projectile_OuroborosDragon : ProjectileEntity
                             {
                                 DamageBreakdown = hitBreakdown,
                                 IsCritical = IsCritical,
-                                IsAbility = SkillDetail.Type == (int)SkillType.Burst,
+                                IsAbility = SkillDetail.Type == (int)SkillType.Ability,
                                 HitFrame = Tick,
                                 Attacker = Owner,
                                 IsLongRange = true,

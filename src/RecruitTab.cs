@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using cfg.Fighter;
-using cfg.Type;
 using Cysharp.Threading.Tasks;
 using FairyGUI;
 using UnityEngine;

@@ -50,11 +50,11 @@ public class RemainsEffect : BaseSkillEffect
         // instead of at the center.
         if (caster.CurrAbilityCenter == new Vector3())
         {
-            remains = AnimationManager.Instance.CastAnimation(effect.Param["EffectID"], caster, targets[0], turnRight: whichSide);
+            remains = AnimationManager.Instance.CastAnimation(effect.Param["EffectID"], caster, targets[0], isGoingRight: whichSide);
         }
         else
         {
-            remains = AnimationManager.Instance.CastAnimation(effect.Param["EffectID"], caster, caster.CurrAbilityCenter, turnRight: whichSide);
+            remains = AnimationManager.Instance.CastAnimation(effect.Param["EffectID"], caster, caster.CurrAbilityCenter, isGoingRight: whichSide);
 
         }
 

@@ -412,7 +412,7 @@ public class RemainsEntity : FighterEntity
         float range = skill.HitTypeRange;
         // Targets the opposing side of this remains, which is the owner's team copied in
         // Initialize.
-        TeamSide enemyTeam = Team == TeamSide.TeamA ? TeamSide.TeamB : TeamSide.TeamA;
+        TeamSide enemyTeam = Team == TeamSide.Left ? TeamSide.Right : TeamSide.Left;
         List<FighterEntity> targets = CombatManager.Instance.GetFighterInAreaByPos(transform.position, enemyTeam, range, BattleTeamIndex);
 
         SkillCastManager.Instance.ExecuteSkill(this, skill, 0, true, targets, transform.position); //如果被技能miniSkill攻击，内部也会invoke返回池，可能随时触发回收，一定要注意下面代码安全
@@ -426,7 +426,7 @@ public class RemainsEntity : FighterEntity
         }
 
         float range = skill.HitTypeRange;
-        TeamSide enemyTeam = Team == TeamSide.TeamA ? TeamSide.TeamB : TeamSide.TeamA;
+        TeamSide enemyTeam = Team == TeamSide.Left ? TeamSide.Right : TeamSide.Left;
         List<FighterEntity> targets = CombatManager.Instance.GetFighterInAreaByPos(transform.position, enemyTeam, range, BattleTeamIndex);
 
         int repeatDamage = 0;

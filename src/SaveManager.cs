@@ -6,18 +6,14 @@ using Newtonsoft.Json.Serialization;
 using System.Collections.Generic;
 using System.Linq;
 using cfg.Camp;
-using cfg.Affix;
 using cfg.Skill;
 using cfg.Item;
 using DG.Tweening.Plugins;
 using cfg;
 using SickDev.CrashSystem;
-using cfg.Map;
-using cfg.trigger;
 using UnityEngine.Playables;
 using cfg.Passive;
 using DG.Tweening;
-using cfg.quest;
 
 
 

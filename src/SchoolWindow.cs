@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using cfg.Fighter;
-using cfg.Type;
 using FairyGUI;
 using UnityEngine;
 

@@ -56,7 +56,7 @@ public class SeerBlockEffect : BlockBuff
 SkillCastManager.Instance.InterruptCurrentSkill(hitEntity);
             // The hit animation is forced only while the owner is idle and not under control, so
             // it does not override another action.
-            if (Owner.Stage == FighterStage.Idle && !Owner.IsInControl)
+            if (Owner.Stage == State.Idle && !Owner.IsInControl)
             {
 Owner.ForcePerformHitAnim();
             }            

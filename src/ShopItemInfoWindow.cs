@@ -182,7 +182,7 @@ public class ShopItemInfoWindow : Window
         _curItemPrice = Math.Max(1, Mathf.RoundToInt(baseCost * (1f - shopDiscount)));
 
         // 计算金币能买的最大数量
-        int maxByGold = _curItemPrice > 0 ? Mathf.FloorToInt(PlayerDataManager.Instance.GoldCurrency / _curItemPrice) : 0;
+        int maxByGold = _curItemPrice > 0 ? Mathf.FloorToInt((float)(PlayerDataManager.Instance.GoldCurrency / _curItemPrice)) : 0;
         // The maximum is the smaller of the gold and stock limits and may be 0.
         _maxBuyAmount = Math.Min(maxByGold, availableStock);
 

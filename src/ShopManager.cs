@@ -73,7 +73,7 @@ public class ShopManager : MonoBehaviour
     public IReadOnlyList<ShopAuctionSlotSaveData> AuctionItems => _auctionData.Slots;
 
     /// <summary> 自动购买选中键 (tableId, cost)。 </summary>
-    public IReadOnlyCollection<(int tableId, int cost)> AutoBuyKeys => _autoBuyKeys;
+    public IReadOnlyCollection<(int TableId, int Cost)> AutoBuyKeys => _autoBuyKeys;
 
     #region Unity 周期
 
@@ -181,7 +181,7 @@ public class ShopManager : MonoBehaviour
     }
 
     /// <summary>供存档：普通库存副本、下一补货游戏分钟、购物车 (tableId, cost) -> 数量。</summary>
-    public (Dictionary<int, int> stock, long nextRefillGameMinutes, Dictionary<(int tableId, int cost), int> cart) GetSaveData()
+    public (Dictionary<int, int> DynamicStock, long NextRefillGameMinutes, Dictionary<(int tableId, int cost), int> Cart) GetSaveData()
     {
         var cart = new Dictionary<(int tableId, int cost), int>(ShoppingCart.Count);
         foreach (var kv in ShoppingCart)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using cfg.Character;
 using cfg.Prop;
 using FairyGUI;
 using UnityEngine;

@@ -173,7 +173,7 @@ public class SkillCastManager
     /// <summary>
     /// 执行技能
     /// </summary>
-    public async void ExecuteSkill(FighterEntity caster, SkillDetail skill, int tickCount, bool isAbility, List<FighterEntity> targets = null, Vector3 center = default, CancellationToken parentToken = default)
+    public async void ExecuteSkill(FighterEntity caster, SkillDetail skill, int tickCount = 0, bool isAbility = false, List<FighterEntity> targets = null, Vector3 center = default, CancellationToken parentToken = default)
     {
         if (caster == null || skill == null)
         {

@@ -18,5 +18,8 @@ public enum SortType
     Knowledge = 5,
     Spirit = 6,
     Agility = 7,
-    Luck = 8
+    Luck = 8,
+
+    // fighters in a team first, then by team id
+    Team = 9
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Cysharp.Threading.Tasks;
-using static GuardGridHandler;
 using cfg.Fighter;
 using cfg.Item;
 using DG.Tweening;
@@ -678,7 +677,7 @@ public class BossStageManager : BaseStageManager
         }
 
         // 触发战斗结束事件
-        EventManager.Instance.InvokeEvent(EventType.GameEvent_MainStoryBattleEnd, new Dictionary<string, object>
+        EventManager.Instance.InvokeEvent(EventType.OnStageCompleted, new Dictionary<string, object>
         {
             { "IsWin", isWin },
             { "Stage", _bossDetail.IdChapter },

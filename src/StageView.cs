@@ -1023,7 +1023,7 @@ public class StageView : Window
         int activeStageShowTeam = -1;
         for (int i = 0; i < 3; i++)
         {
-            if (GlobalStageManager.Instance.GetCurrentStageType(i) != StageManagerType.Null
+            if (GlobalStageManager.Instance.GetCurrentStageType(i) != StageManagerType.None
                 && GlobalStageManager.Instance.GetCurrentBattleChapter(i) == _selectStageIndex)
             {
                 activeStageShowTeam = i;

@@ -698,7 +698,7 @@ public class TabSalvage : TabBase
 
     private void RecordSalvageEvent(int count)
     {
-        EventManager.Instance.InvokeEvent(EventType.UnlockSalvageEquipment, new Dictionary<string, object>
+        EventManager.Instance.InvokeEvent(EventType.OnDismantleEquipment, new Dictionary<string, object>
         {
             ["Amount"] = count
         });

@@ -711,7 +711,7 @@ public class TabSell : TabBase
 
     private void RecordSellEvent(double itemAmount, double itemPrice, double weaponAmount, double weaponPrice, double armorAmount, double armorPrice, double accessoryAmount, double accessoryPrice)
     {
-        EventManager.Instance.InvokeEvent((EventType)WDEorEvent.SellItem, new Dictionary<string, object>
+        EventManager.Instance.InvokeEvent(EventType.OnSellEquipment, new Dictionary<string, object>
         {
             { "ItemAmount", itemAmount },
             { "ItemPrice", itemPrice },
@@ -1027,7 +1027,7 @@ public class TabSell : TabBase
 
     private void RecordBoardItem(Dictionary<int, int> itemRecords, Dictionary<int, int> equipRecords)
     {
-        EventManager.Instance.InvokeEvent((EventType)WDEorEvent.OnBoardItem, new Dictionary<string, object>
+        EventManager.Instance.InvokeEvent(EventType.OnBoardItem, new Dictionary<string, object>
         {
             { "BoardItems", itemRecords },
             { "BoardEquips", equipRecords }

@@ -46,7 +46,7 @@ _lightBonus = avgLight;
     {
         Target.AddShield(this, ShieldAmount, OnShieldBreak, OnShieldUpdateValue);
         // The temporary stat takes the buff's Duration as it stands at apply time.
-        Target.AddOrUpdateTempStat(TempStatId, StatisticType.LightDmg, _lightBonus, Duration, boost: false, additivePct: false);
+        Target.AddOrUpdateTempStat(TempStatId, StatisticType.LightDmg, _lightBonus, Duration, canRefreshTime: false, canStackValue: false);
     }
 
     public override void Remove()

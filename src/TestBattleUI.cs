@@ -232,7 +232,7 @@ public class TestBattleUI : MonoBehaviour
             }
 
             // Every fighter whose team is not Team.Ally goes into the enemy list.
-            if (fighter.Team == Team.Ally)
+            if (fighter.Team == TeamSide.Left)
             {
                 if (fighter)
                 {

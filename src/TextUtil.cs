@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Globalization;
 
-public class TextUtil
+public static class TextUtil
 { 
     // 整数逗号格式化 用于强化次数和数量
     public static string FormatNumberWithCommas(int number)
@@ -31,7 +31,7 @@ public class TextUtil
     /// </summary>
     /// <param name="number"></param>
     /// <returns></returns>
-    public static string FormatNumberToKm(int number)
+    public static string FormatNumberToKm(this int number)
     {
         // The sign is stripped so the scale thresholds below only compare non-negative values;
         // -2500 gives "-2.5K".

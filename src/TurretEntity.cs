@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using DG.Tweening;
-using cfg.Effect;
 
 /// <summary>
 /// 炮台实体（FighterEntity 子类）

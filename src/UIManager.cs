@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using cfg.Camp;
+using Cysharp.Threading.Tasks;
 using FairyGUI;
 using UnityEngine;
 
@@ -243,7 +244,7 @@ public class UIManager : MonoBehaviour
         return _menu.GetCurrentShowTeamIndex();
     }
     
-    public void ShowCampTab()
+    public async UniTask ShowCampTab()
     {
         _menu.SwitchToCampTab();
     }
@@ -847,7 +848,7 @@ public class UIManager : MonoBehaviour
         _commonRewardWindow?.Hide();
     }
     
-    public void ShowOptionWindow(string optionMsg, Action confirmCb, Action cancelCb)
+    public void ShowOptionWindow(string optionMsg, Action confirmCb, Action cancelCb = null)
     {
         // Only one option window is active at a time: any open ones are hidden before a new one is
         // taken, so they are not returned to the pool here and stay out of it until

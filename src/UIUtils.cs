@@ -160,7 +160,7 @@ public static void SetTitle(GTextField textField,ItemDetail itemDetail)
         /// <summary>
         /// 直接设置icon
         /// </summary>
-        public static void SetIcon(GLoader loader,string iconLocation)
+        public static void SetIcon(this GLoader loader,string iconLocation)
         {
             if(loader == null)
             {
@@ -180,7 +180,7 @@ public static void SetTitle(GTextField textField,ItemDetail itemDetail)
         /// <summary>
         /// 设置装备图标
         /// </summary>
-        public static void SetIcon(GLoader loader,cfg.Item.EquipmentDetail equipDetail)
+        public static void SetIcon(this GLoader loader,cfg.Item.EquipmentDetail equipDetail)
         {
             // A null equipment passes a null location, which clears the loader.
             SetIcon(loader,equipDetail?.IconLocation);
@@ -191,7 +191,7 @@ public static void SetTitle(GTextField textField,ItemDetail itemDetail)
         /// </summary>
         /// <param name="isItem">道具类型</param>
         /// <param name="rare">道具稀有度</param>
-        public static void SetRare(GComponent comp,bool isItem,int rare = 0)
+        public static void SetRare(this GComponent comp,bool isEquipment,int rare = 0)
         {
             // A missing controller is skipped, so components without Rare or isItem still work.
             var rareCtrl = comp.GetController("Rare");
@@ -217,7 +217,7 @@ public static void SetTitle(GTextField textField,ItemDetail itemDetail)
             if(specialCtrl != null)
             {
                 // Page 1 marks an item and page 0 anything else.
-                specialCtrl.selectedIndex = isItem?1:0;
+                specialCtrl.selectedIndex = isEquipment?1:0;
             }
         }
 
@@ -243,7 +243,7 @@ public static void SetTitle(GTextField textField,ItemDetail itemDetail)
         /// 设置阶级（0~5）
         /// </summary>
         /// <param name="rank">阶级</param>
-        public static void SetRank(GComponent comp,int rank)
+        public static void SetRank(this GComponent comp,int rank)
         {
             if(comp == null)
             {

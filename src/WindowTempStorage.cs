@@ -484,7 +484,7 @@ public class WindowTempStorage : Window
     private void RecordSalvageEvent(int count)
     {
         EventManager.Instance.InvokeEvent(
-            EventType.SalvageEquipment,
+            EventType.OnDismantleEquipment,
             new Dictionary<string, object>
             {
                 { "Amount", count }

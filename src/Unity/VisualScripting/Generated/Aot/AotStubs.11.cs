@@ -12,8 +12,7 @@ namespace Unity.VisualScripting.Generated.Aot
     /// the operator code and the generic invoker types that Visual Scripting reaches only by
     /// reflection, which stripping would otherwise remove.
     /// </summary>
-    [UnityEngine.Scripting.Preserve]
-    public class AotStubs
+    public partial class AotStubs
     {
         /// <summary>
         /// Every stub follows one pattern: touch the operator directly, then build and invoke a

@@ -8,7 +8,7 @@ namespace Unity.VisualScripting.Generated.Aot
     /// along with the code they are meant to keep.
     /// </summary>
     [UnityEngine.Scripting.PreserveAttribute]
-    public class AotStubs
+    public partial class AotStubs
     {
         /// <summary>
         /// Each stub is a fixed pattern: it references one operator directly and builds the
