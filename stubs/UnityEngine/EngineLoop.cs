@@ -43,6 +43,7 @@ namespace UnityEngine
         // afterSceneLoad: false = the before-scene kinds (as above); true = AfterSceneLoad, once the scene exists.
         public static void RunInitializeOnLoadMethods(Assembly game, bool afterSceneLoad)
         {
+            MainThreadContext.Install();
             var kinds = afterSceneLoad
                 ? new[] { RuntimeInitializeLoadType.AfterSceneLoad }
                 : new[]
@@ -72,6 +73,7 @@ namespace UnityEngine
         public static void RunFrame()
         {
             if (s_Stopped) return;
+            MainThreadContext.Install();
             Time.BeginFrame(FrameTime);
             Input.BeginFrame();
             if (!s_FirstFrameDone)
@@ -99,6 +101,7 @@ namespace UnityEngine
             Lifecycle.RunPhase(ms => ms.Update);
             CoroutineRunner.Resume(CoroutineRunner.Wait.NextFrame);
             InvokeTimers.Run();
+            MainThreadContext.RunPosted();
             var updating = Updating;
             if (updating != null)
                 foreach (Action h in updating.GetInvocationList())
@@ -484,6 +487,43 @@ namespace UnityEngine
         {
             into.Add(go);
             foreach (var child in go.m_Transform.m_Children) CollectTree(child.m_GameObject, into);
+        }
+    }
+
+    // Unity's main-thread context: continuations posted by async methods run in the frame loop, and an
+    // exception thrown out of an async void method is logged instead of ending the process.
+    sealed class MainThreadContext : System.Threading.SynchronizationContext
+    {
+        static readonly MainThreadContext s_Instance = new MainThreadContext();
+        static readonly List<(System.Threading.SendOrPostCallback callback, object state)> s_Posted = new List<(System.Threading.SendOrPostCallback, object)>();
+
+        internal static void Install()
+        {
+            if (Current != s_Instance) SetSynchronizationContext(s_Instance);
+        }
+
+        public override void Post(System.Threading.SendOrPostCallback d, object state)
+        {
+            lock (s_Posted) s_Posted.Add((d, state));
+        }
+
+        public override void Send(System.Threading.SendOrPostCallback d, object state) => Run(d, state);
+
+        internal static void RunPosted()
+        {
+            List<(System.Threading.SendOrPostCallback, object)> batch;
+            lock (s_Posted)
+            {
+                batch = new List<(System.Threading.SendOrPostCallback, object)>(s_Posted);
+                s_Posted.Clear();
+            }
+            foreach (var (d, state) in batch) Run(d, state);
+        }
+
+        static void Run(System.Threading.SendOrPostCallback d, object state)
+        {
+            try { d(state); }
+            catch (Exception e) { Debug.LogException(e); }
         }
     }
 }
