@@ -88,13 +88,18 @@ public class GameDriver : MonoBehaviour
 
     private void Update()
     {
+        UpdatePlayTime();
+
         bool isPortrait = Screen.height > Screen.width;
         if (_isPortrait != isPortrait)
         {
             _isPortrait = isPortrait;
             OnOrientationChanged?.Invoke(isPortrait);
         }
+    }
 
+    private void UpdatePlayTime()
+    {
         if (_currentSlot < 0)
         {
             return;
