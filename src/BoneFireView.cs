@@ -137,6 +137,7 @@ public class BoneFireView : ViewBase
             _textBuildingLevel = upgradeBtn.GetChild("Text_Level").asTextField;
             _textLevelDesc = upgradeBtn.GetChild("Text_Desc").asTextField;
             _canUpgradeController = upgradeBtn.GetController("CanUpgrade");
+            upgradeBtn.onClick.Add(() => UIManager.Instance.ShowUpgradeWindow(BuildingType.BoneFire));
         }
 
         contentPane.GetChild("closeButton").asButton.onClick.Add(() => { UIManager.Instance.HideAllCenterViews(); });

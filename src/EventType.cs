@@ -176,8 +176,5 @@ public enum EventType
     /// <summary>
     /// This is the last member, so adding new events after it keeps all existing numbers unchanged.
     /// </summary>
-    SettingSeasonChanged,
-
-    // A tower battle's result (TowerManager); no listener yet
-    RecordTowerBattle
+    SettingSeasonChanged
 }

@@ -9,6 +9,7 @@ public class FighterKnight : FighterEntity
 
     public override void OnAbilityBegin()
     {
+        QueuedAbility = false;
         //大招没创建目标,会出错,如果没创建目标，大招不起作用
         if (LockedTarget == null) return;
         _attackState = AttackState.Ready;

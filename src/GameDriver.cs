@@ -52,6 +52,8 @@ public class GameDriver : MonoBehaviour
 
         AudioManager.Init();
         gameObject.AddComponent<InputManager>().Init();
+        // The chosen language, before the start panel shows it (InitializeMainMenu loads its texts again).
+        LanguageManager.Instance.LoadLanguage((LanguageType)PlayerPrefs.GetInt("Language", 2));
 
         for (int i = 0; i < SHOW_TEAM_COUNT; i++)
         {

@@ -237,6 +237,9 @@ public class GuideManager
         // _curEventType is kept so UnRegisterEvent removes the same handler; each step registers
         // at most one event.
         EventManager.Instance.RegisterEvent(_curEventType, OnTriggerEvent);
+        // ClickBFTeamMember is raised with the fighter id and MemberSelectArrow with a bool.
+        EventManager.Instance.RegisterEvent<string>(_curEventType, OnTriggerEvent);
+        EventManager.Instance.RegisterEvent<bool>(_curEventType, OnTriggerEvent);
     }
 
     /// <summary>
@@ -246,6 +249,8 @@ public class GuideManager
     {
         // 取消事件注册
         EventManager.Instance.RemoveEvent(_curEventType, OnTriggerEvent);
+        EventManager.Instance.RemoveEvent<string>(_curEventType, OnTriggerEvent);
+        EventManager.Instance.RemoveEvent<bool>(_curEventType, OnTriggerEvent);
     }
 
     /// <summary>
@@ -255,9 +260,13 @@ public class GuideManager
     /// <returns>对应的EventType枚举值</returns>
     private EventType GetEventType(string eventName)
     {
-        EventType eventType = (EventType)System.Enum.Parse(typeof(EventType), eventName);
+        System.Enum.TryParse(eventName, out EventType eventType);
         return eventType == EventType.None ? EventType.None : eventType;
     }
+
+    private void OnTriggerEvent(string arg) { OnTriggerEvent(); }
+
+    private void OnTriggerEvent(bool arg) { OnTriggerEvent(); }
 
     /// <summary>
     /// 事件触发回调

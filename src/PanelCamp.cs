@@ -50,7 +50,7 @@ public class PanelCamp:MonoBehaviour
     {
         EventManager.Instance.RegisterEvent(EventType.UpdateBuildingLevel, RefreshBuildingLevel);
         //打开游戏，进入营地场景就刷新，确保建筑等级信息是最新的
-        EventManager.Instance.RegisterEvent<int>(EventType.StartGame, (saveIndex) => RefreshBuildingLevel());
+        EventManager.Instance.RegisterEvent<int>(EventType.StartGame, RefreshBuildingLevel);
         EventManager.Instance.RegisterEvent<Dictionary<BuildingType,int>>(EventType.PreviewBuildingLevel, PreviewBuildingLevel);
         EventManager.Instance.RegisterEvent<(Vector3,int,OptionalWaypoint)>(EventType.PassengerPopUp, OnPassengerPopUp);
         EventManager.Instance.RegisterEvent(EventType.RefreshExploreDeploy, RefreshClaimExploreGroup);
@@ -97,7 +97,7 @@ public class PanelCamp:MonoBehaviour
         _buildingAnimVersion++;
 
         EventManager.Instance.RemoveEvent(EventType.UpdateBuildingLevel, RefreshBuildingLevel);
-        EventManager.Instance.RemoveEvent<int>(EventType.StartGame, (saveIndex) => RefreshBuildingLevel());
+        EventManager.Instance.RemoveEvent<int>(EventType.StartGame, RefreshBuildingLevel);
         EventManager.Instance.RemoveEvent<Dictionary<BuildingType, int>>(EventType.PreviewBuildingLevel, PreviewBuildingLevel);
         EventManager.Instance.RemoveEvent<(Vector3, int, OptionalWaypoint)>(EventType.PassengerPopUp, OnPassengerPopUp);
         EventManager.Instance.RemoveEvent(EventType.RefreshExploreDeploy, RefreshClaimExploreGroup);
@@ -172,6 +172,8 @@ public class PanelCamp:MonoBehaviour
     }
 
     
+
+    private void RefreshBuildingLevel(int saveIndex) { RefreshBuildingLevel(); }
 
     private void RefreshBuildingLevel()
     {

@@ -125,7 +125,18 @@ public class PlayerData
     public Dictionary<int, bool> MapUnlockState = new();
 
     // 终身进度-转职进度
-    public Dictionary<int, bool> ClassUnlockState = new();       // 转职解锁表
+    // The rank-1 classes are unlocked from the start (TabClassChange.IsJobUnlocked); recruits and
+    // passengers are drawn from unlocked classes.
+    public Dictionary<int, bool> ClassUnlockState = new()        // 转职解锁表
+    {
+        { (int)global::cfg.Fighter.CharacterTypes.Warrior, true },
+        { (int)global::cfg.Fighter.CharacterTypes.Mage, true },
+        { (int)global::cfg.Fighter.CharacterTypes.Priest, true },
+        { (int)global::cfg.Fighter.CharacterTypes.Archer, true },
+        { (int)global::cfg.Fighter.CharacterTypes.Thief, true },
+        { (int)global::cfg.Fighter.CharacterTypes.Orcish, true },
+        { (int)global::cfg.Fighter.CharacterTypes.Elf, true },
+    };
 
     // 终身进度-历史累计统计（永不归零）
     // key 含义与 ClassUnlockManager 一致：(rank×100+jobId) / (species×100+rank) / jobId(主职)

@@ -68,21 +68,21 @@ public class QuestManager : MonoBehaviour
 
         EventManager.Instance.RegisterEvent(EventType.OnStartGameComplete, OnStartGameComplete);
 
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnEnterStage, (param) => OnGlobalEventTriggered(EventType.OnEnterStage, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnStageCompleted, (param) => OnGlobalEventTriggered(EventType.OnStageCompleted, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnForgeEquipment, (param) => OnGlobalEventTriggered(EventType.OnForgeEquipment, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnDismantleEquipment, (param) => OnGlobalEventTriggered(EventType.OnDismantleEquipment, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnEnchantEquipment, (param) => OnGlobalEventTriggered(EventType.OnEnchantEquipment, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnSellEquipment, (param) => OnGlobalEventTriggered(EventType.OnSellEquipment, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnShopPurchase, (param) => OnGlobalEventTriggered(EventType.OnShopPurchase, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnCharLevelUp, (param) => OnGlobalEventTriggered(EventType.OnCharLevelUp, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnCharJobChange, (param) => OnGlobalEventTriggered(EventType.OnCharJobChange, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnRecruitAdventurer, (param) => OnGlobalEventTriggered(EventType.OnRecruitAdventurer, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.GainGold, (param) => OnGlobalEventTriggered(EventType.GainGold, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.UseGold, (param) => OnGlobalEventTriggered(EventType.UseGold, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.UseExperience, (param) => OnGlobalEventTriggered(EventType.UseExperience, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnExploreTickReward, (param) => OnGlobalEventTriggered(EventType.OnExploreTickReward, param));
-        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnBoardItem, (param) => OnGlobalEventTriggered(EventType.OnBoardItem, param));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnEnterStage, GlobalEventHandler(EventType.OnEnterStage));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnStageCompleted, GlobalEventHandler(EventType.OnStageCompleted));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnForgeEquipment, GlobalEventHandler(EventType.OnForgeEquipment));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnDismantleEquipment, GlobalEventHandler(EventType.OnDismantleEquipment));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnEnchantEquipment, GlobalEventHandler(EventType.OnEnchantEquipment));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnSellEquipment, GlobalEventHandler(EventType.OnSellEquipment));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnShopPurchase, GlobalEventHandler(EventType.OnShopPurchase));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnCharLevelUp, GlobalEventHandler(EventType.OnCharLevelUp));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnCharJobChange, GlobalEventHandler(EventType.OnCharJobChange));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnRecruitAdventurer, GlobalEventHandler(EventType.OnRecruitAdventurer));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.GainGold, GlobalEventHandler(EventType.GainGold));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.UseGold, GlobalEventHandler(EventType.UseGold));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.UseExperience, GlobalEventHandler(EventType.UseExperience));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnExploreTickReward, GlobalEventHandler(EventType.OnExploreTickReward));
+        EventManager.Instance.RegisterEvent<Dictionary<string, object>>(EventType.OnBoardItem, GlobalEventHandler(EventType.OnBoardItem));
 
         // 启动检查任务列表的协程
         StartCheckCoroutine();
@@ -99,21 +99,21 @@ public class QuestManager : MonoBehaviour
 
         EventManager.Instance.RemoveEvent(EventType.OnStartGameComplete, OnStartGameComplete);
 
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnEnterStage, (param) => OnGlobalEventTriggered(EventType.OnEnterStage, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnStageCompleted, (param) => OnGlobalEventTriggered(EventType.OnStageCompleted, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnForgeEquipment, (param) => OnGlobalEventTriggered(EventType.OnForgeEquipment, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnDismantleEquipment, (param) => OnGlobalEventTriggered(EventType.OnDismantleEquipment, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnEnchantEquipment, (param) => OnGlobalEventTriggered(EventType.OnEnchantEquipment, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnSellEquipment, (param) => OnGlobalEventTriggered(EventType.OnSellEquipment, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnShopPurchase, (param) => OnGlobalEventTriggered(EventType.OnShopPurchase, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnCharLevelUp, (param) => OnGlobalEventTriggered(EventType.OnCharLevelUp, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnCharJobChange, (param) => OnGlobalEventTriggered(EventType.OnCharJobChange, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnRecruitAdventurer, (param) => OnGlobalEventTriggered(EventType.OnRecruitAdventurer, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.GainGold, (param) => OnGlobalEventTriggered(EventType.GainGold, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.UseGold, (param) => OnGlobalEventTriggered(EventType.UseGold, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.UseExperience, (param) => OnGlobalEventTriggered(EventType.UseExperience, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnExploreTickReward, (param) => OnGlobalEventTriggered(EventType.OnExploreTickReward, param));
-        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnBoardItem, (param) => OnGlobalEventTriggered(EventType.OnBoardItem, param));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnEnterStage, GlobalEventHandler(EventType.OnEnterStage));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnStageCompleted, GlobalEventHandler(EventType.OnStageCompleted));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnForgeEquipment, GlobalEventHandler(EventType.OnForgeEquipment));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnDismantleEquipment, GlobalEventHandler(EventType.OnDismantleEquipment));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnEnchantEquipment, GlobalEventHandler(EventType.OnEnchantEquipment));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnSellEquipment, GlobalEventHandler(EventType.OnSellEquipment));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnShopPurchase, GlobalEventHandler(EventType.OnShopPurchase));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnCharLevelUp, GlobalEventHandler(EventType.OnCharLevelUp));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnCharJobChange, GlobalEventHandler(EventType.OnCharJobChange));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnRecruitAdventurer, GlobalEventHandler(EventType.OnRecruitAdventurer));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.GainGold, GlobalEventHandler(EventType.GainGold));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.UseGold, GlobalEventHandler(EventType.UseGold));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.UseExperience, GlobalEventHandler(EventType.UseExperience));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnExploreTickReward, GlobalEventHandler(EventType.OnExploreTickReward));
+        EventManager.Instance.RemoveEvent<Dictionary<string, object>>(EventType.OnBoardItem, GlobalEventHandler(EventType.OnBoardItem));
 
         // 停止检查协程
         StopCheckCoroutine();
@@ -297,6 +297,19 @@ public class QuestManager : MonoBehaviour
         EventManager.Instance.InvokeEvent(EventType.RefreshQuest);
     }
 
+
+    // One handler per event type, so OnDisable removes the very delegate OnEnable registered.
+    private readonly Dictionary<EventType, EventManager.EventDelegate<Dictionary<string, object>>> _globalEventHandlers = new Dictionary<EventType, EventManager.EventDelegate<Dictionary<string, object>>>();
+
+    private EventManager.EventDelegate<Dictionary<string, object>> GlobalEventHandler(EventType eventType)
+    {
+        if (!_globalEventHandlers.TryGetValue(eventType, out var handler))
+        {
+            handler = (param) => OnGlobalEventTriggered(eventType, param);
+            _globalEventHandlers[eventType] = handler;
+        }
+        return handler;
+    }
 
     private void OnGlobalEventTriggered(EventType eventType, Dictionary<String, object> param)
     {

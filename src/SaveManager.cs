@@ -306,6 +306,7 @@ public class SaveManager
     private void ResetAllManagersToEmptyState()
     {
         PlayerDataManager.Instance.PlayerData = new PlayerData();
+        EnsureNextMapUnlocked(PlayerDataManager.Instance.PlayerData);
         PlayerDataManager.Instance.RefreshAllData();
 
         FighterManager.Instance.SetAllFighters(new Dictionary<string, FighterObject>());

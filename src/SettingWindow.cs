@@ -158,7 +158,14 @@ public class SettingWindow : Window
         _topMostController = toggleTopCom.GetController("Toggle");
         // The handle is taken once, when the window is built, from whatever window is in the
         // foreground at that moment. Topmost updates do nothing while it is zero.
-        _windowHandle = GetForegroundWindow();
+        try
+        {
+            _windowHandle = GetForegroundWindow();
+        }
+        catch (Exception e)
+        {
+            Debug.LogWarning($"[SettingWindow] GetForegroundWindow failed: {e.Message}");
+        }
 
         GComponent toggleTransparencyCom = settingComp.GetChild("Toggle_TranMode").asCom;
         GButton toggleTransparencybutton = toggleTransparencyCom.GetChild("Toggle").asButton;
@@ -382,8 +389,15 @@ public class SettingWindow : Window
     int GetMonitorCount()
     {
         int count = 0;
-        EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero,
-            (IntPtr hMonitor, IntPtr hdc, ref RECT r, IntPtr data) => { count++; return true; }, IntPtr.Zero);
+        try
+        {
+            EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero,
+                (IntPtr hMonitor, IntPtr hdc, ref RECT r, IntPtr data) => { count++; return true; }, IntPtr.Zero);
+        }
+        catch (Exception e)
+        {
+            Debug.LogWarning($"[SettingWindow] EnumDisplayMonitors failed: {e.Message}");
+        }
 
         // 返回实际检测到的显示器数量，最小为1
         return count > 0 ? count : Mathf.Max(Display.displays.Length, 1);

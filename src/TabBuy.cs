@@ -396,13 +396,10 @@ public class TabBuy : TabBase
 
         foreach (var aggregate in aggregatedBuyList)
         {
-            // 聚合库存减去购物车中已有数量，得到有效显示数量
-            var cartQty = _shoppingCart.GetValueOrDefault((aggregate.TableId, aggregate.Cost), 0);
             var stock = ShopManager.Instance.GetAggregateStock(aggregate.TableId, aggregate.Cost, shopLevel);
-            // The cart already holds stock taken out of the shop, so the cart quantity is
-            // subtracted. For example, stock 10 with 4 in the cart shows 6. An entry whose whole
-            // stock is in the cart is hidden.
-            var displayStock = stock - cartQty;
+            // The cart's goods were already taken out of the shop stock when they went into the
+            // cart, so the stock is shown as is. An entry whose whole stock is in the cart is hidden.
+            var displayStock = stock;
             if (displayStock <= 0) continue;
 
             var btn = _buyItemList.AddItemFromPool().asButton;
@@ -619,9 +616,8 @@ public class TabBuy : TabBase
         if (!aggOpt.HasValue) return;
         var agg = aggOpt.Value;
         var shopLevel = PlayerDataManager.Instance.GetBuildingLevel(BuildingType.Shop);
-        var stock = ShopManager.Instance.GetAggregateStock(agg.TableId, agg.Cost, shopLevel);
-        var cartQty = _shoppingCart.GetValueOrDefault((agg.TableId, agg.Cost), 0);
-        var remaining = stock - cartQty;
+        // The cart's goods are already out of the stock.
+        var remaining = ShopManager.Instance.GetAggregateStock(agg.TableId, agg.Cost, shopLevel);
         if (remaining <= 0) return;
 
         // Right-click puts all remaining visible stock in the cart at once, without the detail

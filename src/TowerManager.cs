@@ -518,7 +518,7 @@ public class TowerManager : BaseStageManager
             enemyId.Add(enemyDetail.Enemy4ID);
         }
 
-        EventManager.Instance.InvokeEvent(EventType.RecordTowerBattle, new Dictionary<string, object>()
+        EventManager.Instance.InvokeEvent(EventType.OnStageCompleted, new Dictionary<string, object>()
         {
             { "IsWin", isWin },
             { "Tower", _towerDetail.IdLayer },

@@ -365,13 +365,22 @@ namespace FairyGUI
         }
     }
 
-    // Display gear: the object is shown only on some pages of a controller of its parent.
+    // Display gear: the object is shown only on some pages of a controller of its parent
+    // (and/or on some pages of a second controller: gearDisplay2).
     internal class GearDisplay
     {
         internal string controllerName;
         internal string[] pages;
+        internal GearDisplay second;
+        internal bool secondOr;
 
         internal bool Allows(GObject owner)
+        {
+            if (second == null) return AllowsSelf(owner);
+            return secondOr ? AllowsSelf(owner) || second.AllowsSelf(owner) : AllowsSelf(owner) && second.AllowsSelf(owner);
+        }
+
+        private bool AllowsSelf(GObject owner)
         {
             var c = owner._parent?.GetController(controllerName);
             if (c == null) return true;

@@ -223,7 +223,8 @@ namespace FairyGUI
                     sb.Append(" \"").Append(tf.text).Append('"');
                     break;
                 case GButton b:
-                    if (!string.IsNullOrEmpty(b.title)) sb.Append(" \"").Append(b.title).Append('"');
+                    // A title whose text child is hidden (by its gearDisplay) is not on the screen.
+                    if (!string.IsNullOrEmpty(b.title) && (b.GetChild("title")?.shownSelf ?? true)) sb.Append(" \"").Append(b.title).Append('"');
                     if (b.selected) sb.Append(" selected");
                     if (!string.IsNullOrEmpty(b.icon)) sb.Append(" icon=").Append(b.icon);
                     break;

@@ -4,7 +4,8 @@
 // label, text, richtext, input, list, loader, image, graph, group, progress, slider, combo (unknown: component).
 // Child elements, in order, are the children (GetChildAt order). Not children: <controller name= pages="a,b"
 // selected=(index or page)/>, <transition name= duration=(s, default 0.25) autoPlay= times= delay=/>, and
-// <gearDisplay controller= pages="a,b"/> inside an element (shown only on those pages of the parent's controller).
+// <gearDisplay controller= pages="a,b"/> inside an element (shown only on those pages of the parent's controller;
+// a second <gearDisplay2 controller= pages= condition="and|or"/> joins another controller's pages to it).
 // src="Comp" | "Package/Comp" builds a child from that view: it keeps its own name= and its kind is that view's
 // root tag; its other attributes override the view's. <group> members are written inside it and become siblings
 // in the parent; hiding the group hides them.
@@ -73,7 +74,7 @@ namespace FairyGUI
         private static bool IsMeta(XElement e)
         {
             string n = e.Name.LocalName;
-            return n == "controller" || n == "transition" || n == "gearDisplay";
+            return n == "controller" || n == "transition" || n == "gearDisplay" || n == "gearDisplay2";
         }
 
         // Contents (controllers, children, transitions) and then the element's attributes.
@@ -203,7 +204,16 @@ namespace FairyGUI
         {
             var g = el.Element("gearDisplay");
             if (g == null) return;
-            obj._gearDisplay = new GearDisplay
+            obj._gearDisplay = ReadGear(g);
+            var g2 = el.Element("gearDisplay2");
+            if (g2 == null) return;
+            obj._gearDisplay.second = ReadGear(g2);
+            obj._gearDisplay.secondOr = Attr(g2, "condition") == "or";
+        }
+
+        private static GearDisplay ReadGear(XElement g)
+        {
+            return new GearDisplay
             {
                 controllerName = Attr(g, "controller") ?? "",
                 pages = (Attr(g, "pages") ?? "").Split(',').Select(s => s.Trim()).ToArray()

@@ -75,6 +75,14 @@ namespace Player
             }
             background.SetActive(true);
 
+            // The battle floors the fighters stand on, one per show team (their feet at the spawn height).
+            for (int i = 0; i < SHOW_TEAM_COUNT; i++)
+            {
+                var ground = new GameObject("Ground" + i) { tag = "Enviorment" };
+                ground.transform.position = new Vector3(0f, SpawnFighterManager.SPAWN_BASE_Y + SpawnFighterManager.SPAWN_Y_OFFSET_PER_TEAM * i - 0.5f, 0f);
+                ground.AddComponent<BoxCollider2D>().size = new Vector2(40f, 1f);
+            }
+
             // The debug menu reads a UIPanel on its own GameObject.
             var debug = new GameObject("GameInputHelper");
             var debugPanel = debug.AddComponent<UIPanel>();

@@ -4,6 +4,7 @@
 // Controller file (.controller, JSON), read by Resources.Load:
 //   {
 //     "base": "Prefab/Fighter/Knight",  // optional: start from another controller's states/triggers/bools
+//     "override": true,                 // optional: an AnimatorOverrideController over "base" (same states, own clips)
 //     "default": "Idle",                // entry state (default: the first state)
 //     "states": [
 //       { "name": "Idle",   "length": 1.0, "loop": true },
@@ -23,6 +24,8 @@
 // crossed call that function on the GameObject's MonoBehaviours (SendMessage semantics, as a clip's events do), and a
 // finished non-loop state goes to "next". While the step is zero (speed 0, time scale 0) nothing moves.
 // Play/CrossFade switch at once. Deactivating the object resets the animator (default state, parameters cleared).
+// Assigning another controller starts its default state; an override over the same base as the current controller
+// only changes the clips, so the playing state goes on (same name, same time), as when an override's clips change.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -128,6 +131,9 @@ namespace UnityEngine
         public readonly Dictionary<string, (string onTrue, string onFalse)> Bools = new Dictionary<string, (string, string)>();
         public readonly List<AnimatorControllerParameter> Parameters = new List<AnimatorControllerParameter>();
         public string Default;
+        public ControllerData Root;          // the base an override's states come from (itself otherwise)
+
+        internal ControllerData RootData => Root ?? this;
 
         public State DefaultState => Default != null && States.TryGetValue(Default, out var s) ? s : Order.FirstOrDefault();
 
@@ -218,6 +224,8 @@ namespace UnityEngine
                 ? new AnimatorOverrideController()
                 : new RuntimeAnimatorController();
             controller.m_Data = data;
+            if (controller is AnimatorOverrideController && root.TryGetProperty("base", out var overridden))
+                data.Root = Resources.Load<RuntimeAnimatorController>(overridden.GetString())?.m_Data.RootData;
             controller.name = path.Substring(path.LastIndexOf('/') + 1);
             return controller;
         }
@@ -261,7 +269,13 @@ namespace UnityEngine
             set
             {
                 if (ReferenceEquals(m_Controller, value)) return;
+                bool sameBase = m_Controller != null && value != null && m_Controller.m_Data.RootData == value.m_Data.RootData;
                 m_Controller = value;
+                if (sameBase && m_State != null && value.m_Data.States.TryGetValue(m_State.Name, out var playing))
+                {
+                    m_State = playing;
+                    return;
+                }
                 m_Version++;
                 m_State = null;      // the new controller starts in its default state
                 if (isActiveAndEnabled) EnterDefault();

@@ -1,0 +1,236 @@
+// Jobs 39-41 (shop: buy with a cart, refresh, auto-buy; the hourly auction; sell and consign) run through
+// the Player, then the ShopManager rules they rest on.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using cfg.Camp;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ShopTests
+    {
+        private const string Buy = "Panel_MainFront/ShopView/Window_Buy/";
+        private const string Sell = "Panel_MainFront/ShopView/Window_Sell/";
+
+        // A new game brought to title 2 with the debug menu (followers, materials, main quests; the quest
+        // tab promotes), the tutorial skipped, then the shop built through its upgrade window: it opens.
+        private static List<string> NewGameWithShop(params string[] debugExtras)
+        {
+            var cmds = new List<string> { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1",
+                "click Panel_Debug/List/2", "click Panel_Debug/List/4" };
+            cmds.AddRange(debugExtras);
+            for (int i = 0; i < 12; i++)
+                cmds.AddRange(new[] { "click Panel_Debug/List/10", "wait 0.1", "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 0.3" });
+            cmds.AddRange(new[] { "key F2", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1",
+                "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5", "click Window_Upgrade_Wood/Btn_Confirm", "wait 0.5" });
+            return cmds;
+        }
+
+        private static readonly string[] SaveAndExit =
+            { "key Escape", "wait 0.1", "key Escape", "wait 0.1", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit" };
+
+        private static string[] Script(List<string> start, params string[] rest) => start.Concat(rest).Concat(SaveAndExit).ToArray();
+
+        private static JsonNode Save(GameProcess game) => JsonNode.Parse(File.ReadAllText(game.SaveFile(0)));
+
+        // The text of the first line after `from` that names `field` ("field GTextField \"text\"").
+        private static string TextAfter(string output, string from, string field)
+        {
+            int at = output.IndexOf(from, StringComparison.Ordinal);
+            Assert.True(at >= 0, "not on screen: " + from);
+            string line = output.Substring(at).Split('\n').First(l => l.TrimStart().StartsWith(field + " "));
+            int q = line.IndexOf('"');
+            return line.Substring(q + 1, line.LastIndexOf('"') - q - 1);
+        }
+
+        private static string Screen(string output, string path)
+        {
+            int at = output.IndexOf("> screen " + path + "\n", StringComparison.Ordinal);
+            Assert.True(at >= 0, "no screen of " + path);
+            int end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
+            return output.Substring(at, (end < 0 ? output.Length : end) - at);
+        }
+
+        [Fact]
+        public void Job39_CartRefreshAndAutoBuy_NotEnoughGoldKeepsTheCart()
+        {
+            var game = new GameProcess();
+            string output = game.Run(Script(NewGameWithShop(),
+                "click Panel_MainFront/ShopView/Btn_TabSell", "wait 0.1",
+                "screen " + Sell + "SellItemList",
+                "click Panel_MainFront/ShopView/Btn_TabBuy", "wait 0.1",
+                // Refresh for gold: about 10.5K - 10K leaves a few hundred.
+                "click " + Buy + "Btn_Refresh", "wait 0.5",
+                "screen " + Buy + "Text_RefreshPrice",
+                "screen Panel_MainFront/ShopView/Text_GoldCurrency",
+                // Wood: as many as the gold pays for; then stone the same: together more than the gold.
+                "click " + Buy + "BuyItemList/0", "click Window_ShopItemDetail/MaxButton",
+                "screen Window_ShopItemDetail",
+                "click Window_ShopItemDetail/SelectButton",
+                "screen " + Buy + "BuyItemList/0",
+                "click " + Buy + "BuyItemList/1", "click Window_ShopItemDetail/MaxButton", "click Window_ShopItemDetail/SelectButton",
+                "click " + Buy + "BuyButton", "wait 0.2",
+                "screen " + Buy + "BuyCartList",
+                "screen Panel_MainFront/ShopView/Text_GoldCurrency",
+                // Stone out of the cart, then pay for the wood.
+                "click " + Buy + "BuyCartList/1",
+                "click " + Buy + "BuyButton", "wait 0.2",
+                "screen " + Buy + "BuyItemList",
+                "screen Panel_MainFront/ShopView/Text_GoldCurrency",
+                // Auto-buy: pick wood and stone, reset, pick stone, confirm.
+                "click " + Buy + "Btn_TabAutoBuy",
+                "click " + Buy + "List_AutoBuy/0", "click " + Buy + "List_AutoBuy/1",
+                "click " + Buy + "Btn_AutoReset",
+                "screen " + Buy + "List_AutoBuy",
+                "click " + Buy + "List_AutoBuy/1", "click " + Buy + "Btn_AutoConfirm",
+                "screen " + Buy + "Btn_TabShop"));
+
+            double woodBefore = double.Parse(TextAfter(Screen(output, Sell + "SellItemList"), "Icon_Wood", "TextCount"));
+            Assert.Equal("20.0K", TextAfter(Screen(output, Buy + "Text_RefreshPrice"), "Text_RefreshPrice", "Text_RefreshPrice"));
+            int gold = int.Parse(TextAfter(Screen(output, "Panel_MainFront/ShopView/Text_GoldCurrency"), "Text_GoldCurrency", "Text_GoldCurrency"));
+            Assert.InRange(gold, 1, 999);
+            int wood = gold / 20;
+            string detail = Screen(output, "Window_ShopItemDetail");
+            Assert.Equal("Wood", TextAfter(detail, "Text_Name", "Text_Name"));
+            Assert.Equal("20", TextAfter(detail, "Text_Price", "Text_Price"));
+            Assert.Equal("x" + wood, TextAfter(detail, "grip", "Text_Amount"));
+            // In the cart the wood is out of the shop's stock (shown once, not twice).
+            string inCart = Screen(output, Buy + "BuyItemList/0");
+            Assert.Contains("inCart=1", inCart);
+            Assert.Equal((50 - wood).ToString(), TextAfter(inCart, "Icon_Wood", "TextCount"));
+
+            // Not enough gold: both goods stay in the cart and no gold is taken.
+            string refused = output.Substring(output.IndexOf("> screen " + Buy + "BuyCartList\n", StringComparison.Ordinal));
+            Assert.Contains("BuyCartList GList items=2", refused);
+            Assert.Equal(gold.ToString(), TextAfter(refused, "Text_GoldCurrency", "Text_GoldCurrency"));
+
+            // Paid: the wood left the shop's list count and the gold went.
+            string bought = Screen(output, Buy + "BuyItemList");
+            Assert.Equal((50 - wood).ToString(), TextAfter(bought, "Icon_Wood", "TextCount"));
+            Assert.Equal("50", TextAfter(bought, "Icon_Stone", "TextCount"));
+            string after = output.Substring(output.IndexOf("> screen " + Buy + "BuyItemList\n", StringComparison.Ordinal));
+            Assert.Equal((gold - wood * 20).ToString(), TextAfter(after, "Text_GoldCurrency", "Text_GoldCurrency"));
+            Assert.DoesNotContain("inCart=1", Screen(output, Buy + "List_AutoBuy"));
+            Assert.Contains("selected", Screen(output, Buy + "Btn_TabShop"));
+
+            var save = Save(game);
+            Assert.Equal(gold - wood * 20, (double)save["playerData"]["GoldCurrency"]);
+            Assert.Equal(woodBefore + wood, (double)save["MaterialObjects"]["5"]);
+            Assert.Equal(50 - wood, (int)save["ShopDynamicStock"]["1"]);
+            Assert.Equal(50, (int)save["ShopDynamicStock"]["2"]);
+            Assert.Empty(save["ShopCartTableIds"].AsArray());
+            Assert.Equal(1, (int)save["ShopRefreshCount"]);
+            Assert.Equal("[6]", save["ShopAutoBuyTableIds"].ToJsonString());
+            Assert.Equal("[30]", save["ShopAutoBuyCosts"].ToJsonString());
+        }
+
+        [Fact]
+        public void Job40_BuyAnAuctionOffer_TheHourRenewsTheOffers()
+        {
+            var game = new GameProcess();
+            string output = game.Run(Script(NewGameWithShop(),
+                "screen " + Buy + "List_Auction",
+                "click " + Buy + "List_Auction/0", "wait 0.1",
+                "screen Window_ShopItemDetailSingle",
+                "click Window_ShopItemDetailSingle/SelectButton", "wait 0.2",
+                "screen " + Buy + "List_Auction/0",
+                // A bought offer opens nothing more.
+                "click " + Buy + "List_Auction/0", "wait 0.1",
+                "screen Window_ShopItemDetailSingle"));
+
+            string offer = Screen(output, "Window_ShopItemDetailSingle");
+            Assert.NotEqual("", TextAfter(offer, "Text_Name", "Text_Name"));
+            int cost = int.Parse(TextAfter(offer, "Text_TotalPrice", "Text_TotalPrice"));
+            double owned = double.Parse(TextAfter(offer, "Text_OwnNumber", "Text_OwnNumber").Replace("Owned: ", ""));
+            Assert.Contains("Status=Purchased", Screen(output, Buy + "List_Auction/0"));
+            Assert.Contains("error: nothing at Window_ShopItemDetailSingle", output);
+
+            var save = Save(game);
+            var slot = save["ShopAuctionData"]["Slots"][0];
+            Assert.True((bool)slot["IsPurchased"]);
+            Assert.Equal(cost, (int)slot["TotalCost"]);
+            Assert.Equal(owned + (int)slot["Count"], (double)save["MaterialObjects"][((int)slot["TableId"]).ToString()]);
+            Assert.Equal(1, (int)save["playerData"]["TotalAuctionPurchases"]);
+            double gold = (double)save["playerData"]["GoldCurrency"];
+
+            // The offers are renewed on the hour of the wall clock: come back as if that hour had passed.
+            var due = DateTime.Parse((string)save["ShopAuctionData"]["NextRefreshTime"]).AddHours(-1);
+            save["ShopAuctionData"]["NextRefreshTime"] = due.ToString("s");
+            File.WriteAllText(game.SaveFile(0), save.ToJsonString());
+            output = game.Run(new[] { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1",
+                "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5",
+                "screen " + Buy + "List_Auction", "screen " + Buy + "Text_TimeRefresh" }.Concat(SaveAndExit).ToArray());
+
+            string renewed = Screen(output, Buy + "List_Auction");
+            Assert.Contains("List_Auction GList items=3", renewed);
+            Assert.DoesNotContain("Purchased", renewed);
+            Assert.Matches(@"^[0-5]\d:[0-5]\d$", TextAfter(Screen(output, Buy + "Text_TimeRefresh"), "Text_TimeRefresh", "Text_TimeRefresh"));
+            save = Save(game);
+            Assert.All(save["ShopAuctionData"]["Slots"].AsArray(), s => Assert.False((bool)s["IsPurchased"]));
+            Assert.True(DateTime.Parse((string)save["ShopAuctionData"]["NextRefreshTime"]) > DateTime.Now);
+            Assert.Equal(gold, (double)save["playerData"]["GoldCurrency"]);
+        }
+
+        [Fact]
+        public void Job41_SellForGold_ConsignToTheBoardThatPassengersBuyFrom()
+        {
+            var game = new GameProcess();
+            // Passengers come once the tavern stands and a class is unlocked (debug: unlock class 101).
+            var start = NewGameWithShop("set Panel_Debug/Input_Index 101", "wait 0.1", "click Panel_Debug/List/5");
+            start.AddRange(new[] { "click Panel_MainFront/ShopView/closeButton", "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 0.5",
+                "click Window_Upgrade_Wood/Btn_Confirm", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1",
+                "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5" });
+            // The sell list: equipment first, then items by rarity (Badge 6, Dragon Scale 5, Master Manual 4, Gemstone 3, ...).
+            string output = game.Run(Script(start,
+                "click Panel_MainFront/ShopView/Btn_TabSell", "wait 0.1",
+                "screen " + Sell + "SellItemList",
+                "click " + Sell + "SellItemList/0",
+                "click " + Sell + "SellItemList/5", "wait 0.1",
+                "screen Window_ShopItemDetail",
+                "click Window_ShopItemDetail/+10Button", "click Window_ShopItemDetail/SelectButton",
+                "screen " + Sell + "TotalPrice",
+                "click " + Sell + "SellButton", "wait 0.1",
+                "screen " + Sell + "SellItemList/4",
+                "click " + Sell + "SellItemList/0",
+                "click " + Sell + "SellItemList/4",
+                "click Window_ShopItemDetail/+10Button", "click Window_ShopItemDetail/SelectButton",
+                "click " + Sell + "Btn_OnBoard", "wait 0.1",
+                "screen " + Sell + "List_BoardSelling",
+                "screen " + Sell + "Text_BoardLimit"));
+
+            string list = Screen(output, Sell + "SellItemList");
+            Assert.Equal(2, list.Split('\n').Count(l => l.Contains("Icon_Eq")));
+            double gems = double.Parse(TextAfter(list, "Icon_Gemstone", "TextCount"));
+            string detail = Screen(output, "Window_ShopItemDetail");
+            Assert.Equal("Gemstone", TextAfter(detail, "Text_Name", "Text_Name"));
+            int price = int.Parse(TextAfter(detail, "Text_Price", "Text_Price"));
+            int total = int.Parse(TextAfter(Screen(output, Sell + "TotalPrice"), "TotalPrice", "TotalPrice"));
+            Assert.True(total > 11 * price);
+            Assert.Equal((gems - 11).ToString(), TextAfter(Screen(output, Sell + "SellItemList/4"), "Icon_Gemstone", "TextCount"));
+            string board = Screen(output, Sell + "List_BoardSelling");
+            Assert.Contains("List_BoardSelling GList items=2", board);
+            Assert.Equal("11", TextAfter(board, "Icon_Gemstone", "TextCount"));
+            Assert.Equal("2/3", TextAfter(Screen(output, Sell + "Text_BoardLimit"), "Text_BoardLimit", "Text_BoardLimit"));
+
+            var save = Save(game);
+            Assert.Empty(save["EquipmentObjects"].AsArray());
+            Assert.Equal(gems - 22, (double)save["MaterialObjects"]["104"]);
+            Assert.Equal(2, save["ShopBoardItems"].AsArray().Count);
+            double gold = (double)save["playerData"]["GoldCurrency"];
+
+            // Later, in camp, passers-by buy what is on the board.
+            output = game.Run(new[] { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 600",
+                "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5", "click Panel_MainFront/ShopView/Btn_TabSell", "wait 0.1",
+                "screen " + Sell + "Text_BoardLimit" }.Concat(SaveAndExit).ToArray());
+            Assert.Equal("0/3", TextAfter(Screen(output, Sell + "Text_BoardLimit"), "Text_BoardLimit", "Text_BoardLimit"));
+            save = Save(game);
+            Assert.Empty(save["ShopBoardItems"].AsArray());
+            // The board pays three times the sell price: 11 gemstones alone bring 33 x their price.
+            Assert.True((double)save["playerData"]["GoldCurrency"] >= gold + 33 * price);
+        }
+    }
+}
