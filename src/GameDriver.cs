@@ -52,6 +52,7 @@ public class GameDriver : MonoBehaviour
 
         AudioManager.Init();
         gameObject.AddComponent<InputManager>().Init();
+        SteamManager.Bootstrap();
         // The chosen language, before the start panel shows it (InitializeMainMenu loads its texts again).
         LanguageManager.Instance.LoadLanguage((LanguageType)PlayerPrefs.GetInt("Language", 2));
 
@@ -125,6 +126,8 @@ public class GameDriver : MonoBehaviour
         _currentSlot = slot;
         var saveManager = new SaveManager();
         saveManager.LoadData(slot);
+        // Loading the forge queue does not start it.
+        ForgeManager.Instance.StartForging();
 
         var playerData = PlayerDataManager.Instance.PlayerData;
         playerData.StartTime = DateTime.Now;

@@ -127,8 +127,8 @@ public static class RandomFighterGenerator
                 PlayerDataManager.Instance.GetClassUnlockState(x.IdChar)
             ).ToList();
 
-        // Fallbacks run in order: any unlocked class within the training level, then the level-0
-        // base classes, which need no unlock. Returns 0 if nothing qualifies.
+        // Fallbacks run in order: any unlocked class within the training level, then unlocked
+        // classes with level 0. Returns 0 if nothing qualifies.
         if (candidateList.Count == 0)
         {
             List<RecruitUnlockDetail> fallbackList = allUnlockDetails
@@ -141,7 +141,7 @@ public static class RandomFighterGenerator
             }
 
             List<RecruitUnlockDetail> fallbackTier1List = allUnlockDetails
-                .Where(x => x.Level == 0)
+                .Where(x => x.Level == 0 && PlayerDataManager.Instance.GetClassUnlockState(x.IdChar))
                 .ToList();
 
             if (fallbackTier1List.Count > 0)

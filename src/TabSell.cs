@@ -123,7 +123,8 @@ public class TabSell : TabBase
         _boardPriceText = _menu.GetChild("Text_BoardPrice").asTextField;
         _boardLimitText = _menu.GetChild("Text_BoardLimit").asTextField;
         
-        GRoot.inst.onClick.Add(OnRootClicked);
+        // On touch begin, so the click that opens the detail window is not taken for a click outside it.
+        GRoot.inst.onTouchBegin.Add(OnRootClicked);
         
         UpdateBoardPrice();
     }
@@ -217,7 +218,8 @@ public class TabSell : TabBase
     {
         if (_shopSellItemInfoWindow != null && _shopSellItemInfoWindow.menu.visible)
         {
-            GObject sender = context.sender as GObject;
+            // The touched object; sender is the root itself.
+            GObject sender = context.initiator as GObject;
             if (sender == null)
                 return;
             if (sender == _shopSellItemInfoWindow.menu || _shopSellItemInfoWindow.menu.IsAncestorOf(sender))

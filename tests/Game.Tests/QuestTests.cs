@@ -80,6 +80,34 @@ namespace Game.Tests
             Assert.Equal(new[] { 10002 }, save["QuestSaveDatas"].AsArray().Select(q => (int)q["QuestId"]));
         }
 
+        // A new game brought through every main quest with the debug menu (all stages cleared, then the
+        // first main quest completed 80 times, the quest tab open so it promotes; the tutorial skipped to
+        // save): the demo stops at title 3 with its notice when quest 10360 ends; the full game goes on.
+        [Fact]
+        public void Job28_TheDemoStopsTheTitleAtThreeWithItsNotice_TheFullGameGoesOn()
+        {
+            var cmds = new List<string> { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1", "click Panel_Debug/List/9" };
+            for (int i = 0; i < 80; i++)
+                cmds.AddRange(new[] { "click Panel_Debug/List/10", "wait 0.1", "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 0.3" });
+            cmds.AddRange(new[] { "key F2", "wait 0.1", "screen " + Quest + "Text_Title", "screen Panel_MainFront/Window_Notice",
+                "wait 3", "click Panel_MainFront/Btn_Skip", "key Escape", "wait 0.1", "key Escape", "wait 0.1", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit" });
+
+            var demo = new GameProcess();
+            string output = demo.Run(cmds.ToArray());
+            Assert.Contains("\"Lv.3 Town Warden\"", Screen(output, Quest + "Text_Title"));
+            Assert.Contains("Thank you for playing the demo!", Screen(output, "Panel_MainFront/Window_Notice"));
+            Assert.Equal(3, (int)JsonNode.Parse(File.ReadAllText(demo.SaveFile(0)))["playerData"]["TitleLevel"]);
+
+            var full = new GameProcess();
+            output = full.RunFullGame("", cmds.ToArray());
+            Assert.Contains("\"Lv.15 Myth\"", Screen(output, Quest + "Text_Title"));
+            Assert.Contains("error: nothing at", Screen(output, "Panel_MainFront/Window_Notice"));
+            var player = JsonNode.Parse(File.ReadAllText(full.SaveFile(0)))["playerData"];
+            Assert.Equal(15, (int)player["TitleLevel"]);
+            // Title 4's reward sets the bonfire's level, past the demo's cap.
+            Assert.True((int)player["BuildingLevels"]["BoneFire"] >= 4);
+        }
+
         [Fact]
         public void Job29_TheGuideLeadsFromTheCampIntoTheFirstBattle_AndIsSkipped()
         {

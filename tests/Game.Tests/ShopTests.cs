@@ -4,9 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using System.Text.Json.Nodes;
 using cfg.Camp;
+using FairyGUI;
 using Xunit;
 
 namespace Game.Tests
@@ -18,11 +18,10 @@ namespace Game.Tests
 
         // A new game brought to title 2 with the debug menu (followers, materials, main quests; the quest
         // tab promotes), the tutorial skipped, then the shop built through its upgrade window: it opens.
-        private static List<string> NewGameWithShop(params string[] debugExtras)
+        private static List<string> NewGameWithShop()
         {
             var cmds = new List<string> { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1",
                 "click Panel_Debug/List/2", "click Panel_Debug/List/4" };
-            cmds.AddRange(debugExtras);
             for (int i = 0; i < 12; i++)
                 cmds.AddRange(new[] { "click Panel_Debug/List/10", "wait 0.1", "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 0.3" });
             cmds.AddRange(new[] { "key F2", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1",
@@ -179,8 +178,8 @@ namespace Game.Tests
         public void Job41_SellForGold_ConsignToTheBoardThatPassengersBuyFrom()
         {
             var game = new GameProcess();
-            // Passengers come once the tavern stands and a class is unlocked (debug: unlock class 101).
-            var start = NewGameWithShop("set Panel_Debug/Input_Index 101", "wait 0.1", "click Panel_Debug/List/5");
+            // Passengers come once the tavern stands: build it too.
+            var start = NewGameWithShop();
             start.AddRange(new[] { "click Panel_MainFront/ShopView/closeButton", "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 0.5",
                 "click Window_Upgrade_Wood/Btn_Confirm", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1",
                 "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5" });
@@ -232,5 +231,161 @@ namespace Game.Tests
             // The board pays three times the sell price: 11 gemstones alone bring 33 x their price.
             Assert.True((double)save["playerData"]["GoldCurrency"] >= gold + 33 * price);
         }
+
+        // The rules the jobs rest on, on the game's singletons in this process (kept out of parallel runs).
+        [Collection("Shop rules")]
+        public class Rules
+        {
+            private const int Wood = 5, WoodCost = 20, Stone = 6, StoneCost = 30;
+
+            // A level-0 shop with full stock, a fresh auction and refresh count, and the given gold.
+            private static ShopManager Shop(double gold = 0, double playMinutes = 10)
+            {
+                var data = new PlayerData { GoldCurrency = gold, StartTime = DateTime.Now, PlayTime = TimeSpan.FromMinutes(playMinutes) };
+                data.BuildingLevels[BuildingType.Shop] = 0;
+                PlayerDataManager.Instance.PlayerData = data;
+                ItemManager.Instance.SetAllItem(new Dictionary<int, double>());
+                var shop = ShopManager.Instance;
+                shop.LoadFromSave(null, 0, null);
+                shop.LoadBoardFromSave(null);
+                shop.LoadAuctionFromSave(new ShopAuctionSaveData());
+                shop.LoadShopRefreshCount(0, 0);
+                shop.LoadAutoBuySelection(null, null);
+                return shop;
+            }
+
+            [Fact]
+            public void CartStockIsTakenWholeOrNotAtAll_AndComesBackOnRefundOrLoad()
+            {
+                var shop = Shop();
+                Assert.False(shop.TryConsumeAggregateStock(Wood, WoodCost, 51, 0));
+                Assert.Equal(50, shop.GetAggregateStock(Wood, WoodCost, 0));
+                Assert.True(shop.TryConsumeAggregateStock(Wood, WoodCost, 30, 0));
+                Assert.Equal(20, shop.GetAggregateStock(Wood, WoodCost, 0));
+                shop.RefundAggregateStock(Wood, WoodCost, 30, 0);
+                Assert.Equal(50, shop.GetAggregateStock(Wood, WoodCost, 0));
+
+                // A cart kept in a save was already out of the stock: loading puts it back and empties the cart.
+                Assert.True(shop.TryConsumeAggregateStock(Wood, WoodCost, 30, 0));
+                var (stock, next, _) = shop.GetSaveData();
+                shop.LoadFromSave(stock, next, new Dictionary<(int, int), int> { [(Wood, WoodCost)] = 30 });
+                Assert.Equal(50, shop.GetAggregateStock(Wood, WoodCost, 0));
+                Assert.Empty(shop.ShoppingCart);
+            }
+
+            [Fact]
+            public void RefreshCostRisesByTenThousand_AndFallsBackAtTheTwoHourMark()
+            {
+                var shop = Shop();
+                Assert.Equal(10000, shop.GetShopRefreshCost());
+                shop.IncreaseShopRefreshCount();
+                shop.IncreaseShopRefreshCount();
+                Assert.Equal(30000, shop.GetShopRefreshCost());
+                PlayerDataManager.Instance.PlayerData.PlayTime = TimeSpan.FromMinutes(121);
+                Assert.Equal(10000, shop.GetShopRefreshCost());
+                Assert.Equal(240d, shop.GetShopNextResetMinutes());
+            }
+
+            [Fact]
+            public void AutoBuySelectionToggles_Resets_AndLoadsOnlyGoodsTheShopSells()
+            {
+                var shop = Shop();
+                shop.ToggleAutoBuySelection(Wood, WoodCost);
+                shop.ToggleAutoBuySelection(Stone, StoneCost);
+                shop.ToggleAutoBuySelection(Wood, WoodCost);
+                Assert.Equal(new[] { (Stone, StoneCost) }, shop.GetAutoBuySaveData());
+                shop.ClearAutoBuySelection();
+                Assert.Empty(shop.AutoBuyKeys);
+
+                // Magic crystal (103) is sold from shop level 1; the unpaired cost is dropped.
+                shop.LoadAutoBuySelection(new List<int> { Wood, 103, Stone }, new List<int> { WoodCost, 150 });
+                Assert.Equal(new[] { (Wood, WoodCost) }, shop.GetAutoBuySaveData());
+            }
+
+            [Fact]
+            public void AtRestockAutoBuyTakesAllTheChosenStock_OnlyWhenTheGoldPaysForAll()
+            {
+                var shop = Shop(gold: 50 * WoodCost + 50 * StoneCost - 1);
+                UIPackage.AddPackage("FGUI/MainPackage");
+                var view = new ShopView(UIPackage.CreateObject("MainPackage", "ShopView").asCom);
+                try
+                {
+                    shop.ToggleAutoBuySelection(Wood, WoodCost);
+                    shop.ToggleAutoBuySelection(Stone, StoneCost);
+                    shop.ResetStock();
+                    Assert.Equal(50, shop.GetAggregateStock(Wood, WoodCost, 0));
+                    Assert.Equal(0, ItemManager.Instance.GetMaterialQuantity(Wood));
+
+                    shop.ToggleAutoBuySelection(Stone, StoneCost);
+                    shop.ResetStock();
+                    Assert.Equal(0, shop.GetAggregateStock(Wood, WoodCost, 0));
+                    Assert.Equal(50, ItemManager.Instance.GetMaterialQuantity(Wood));
+                    Assert.Equal(50 * StoneCost - 1, PlayerDataManager.Instance.GoldCurrency);
+                }
+                finally
+                {
+                    view.GetTab(TabType.Buy).Dispose();
+                    view.GetTab(TabType.Sell).Dispose();
+                    view.Dispose();
+                }
+            }
+
+            [Fact]
+            public void AuctionOfferIsRefusedWithoutTheGold_ThenBoughtOnce()
+            {
+                var shop = Shop(gold: 0);
+                var slot = shop.AuctionItems[0];
+                Assert.False(shop.TryPurchaseAuctionItem(0));
+                Assert.False(slot.IsPurchased);
+                Assert.Equal(0, PlayerDataManager.Instance.GoldCurrency);
+
+                PlayerDataManager.Instance.AddGold(slot.TotalCost);
+                Assert.True(shop.TryPurchaseAuctionItem(0));
+                Assert.True(slot.IsPurchased);
+                Assert.Equal(0, PlayerDataManager.Instance.GoldCurrency);
+                Assert.Equal(slot.Count, ItemManager.Instance.GetMaterialQuantity(slot.TableId));
+                Assert.Equal(1, PlayerDataManager.Instance.PlayerData.TotalAuctionPurchases);
+                PlayerDataManager.Instance.AddGold(slot.TotalCost);
+                Assert.False(shop.TryPurchaseAuctionItem(0));
+            }
+
+            [Fact]
+            public void AuctionOffersStayUntilTheirHour_ThenAreRenewed()
+            {
+                var shop = Shop();
+                var bought = new ShopAuctionSlotSaveData { AuctionKey = 1, TableId = 103, Count = 3, TotalCost = 360, IsPurchased = true };
+                var nextHour = shop.AuctionNextRefreshTime;
+                Assert.True(nextHour > DateTime.Now && nextHour <= DateTime.Now.AddHours(1));
+
+                shop.LoadAuctionFromSave(new ShopAuctionSaveData { Slots = { bought }, NextRefreshTime = nextHour });
+                Assert.True(shop.AuctionItems.Single().IsPurchased);
+
+                shop.LoadAuctionFromSave(new ShopAuctionSaveData { Slots = { bought }, NextRefreshTime = nextHour.AddHours(-1) });
+                Assert.Equal(3, shop.AuctionItems.Count);
+                Assert.DoesNotContain(shop.AuctionItems, s => s.IsPurchased);
+                Assert.Equal(nextHour, shop.AuctionNextRefreshTime);
+            }
+
+            [Fact]
+            public void ABoardItemPaysThreeTimesItsSellPrice_Once()
+            {
+                var shop = Shop(gold: 0);
+                var wood = new ShopBoardItemSaveData { ItemId = Wood, Amount = 50 };
+                shop.LoadBoardFromSave(new List<ShopBoardItemSaveData> { wood });
+                var boardItem = shop.BoardItems[0];
+
+                // Wood sells for 5; a level-0 shop adds no bonus.
+                Assert.Equal(5 * 3 * 50, shop.PurchaseRandomBoardItem());
+                Assert.Equal(750, PlayerDataManager.Instance.GoldCurrency);
+                Assert.Empty(shop.BoardItems);
+                Assert.Equal(0, shop.PurchaseBoardItem(boardItem));
+                Assert.Equal(0, shop.PurchaseRandomBoardItem());
+            }
+        }
+    }
+
+    [CollectionDefinition("Shop rules", DisableParallelization = true)]
+    public class ShopRulesCollection
+    {
     }
 }

@@ -1,0 +1,423 @@
+// Battle jobs played through the Player (map → stage → team → battle), then the combat rules they rest on,
+// called on live fighters in this process (Rules).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using cfg.Fighter;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BattleTests
+    {
+        private const string Map = "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Map";
+        private const string Location = "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Btn_Location";
+        private const string Stage = "Panel_MainFront/StageView/";
+        private const string Battle = "Panel_MainFront/Panel_BattleContainer/Panel_Battle1/";
+        private const string Debug = "click Panel_Debug/List/";   // 12 add every class, 9 clear all stages, 8 clear a hell
+        private const string SkipGuide = "click Panel_MainFront/Btn_Skip";
+
+        /// <summary>A new game, the tutorial skipped, every class added (debug menu), and team 1 of three.</summary>
+        private static readonly string[] NewGameWithTeam =
+        {
+            "click Panel_MainFront/Panel_Start/Btn_Start", "wait 4", SkipGuide,
+            "key F2", Debug + "12", "key F2",
+            Map, "wait 1", Location + "0", "wait 1",
+            "click " + Stage + "Btn_EditTeam",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/0",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/1",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/1",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/2",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/2",
+            "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
+        };
+
+        /// <summary>Stage 1 with team 1.</summary>
+        private static readonly string[] FightStage1 =
+        {
+            Map, "wait 1", Location + "0", "wait 1",
+            "click " + Stage + "List_OwnTeam/0/Btn_Selected", "click " + Stage + "Btn_StartBattle",
+            "wait 4", SkipGuide,
+        };
+
+        /// <summary>Saves through the option menu (Escape) and quits.</summary>
+        private static readonly string[] SaveAndExit =
+        {
+            "wait 4", SkipGuide, Map, "wait 1", Location + "0", "wait 1", "click " + Stage + "Btn_Close", "wait 0.5",
+            "key Escape", "wait 0.5", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit",
+        };
+
+        private static string[] Join(params IEnumerable<string>[] parts) => parts.SelectMany(p => p).ToArray();
+
+        private static JsonElement Save(GameProcess game)
+        {
+            Assert.True(File.Exists(game.SaveFile(0)), "no save written");
+            return JsonDocument.Parse(File.ReadAllText(game.SaveFile(0))).RootElement;
+        }
+
+        private static void NoErrors(string output)
+        {
+            Assert.DoesNotContain("Exception: NullReference", output);
+            Assert.DoesNotContain("has no receiver", output);
+            Assert.DoesNotContain("prefab not found", output);
+        }
+
+        [Fact]
+        public void Job43_OpeningTheMapAndPickingAStageShowsTheStage()
+        {
+            var output = new GameProcess().Run("click Panel_MainFront/Panel_Start/Btn_Start", "wait 1",
+                Map, "wait 1", Location + "0", "wait 1", "screen Panel_MainFront/StageView");
+            Assert.Contains("Text_Title GTextField \"Void Battlefield 1\"", output);
+            Assert.Contains("List_OwnTeam GList items=1", output);
+        }
+
+        [Fact]
+        public void Job44_FarmingAStageWinsGoldExpAndDropsAndGoesOn()
+        {
+            var game = new GameProcess();
+            var output = game.Run(Join(NewGameWithTeam, FightStage1, new[] { "wait 40", "screen " + Battle + "Text_Progress" }, SaveAndExit));
+            NoErrors(output);
+            Assert.Contains("Text_Progress GTextField \"100%\"", output);
+            var player = Save(game).GetProperty("playerData");
+            Assert.True(player.GetProperty("GoldCurrency").GetDouble() > 0);
+            Assert.True(player.GetProperty("ExperienceCurrency").GetDouble() > 0);
+            Assert.Equal(1.0, player.GetProperty("MapCompleteState").GetProperty("1").GetDouble());
+            Assert.True(Save(game).GetProperty("MaterialObjects").EnumerateObject().Any());
+            // Still farming stage 1 when saved.
+            Assert.Contains(player.GetProperty("ActiveBattles").EnumerateArray(), b => b.GetProperty("StageIndex").GetInt32() == 1);
+        }
+
+        [Fact]
+        public void Job44_LosingAStageShowsTheFarmFailBanner()
+        {
+            // One fighter against the last chapter (all chapters opened through the debug menu).
+            var output = new GameProcess().Run("click Panel_MainFront/Panel_Start/Btn_Start", "wait 4", SkipGuide,
+                "key F2", Debug + "12", Debug + "9", "key F2", "wait 1",
+                Map, "wait 1", Location + "46", "wait 1", "click " + Stage + "Btn_EditTeam",
+                "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/34",
+                "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
+                "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
+                Map, "wait 1", Location + "46", "wait 1",
+                "click " + Stage + "List_OwnTeam/0/Btn_Selected", "click " + Stage + "Btn_StartBattle",
+                "wait 60", "screen Panel_MainFront/Text_FailChapter");
+            Assert.Contains("Text_FailChapter GTextField \"Defeated at", output);
+        }
+
+        [Fact]
+        public void Job45And49_BossFightWithItsDialogUnlocksTheNextMap()
+        {
+            var game = new GameProcess();
+            var output = game.Run(Join(NewGameWithTeam, FightStage1, new[]
+            {
+                "wait 30", Map, "wait 1", Location + "0", "wait 1",
+                "click " + Stage + "Btn_BossStage", "wait 0.5", "click " + Stage + "List_OwnTeam/0/Btn_Selected",
+                "click " + Stage + "Btn_StartBattle", "wait 4",
+                // The guardian speaks before the last wave; clicks advance and close the dialog.
+                "screen Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1",
+                "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 0.2",
+                "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 0.2",
+                "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 0.2",
+                "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 30",
+                "click " + Battle + "Btn_OpenChest", "wait 2", "click " + Battle + "Comp_Reward/Btn_EndReward", "wait 3",
+                Map, "wait 1", "screen Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Btn_Location1",
+            }, SaveAndExit));
+            NoErrors(output);
+            Assert.Contains("Text_Main GTextField \"You dare enter my battlefield?\"", output);
+            Assert.Contains("Btn_Location1 GButton icon=ui://MainPackage/UI_MapIcon_1 {Unlocked=1", output);
+            var player = Save(game).GetProperty("playerData");
+            Assert.True(player.GetProperty("MapBossCompleteState").GetProperty("1").GetBoolean());
+            Assert.True(player.GetProperty("MapUnlockState").GetProperty("2").GetBoolean());
+        }
+
+        [Fact]
+        public void Job45And46_HellFightAndTheAreaAbility()
+        {
+            // Titles and bosses through the debug menu (three teams); area 1's hells: chapter 4 fought, 5 and 6 marked.
+            var game = new GameProcess();
+            var output = game.Run(Join(ThreeTeams, new[]
+            {
+                Map, "wait 1", Location + "3", "wait 1", "click " + Stage + "Btn_BossStage", "wait 0.5",
+                "click " + Stage + "List_OwnTeam/0/Btn_Selected", "click " + Stage + "List_OwnTeam/1/Btn_Selected",
+                "click " + Stage + "List_OwnTeam/2/Btn_Selected", "screen " + Stage + "Text_HellBattle",
+                "click " + Stage + "Btn_StartBattle", "wait 40",
+                "click " + Battle + "Btn_OpenChest", "wait 2", "click " + Battle + "Comp_Reward/Btn_EndReward", "wait 3",
+                "key F2", "set Panel_Debug/Input_Index 5", Debug + "8", "set Panel_Debug/Input_Index 6", Debug + "8", "key F2",
+                Map, "wait 1", "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Image_HellHover1", "wait 0.5",
+                "screen Panel_MainFront/Window_BuffReward", "click Panel_MainFront/Window_BuffReward",
+                "click Panel_MainFront/Panel_Map/Btn_Close",
+            }, SaveAndExit));
+            NoErrors(output);
+            Assert.Contains("Text_HellBattle GTextField \"Enter hell\"", output);
+            Assert.Contains("Text_Name GTextField \"War Cry\"", output);
+            var player = Save(game).GetProperty("playerData");
+            Assert.True(player.GetProperty("MapHellCompleteState").GetProperty("4").GetBoolean());
+            Assert.Contains(player.GetProperty("PlayerSkillIds").EnumerateArray(), id => id.GetInt32() == 1);
+        }
+
+        [Fact]
+        public void Job47_TheTeamAbilityByHandAndOnAuto()
+        {
+            var game = new GameProcess();
+            var output = game.Run(Join(new[]
+            {
+                "click Panel_MainFront/Panel_Start/Btn_Start", "wait 4", SkipGuide,
+                "key F2", Debug + "12", Debug + "9",
+                "set Panel_Debug/Input_Index 4", Debug + "8", "set Panel_Debug/Input_Index 5", Debug + "8",
+                "set Panel_Debug/Input_Index 6", Debug + "8", "key F2", "wait 1",
+                Map, "wait 1", "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Image_HellHover1", "wait 0.5",
+                "click Panel_MainFront/Window_BuffReward", Location + "0", "wait 1",
+                "click " + Stage + "Btn_EditTeam",
+                "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/0",
+                "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
+                "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
+                Map, "wait 1", Location + "0", "wait 1",
+                "click " + Stage + "List_OwnTeam/0/Btn_ChooseSKill", "wait 0.5",
+                "click " + Stage + "Comp_ChooseAbility/PassiveSkill/1", "wait 0.5",
+                "click " + Stage + "List_OwnTeam/0/Btn_Selected", "click " + Stage + "Btn_StartBattle", "wait 6",
+                "screen " + Battle + "Comp_PlayerSkill/Image_CD",
+                "click " + Battle + "Comp_PlayerSkill/Btn_Ability", "wait 1",
+                "screen " + Battle + "Comp_PlayerSkill/Image_CD",
+                "click " + Battle + "Comp_PlayerSkill/Btn_Auto", "wait 40",
+                "screen " + Battle + "Comp_PlayerSkill",
+            }, SaveAndExit));
+            NoErrors(output);
+            Assert.Contains("Image_CD GImage fill=0\n", output.Replace("\r", ""));
+            Assert.Contains("Image_CD GImage fill=0.9", output);              // cast by hand: the cooldown runs
+            Assert.Contains("Comp_PlayerSkill GComponent {Auto=Auto}", output);
+            var team = Save(game).GetProperty("TeamDict").GetProperty("0");
+            Assert.Equal(1, team.GetProperty("PlayerSkillId").GetInt32());
+            Assert.True(team.GetProperty("AutoTrigger").GetBoolean());
+        }
+
+        [Fact]
+        public void Job48_JumpToAFighterRetreatAndCancelFromTheMap()
+        {
+            var game = new GameProcess();
+            var output = game.Run(Join(NewGameWithTeam, FightStage1, new[]
+            {
+                "click " + Battle + "Comp_CharInfo0/Btn_Char", "wait 1", "screen Panel_MainFront/BoneFireView",
+                "click Panel_MainFront/BoneFireView/closeButton", "wait 1",
+                "click " + Battle + "Btn_EndBattle", "wait 0.5", "click Panel_MainFront/Window_Option/Button_Confirm", "wait 2",
+                Map, "wait 1", "screen Panel_MainFront/Panel_Map/List_InBattle", "click Panel_MainFront/Panel_Map/Btn_Close",
+            }, FightStage1, new[]
+            {
+                "click Panel_MainFront/n67", "wait 1", Map, "wait 1",
+                "screen Panel_MainFront/Panel_Map/List_InBattle",
+                "click Panel_MainFront/Panel_Map/List_InBattle/0/Btn_CancelBattle", "wait 2",
+                "screen Panel_MainFront/Panel_Map/List_InBattle", "click Panel_MainFront/Panel_Map/Btn_Close",
+            }, SaveAndExit));
+            NoErrors(output);
+            Assert.Contains("BoneFireView GComponent {Page=Character", output);
+            var lists = output.Replace("\r", "").Split("> screen Panel_MainFront/Panel_Map/List_InBattle\n").Skip(1).ToArray();
+            Assert.DoesNotContain("Map_InBattleItem", lists[0].Split('>')[0]);   // after the retreat
+            Assert.Contains("Map_InBattleItem GComponent {ShowTeam=0}", lists[1]); // fighting again
+            Assert.DoesNotContain("Map_InBattleItem", lists[2].Split('>')[0]);   // after the cancel
+            Assert.Empty(Save(game).GetProperty("playerData").GetProperty("ActiveBattles").EnumerateArray());
+        }
+
+        [Fact]
+        public void Job42_TheLootWindowSellsAndSalvagesDropsByRarity()
+        {
+            var game = new GameProcess();
+            var output = game.Run(Join(NewGameWithTeam, FightStage1, new[]
+            {
+                "click " + Battle + "Btn_Bag", "wait 0.5",
+                "click Battle_Bag/Btn_TickSellWhite", "click Battle_Bag/Btn_TickSellBlue", "click Battle_Bag/Btn_TickSalPurple",
+                "screen Battle_Bag", "wait 40", "click Battle_Bag/closeButton",
+            }, SaveAndExit));
+            NoErrors(output);
+            Assert.Contains("Text_Title GTextField \"Loot\"", output);
+            Assert.Contains("Btn_TickSellBlue GButton selected", output);
+            Assert.Contains("Btn_TickSalPurple GButton selected", output);
+            Assert.Empty(Save(game).GetProperty("EquipmentObjects").EnumerateArray());
+            var prefs = File.ReadAllText(Path.Combine(game.DataPath, "PlayerPrefs.json"));
+            Assert.Contains("CombatAutoLootV2", prefs);
+        }
+
+        /// <summary>Every stage and title through the debug menu, then three teams of two.</summary>
+        private static readonly string[] ThreeTeams =
+        {
+            "click Panel_MainFront/Panel_Start/Btn_Start", "wait 4", SkipGuide,
+            "key F2", Debug + "12", Debug + "9", "key F2", "wait 1",
+            Map, "wait 1", Location + "3", "wait 1", "click " + Stage + "Btn_EditTeam", "wait 0.5",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/0",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/1",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/1",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListTeam/1",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/5",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/6",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/1",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListTeam/2",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/10",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/11",
+            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/1",
+            "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
+        };
+
+        [Fact]
+        public void ThreeTeamsFightAtOnce()
+        {
+            var commands = new List<string>(ThreeTeams);
+            for (int team = 0; team < 3; team++)
+            {
+                commands.AddRange(new[]
+                {
+                    Map, "wait 1", Location + team * 3, "wait 1", "click " + Stage + "Btn_ShowTeam" + team,
+                    "click " + Stage + $"List_OwnTeam/{team}/Btn_Selected", "click " + Stage + "Btn_StartBattle", "wait 2",
+                });
+            }
+            commands.AddRange(new[] { "wait 30", "screen Panel_MainFront/Panel_Map/List_InBattle" });
+            var game = new GameProcess();
+            var output = game.Run(Join(commands, SaveAndExit));
+            NoErrors(output);
+            Assert.Contains("Map_InBattleItem GComponent {ShowTeam=2}", output);
+            var battles = Save(game).GetProperty("playerData").GetProperty("ActiveBattles").EnumerateArray().ToList();
+            Assert.Equal(new[] { 0, 1, 2 }, battles.Select(b => b.GetProperty("ShowTeamIndex").GetInt32()).OrderBy(i => i));
+            Assert.Equal(new[] { 1, 4, 7 }, battles.Select(b => b.GetProperty("StageIndex").GetInt32()).OrderBy(i => i));
+        }
+
+        /// <summary>The rules of combat on fighters spawned from their prefabs in a booted game (this process).</summary>
+        [Collection("InProcessGame")]
+        public class Rules : IClassFixture<Rules.BootedGame>
+        {
+            public sealed class BootedGame
+            {
+                public BootedGame()
+                {
+                    var dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+                    Directory.CreateDirectory(dataPath);
+                    Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
+                    Player.Program.Boot();
+                    Player.Program.Execute("click Panel_MainFront/Panel_Start/Btn_Start", TextWriter.Null);
+                    Player.Program.Wait(1f);
+                }
+            }
+
+            private static FighterObject NewFighter(CharacterTypes type, int level) => new FighterObject
+            {
+                id = Guid.NewGuid().ToString(), Type = type, Name = type.ToString(), Level = level,
+                TestStat = new FighterStat(type, level, new FighterStat()),
+            };
+
+            /// <summary>A Warrior against a Warrior of the same level on show team 0, not yet fighting.</summary>
+            private static (FighterEntity left, FighterEntity right) Spawn(int level = 50)
+            {
+                GlobalStageManager.Instance.ForceEndSelectShowTeam(0);
+                SpawnFighterManager.Instance.SpawnAllFighters(new List<FighterObject> { NewFighter(CharacterTypes.Warrior, level) },
+                    new List<FighterObject> { NewFighter(CharacterTypes.Warrior, level) }, 0);
+                var state = CombatManager.Instance.GetTeamState(0);
+                return (state.LeftFighters[0], state.RightFighters[0]);
+            }
+
+            [Fact]
+            public void DamageFollowsTheEquation()
+            {
+                var (attacker, target) = Spawn();
+                var skill = LubanManager.Instance.GetSkillDetail(1011);   // Warrior attack: 100% physical
+                attacker.FullCrit = true;
+                attacker.FullCritOnce = true;
+                var raw = CombatEquation.CalculateSkillDamage(attacker, skill, skill.SkillParam[0], 0);
+
+                var stat = attacker.CurStat;
+                Assert.True(raw.IsCritical);
+                Assert.False(attacker.FullCrit);   // a one-shot full crit is used up
+                float expected = stat.PhysicalAttack * (1 + stat.GetDamage(DamageType.Physics)) * (1 + stat.CriticalBonus);
+                Assert.Equal(expected, raw.TotalDamage, expected * 1e-4f);
+
+                // Defence: def / (def + level × (Alpha + Beta)) is taken off, then resistance less penetration.
+                float rawTotal = raw.TotalDamage;
+                var hit = CombatEquation.CalculateDamageBreakdownAfterDefence(target, attacker, raw, skill, 0);
+                float def = target.CurStat.PhysicalDefense;
+                float baseDefence = stat.level * (GlobalConfig.CombatEquationAlpha + GlobalConfig.CombatEquationBeta);
+                float resist = Math.Clamp(1 - (target.CurStat.GetResistance(DamageType.Physics) - stat.GetPenetration(DamageType.Physics)), 0f, 1.5f);
+                float afterDefence = rawTotal * (1 - def / (def + baseDefence)) * resist * Math.Max(0, 1 - target.CurStat.DamageReductionBonus);
+                Assert.Equal(afterDefence, hit.TotalDamage, afterDefence * 1e-4f);
+                Assert.True(hit.TotalDamage < rawTotal);
+
+                // The hit takes it off the target's health (whole points).
+                float health = target.Health;
+                target.PerformHit(new HitParam { DamageBreakdown = hit, Attacker = attacker, IsCritical = true, IgnoreKnockBack = true });
+                Assert.Equal(health - (int)Math.Floor(hit.TotalDamage), target.Health);
+            }
+
+            [Fact]
+            public void EvasionBlockAndDeathStopAHit()
+            {
+                var (attacker, target) = Spawn();
+                var param = new HitParam { Attacker = attacker };
+                target.ForceFullEvasion = true;
+                Assert.False(target.CheckCanHit(param, attacker));       // dodged
+                target.ForceFullEvasion = true;
+                target.MustHit = true;                                   // no evasion roll from here on
+                Assert.True(target.CheckCanHit(param, attacker));
+                target.ForceFullEvasion = false;
+
+                BuffManager.Instance.AddBuff(target, target, LubanManager.Instance.GetBuffDetail(207)); // Block: one hit
+                Assert.False(target.CheckCanHit(param, attacker));
+                Assert.True(target.CheckCanHit(param, attacker));         // the block is spent
+
+                target.SetHp(0);
+                Assert.False(target.CheckCanHit(param, attacker));       // the dead are not hit
+            }
+
+            [Fact]
+            public void BuffsStackToTheirCapAndExpire()
+            {
+                var (owner, target) = Spawn();
+                var charge = LubanManager.Instance.GetBuffDetail(102);    // Lumin Charge: stacks to 5, 8 s
+                for (int i = 0; i < 7; i++)
+                {
+                    BuffManager.Instance.AddBuff(target, owner, charge);
+                }
+                Assert.Equal(5, BuffManager.Instance.GetBuffStack(target, 102));
+
+                BuffManager.Instance.AddBuff(target, owner, LubanManager.Instance.GetBuffDetail(6));   // stun, 1.5 s
+                Assert.True(target.IsInControl);
+                Player.Program.Wait(2f);
+                Assert.False(BuffManager.Instance.HasBuff(target, 6));
+                Assert.False(target.IsInControl);
+                Assert.True(BuffManager.Instance.HasBuff(target, 102));
+                Player.Program.Wait(7f);
+                Assert.False(BuffManager.Instance.HasBuff(target, 102));
+            }
+
+            [Fact]
+            public void ABattleIsWonWhenTheOtherSideFalls()
+            {
+                var (left, right) = Spawn();
+                var state = CombatManager.Instance.GetTeamState(0);
+                CombatManager.Instance.StartGame(0);
+                Assert.True(state.InGame);
+                right.SetHp(0);
+                Player.Program.Wait(1f);
+                Assert.False(state.InGame);
+                Assert.Equal(TeamSide.Left, state.PendingWinner);
+                Assert.Equal(State.Dead, right.Stage);
+            }
+
+            [Fact]
+            public void ABattleThatRunsOutOfTimeIsLost()
+            {
+                var (left, right) = Spawn();
+                left.IsDummy = right.IsDummy = true;   // nobody acts
+                var state = CombatManager.Instance.GetTeamState(0);
+                CombatManager.Instance.StartGame(0);
+                state.BattleElapsed = 199f;            // 200 s to a battle
+                Player.Program.Wait(0.5f);
+                Assert.True(state.InGame);
+                Player.Program.Wait(1.5f);
+                Assert.True(state.TimeoutFailTriggered);
+                Assert.False(state.InGame);
+                Assert.Equal(TeamSide.Right, state.PendingWinner);
+                Assert.False(left.IsDead());
+            }
+        }
+    }
+}
