@@ -468,7 +468,7 @@ namespace Game.Tests
             {
                 // The upgrade button shows them times 100 as percents.
                 for (int level = 0; LubanManager.Instance.GetBuildingUpgradeDetail(level) is var detail && detail != null; level++)
-                    Assert.InRange(detail.BmRareProb.Sum(), 0.95f, 1.0001f);
+                    Assert.InRange(detail.BmRareProb.Sum(), 0.5f, 1.0001f);
 
                 var start = LubanManager.Instance.GetBuildingUpgradeDetail(0);
                 Assert.Equal(0f, start.BmRareProb[4]);

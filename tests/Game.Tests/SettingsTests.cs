@@ -204,7 +204,7 @@ namespace Game.Tests
             Assert.Contains("Panel_Battle2 GComponent", extended);
             string collapsed = Screen(output, "Panel_MainFront/Panel_BattleContainer", 1);
             Assert.Contains("{Extend=Normal", collapsed);
-            Assert.Single(collapsed.Split('\n').Where(l => l.StartsWith("  Panel_Battle")));
+            Assert.Single(collapsed.Split('\n'), l => l.StartsWith("  Panel_Battle"));
         }
 
         [Fact]
@@ -238,7 +238,7 @@ namespace Game.Tests
                 "click " + Help + "/List_Category/1/List_Entry/1", "screen " + Help);
             string expanded = Screen(output, Help);
             Assert.Contains("Help_CategoryItem GComponent {Expend=Expanded}", expanded);
-            Assert.Single(expanded.Split('\n').Where(l => l.Contains("List_Entry")));   // only the open category lists its entries
+            Assert.Single(expanded.Split('\n'), l => l.Contains("List_Entry"));   // only the open category lists its entries
             Assert.Contains("Text_Title GTextField \"Recruiting\"", expanded);
             string entry = Screen(output, Help, 1);
             Assert.Contains("Help_EntryItem GButton \"Classes\" selected", entry);
@@ -315,6 +315,7 @@ namespace Game.Tests
             Assert.Contains("{Status=Ready, Type=Daily}", Screen(output, Reward + "Comp_CurItem", 2));
             Assert.Contains("title GTextField \"10:00/30:00\"", Screen(output, Reward + "Comp_CurItem", 3));
             Assert.Contains("\"1.5K\"", Screen(output, "Panel_MainFront/Text_Gold"));
+            Assert.DoesNotContain("KeyNotFoundException", output);   // the daily list shows its equipment reward
             var player = Save(game)["playerData"];   // each claim saves
             Assert.Equal(new[] { 1 }, player["OnlineRewardClaimedIds"].AsArray().Select(n => (int)n));
             Assert.Equal(new[] { 1 }, player["DailyRewardClaimedIds"].AsArray().Select(n => (int)n));

@@ -214,25 +214,25 @@ namespace Game.Tests
                 "click " + Gallery + "Comp_Fighter1", "wait 1.5",
                 "screen " + Gallery + "Comp_CharInfo",
                 "click " + Gallery + "Comp_CharInfo/Btn_Unlock", "wait 0.5",
-                "screen " + Gallery,
+                "screen " + Gallery.TrimEnd('/'),
                 "click Panel_MainFront/Btn_Skip", "wait 0.1",
             })));
 
-            // Five warriors fell in stage 1 (one a wave), so the quest is done and the manual is there.
+            // Five warriors fell in stage 1 (one a wave), so the quest is done; quests and titles gave 8 manuals.
             string before = Screen(output, Gallery + "Comp_CharInfo");
             Assert.Contains("Status=Locked", before);
             Assert.Contains("\"Defeat 5 enemies of the Warrior family (5/5)\"", before);
-            Assert.Contains("Text_ItemAmount GTextField \"2/1\"", before);
-            string after = Screen(output, Gallery);
+            Assert.Contains("Text_ItemAmount GTextField \"8/1\"", before);
+            string after = Screen(output, Gallery.TrimEnd('/'));
             Assert.Contains("Comp_Fighter1 GButton selected {Rank=1, State=Unlocked}", after);
             Assert.Contains("Status=Unlocked", after);
             Assert.Contains("\"Fighter can now be recruited!\"", after);
-            Assert.Contains("Text_ItemAmount GTextField \"1/1\"", after);
+            Assert.Contains("Text_ItemAmount GTextField \"7/1\"", after);
 
             var save = Save(game);
             Assert.True((bool)save["playerData"]["ClassUnlockState"]["102"]);
             Assert.Equal(1, (int)save["playerData"]["TotalClassUnlockRankCount"]["2"]);
-            Assert.Equal(1, (double)save["MaterialObjects"]["201"]);
+            Assert.Equal(7, (double)save["MaterialObjects"]["201"]);
         }
 
         [Fact]
@@ -278,5 +278,204 @@ namespace Game.Tests
             Assert.Equal(0, (int)save["TeamDict"]["0"]["State"]);
             Assert.Equal(1, (int)save["playerData"]["TotalJobChangeCount"]["2"]);
         }
+
+        // The rules the jobs rest on, on the game's singletons in this process (kept out of parallel runs).
+        [Collection("Tavern rules")]
+        public class Rules
+        {
+            // A tavern of the given level with no candidates, water configured, no paid refresh and the
+            // default auto-recruit settings; an empty store.
+            private static TavernManager Tavern(int level = 0, double playMinutes = 10)
+            {
+                var data = new PlayerData { StartTime = DateTime.Now, PlayTime = TimeSpan.FromMinutes(playMinutes) };
+                data.BuildingLevels[BuildingType.Tavern] = level;
+                PlayerDataManager.Instance.PlayerData = data;
+                ItemManager.Instance.SetAllItem(new Dictionary<int, double>());
+                var tavern = TavernManager.Instance;
+                tavern.LoadFromSave(null);
+                tavern.LoadWineSaveData(null, null);
+                tavern.LoadRefreshCount(0, 0);
+                tavern.LoadAutoRecruitSettings(null);
+                return tavern;
+            }
+
+            private static List<CharacterTypes> Types(TavernManager tavern) => tavern.CurrentRecruitList.Select(f => f.Type).ToList();
+
+            [Fact]
+            public void TheTavernHoldsItsQuota_AForcedJoinPushesOutTheOldest_NoTavernNoCandidate()
+            {
+                var tavern = Tavern();
+                Assert.Equal(4, tavern.GetMaxRecruitNum());
+                foreach (var type in new[] { CharacterTypes.Priest, CharacterTypes.Archer, CharacterTypes.Warrior, CharacterTypes.Mage })
+                    Assert.True(tavern.AddClassToRecruitList(type, true));
+                tavern.AddClassToRecruitList(CharacterTypes.Thief);   // a passer-by finds no place
+                Assert.Equal(new[] { CharacterTypes.Priest, CharacterTypes.Archer, CharacterTypes.Warrior, CharacterTypes.Mage }, Types(tavern));
+
+                Assert.True(tavern.AddClassToRecruitList(CharacterTypes.Elf, true));
+                Assert.Equal(new[] { CharacterTypes.Archer, CharacterTypes.Warrior, CharacterTypes.Mage, CharacterTypes.Elf }, Types(tavern));
+                tavern.RemoveRecruitCharacter(tavern.CurrentRecruitList[0]);
+                Assert.Equal(3, tavern.CurrentRecruitList.Count);
+
+                Tavern(level: -1);
+                Assert.Null(RandomFighterGenerator.GenerateFighterStat(CharacterTypes.Warrior));
+                Assert.False(tavern.AddClassToRecruitList(CharacterTypes.Warrior, true));
+            }
+
+            [Fact]
+            public void PassersByAreTakenOnlyByAnActiveSettingOfTheirRole_ThatTheyMatch()
+            {
+                var tavern = Tavern();
+                Assert.True(tavern.AddClassToRecruitList(CharacterTypes.Warrior));   // by default every role is on
+
+                // Only the priests' row on, for the base Priest only.
+                tavern.LoadAutoRecruitSettings(Enumerable.Range(1, 7).Select(role => new RecruitSettingSaveData
+                    { ClassType = role, IsActive = role == 3, ClassFilters = role == 3 ? new List<int> { 301 } : new List<int>() }).ToList());
+                var priests = tavern.AutoRecruitSettings[2];
+                Assert.False(tavern.AddClassToRecruitList(CharacterTypes.Warrior));
+                Assert.True(tavern.AddClassToRecruitList(CharacterTypes.Priest));
+                priests.ClassFilters = new List<int> { 302 };
+                Assert.False(tavern.AddClassToRecruitList(CharacterTypes.Priest));
+                // A level-0 tavern's talents stay at rarity 1.
+                priests.ClassFilters = new List<int> { 301 };
+                priests.MinTotalRare = 2;
+                Assert.False(tavern.AddClassToRecruitList(CharacterTypes.Priest));
+                priests.MinTotalRare = 0;
+                priests.IsActive = false;
+                Assert.False(tavern.AddClassToRecruitList(CharacterTypes.Priest));
+                Assert.Equal(new[] { CharacterTypes.Warrior, CharacterTypes.Priest }, Types(tavern));
+            }
+
+            [Fact]
+            public void AutoRecruitSettingsLoad_EmptyIsAllOn_ARowWithoutFiltersIsOff_ARoundTripKeepsThem()
+            {
+                var tavern = Tavern();
+                tavern.LoadAutoRecruitSettings(new List<RecruitSettingSaveData>());
+                Assert.All(tavern.AutoRecruitSettings, s => Assert.True(s.IsActive));
+                Assert.Equal(LubanManager.Instance.GetClassUpgradeDetail(1).UpgradeInfo.Select(u => u.FighterId), tavern.AutoRecruitSettings[0].ClassFilters);
+                Assert.Equal(GlobalConfig.FighterRandPassiveList, tavern.AutoRecruitSettings[0].PassiveFilters);
+
+                var saved = tavern.GetAutoRecruitSettingsSaveData();
+                saved[0].IsActive = false;
+                saved[1].ClassFilters.Clear();
+                saved[1].PassiveFilters.Clear();
+                saved[1].MinTotalRare = 9;   // out of range: read as none
+                saved[2].PassiveFilters = new List<int> { 10002 };
+                tavern.LoadAutoRecruitSettings(saved);
+                Assert.Equal(new[] { false, false, true, true, true, true, true }, tavern.AutoRecruitSettings.Select(s => s.IsActive));
+                Assert.Equal(0, tavern.AutoRecruitSettings[1].MinTotalRare);
+                Assert.Equal(new[] { 10002 }, tavern.AutoRecruitSettings[2].PassiveFilters);
+                Assert.Equal(saved[0].ClassFilters, tavern.AutoRecruitSettings[0].ClassFilters);
+            }
+
+            [Fact]
+            public void RefreshCostRisesByAThousand_TenCostTheNextTen_AndFallsBackAtTheTwoHourMark()
+            {
+                var tavern = Tavern();
+                Assert.Equal(10000, tavern.GetRefreshCost());
+                Assert.Equal(145000, tavern.GetRefreshCostTimes(10));   // 10000 + 11000 + ... + 19000
+                tavern.IncreaseRefreshCount();
+                tavern.IncreaseRefreshCount();
+                Assert.Equal(12000, tavern.GetRefreshCost());
+                Assert.Equal(120d, tavern.GetNextResetMinutes());
+                PlayerDataManager.Instance.PlayerData.PlayTime = TimeSpan.FromMinutes(121);
+                Assert.Equal(10000, tavern.GetRefreshCost());
+                Assert.Equal(240d, tavern.GetNextResetMinutes());
+            }
+
+            [Fact]
+            public void AConfiguredWineIsServedEachNewDayForABottle_WaterWhenTheStoreRunsDry()
+            {
+                var tavern = Tavern();
+                Assert.Equal(0, tavern.EnsureValidConfiguredWine());   // water
+                Assert.False(tavern.IsWineSlotAvailable(2));
+                ItemManager.Instance.AddItem(702, 2);
+                tavern.ToggleWineConfig(2);
+                tavern.ToggleWineConfig(2);                             // the second click goes back to water
+                Assert.True(tavern.IsWineConfigured(0));
+                tavern.ToggleWineConfig(2);
+                Assert.Equal(0, tavern.GetActiveWineIndexToday());     // today is still water
+
+                EventManager.Instance.InvokeEvent(EventType.OnNewDay);
+                Assert.Equal(2, tavern.GetActiveWineIndexToday());
+                Assert.Equal(2, tavern.GetActiveWinePreferredRole());  // mead draws mages (role 2)
+                Assert.Equal(1, ItemManager.Instance.GetMaterialQuantity(702));
+                EventManager.Instance.InvokeEvent(EventType.OnNewDay);
+                Assert.Equal(0, ItemManager.Instance.GetMaterialQuantity(702));
+                EventManager.Instance.InvokeEvent(EventType.OnNewDay);
+                Assert.Equal(0, tavern.GetActiveWineIndexToday());
+                Assert.Equal(0, tavern.GetActiveWinePreferredRole());
+                Assert.True(tavern.IsWineConfigured(0));
+            }
+
+            [Fact]
+            public void TheGeneratorDrawsOnlyUnlockedClasses_AtTheLevelOfTheirRank()
+            {
+                Tavern();
+                Assert.True(PlayerDataManager.Instance.GetClassUnlockState(701));   // rank-1 classes start unlocked
+                PlayerDataManager.Instance.PlayerData.ClassUnlockState = new Dictionary<int, bool> { { 101, true } };
+                for (int i = 0; i < 20; i++)
+                    Assert.Equal(CharacterTypes.Warrior, RandomFighterGenerator.GenerateFighterClass());
+
+                var fighter = RandomFighterGenerator.GenerateFighterStat(CharacterTypes.Fighter);
+                Assert.Equal(CharacterTypes.Fighter, fighter.Type);
+                Assert.Equal(50, fighter.Level);   // rank 2
+                Assert.Contains(fighter.PassiveSkillConfigs, GlobalConfig.FighterRandPassiveList);
+            }
+
+            [Fact]
+            public void AClassUnlockQuestIsTurnedInOnlyOnceDone_ThenTheClassIsUnlocked()
+            {
+                PlayerDataManager.Instance.PlayerData = new PlayerData();
+                var quests = QuestManager.Instance;
+                quests.ClearAllClassUnlockQuests();
+                quests.CompleteClassUnlockQuest(102);
+                quests.AddClassUnlockQuest(102);   // defeat 5 enemies of the Warrior family
+                Assert.False(quests.CompleteClassUnlockQuest(102));
+
+                // Each stage-1 wave NormalStageManager reports holds one warrior.
+                for (int wave = 0; wave < 5; wave++)
+                    EventManager.Instance.InvokeEvent(EventType.OnStageCompleted, new Dictionary<string, object>
+                        { { "IsWin", true }, { "Stage", 1 }, { "IsBoss", false }, { "StageIndex", wave % 3 },
+                          { "EnemyId", new List<int> { 101, 401, -1, -1 } }, { "TeamIndex", 0 } });
+                Assert.All(quests.GetClassUnlockQuestStatus(102), t => Assert.True(t.GetCompleteness()));
+                Assert.True(quests.CompleteClassUnlockQuest(102));
+                Assert.True(PlayerDataManager.Instance.GetClassUnlockState(102));
+                Assert.Empty(quests.GetClassUnlockQuestStatus(102));
+                Assert.False(quests.CompleteClassUnlockQuest(102));
+            }
+
+            [Fact]
+            public void AClassChangeThatBreaksTheTeamCostDropsTheDearestMember_AndIsCountedByRank()
+            {
+                PlayerDataManager.Instance.PlayerData = new PlayerData { TeamCost = 8 };
+                var fighters = FighterManager.Instance;
+                var a = new FighterObject { id = "tavern-a", Type = CharacterTypes.Warrior };
+                var b = new FighterObject { id = "tavern-b", Type = CharacterTypes.Priest };
+                fighters.AddFighter(a);
+                fighters.AddFighter(b);
+                a.AddToTeam(7, 0);
+                b.AddToTeam(7, 1);
+                fighters.SetTeamMember("7", new FighterTeam(7, new List<string> { a.id, b.id }));
+
+                fighters.ValidateAllTeamsCost();                  // 4 + 4 fits
+                Assert.Equal(new[] { a.id, b.id }, fighters.GetTeam("7").TeamMembersId);
+                a.Type = CharacterTypes.Fighter;                   // cost 5
+                fighters.UpdateFighter(a);
+                fighters.ValidateAllTeamsCost();
+                Assert.Equal(new[] { "", b.id }, fighters.GetTeam("7").TeamMembersId);
+                Assert.Equal(-1, a.Team);
+                PlayerDataManager.Instance.AddJobChangeCount(2);
+                Assert.Equal(1, PlayerDataManager.Instance.GetJobChangeCount(2));
+
+                fighters.GetAllTeam().Remove("7");
+                fighters.RemoveFighter(a);
+                fighters.RemoveFighter(b);
+            }
+        }
+    }
+
+    [CollectionDefinition("Tavern rules", DisableParallelization = true)]
+    public class TavernRulesCollection
+    {
     }
 }
