@@ -11,7 +11,7 @@ using cfg.Fighter;
 public static class TeamShareCode
 {
     // 版本号
-    private const byte VERSION = 3;
+    private const byte VERSION = 4;
 
     private const string CHARS = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz!#$%&()*+,-./:;<=>?@[]^_`{|}~";
     // StatisticType -> 索引
@@ -224,7 +224,7 @@ public static class TeamShareCode
                         int hasFighter = ReadVarint(reader);
                         if (hasFighter != 0)
                         {
-                            var fighter = DecodeFighter(reader, equipPool, teamEquipments);
+                            var fighter = DecodeFighter(reader, equipPool, teamEquipments, version);
                             if (fighter == null)
                             {
                                 return (null, null, null, $"队伍 {t + 1} 角色 {m + 1} 解码失败");
@@ -306,15 +306,15 @@ public static class TeamShareCode
         WriteVarint(writer, fighter.Level);
 
         int packed = 0;
-        // Six talents at 3 bits each need 18 bits, but only 16 fit in the ushort: Luck's shift of
-        // 15 keeps just its lowest bit, so Luck values above 1 do not round-trip.
+        // Six talents at 3 bits each need 18 bits, more than a ushort holds, so from version 4 they
+        // are written as a varint.
         packed |= ((int)fighter.TalentStat.Strength & 0x7);
         packed |= ((int)fighter.TalentStat.Knowledge & 0x7) << 3;
         packed |= ((int)fighter.TalentStat.Stamina & 0x7) << 6;
         packed |= ((int)fighter.TalentStat.Agility & 0x7) << 9;
         packed |= ((int)fighter.TalentStat.Spirit & 0x7) << 12;
         packed |= ((int)fighter.TalentStat.Luck & 0x7) << 15;
-        writer.Write((ushort)packed);
+        WriteVarint(writer, packed);
 
         WriteVarint(writer, fighter.PassiveSkillConfigs);
 
@@ -347,19 +347,19 @@ public static class TeamShareCode
         if (accessoryRef >= 0) WriteVarint(writer, accessoryRef);
     }
 
-    private static FighterObject DecodeFighter(BinaryReader reader, List<EquipmentObject> equipPool, List<EquipmentObject> createdEquipments)
+    private static FighterObject DecodeFighter(BinaryReader reader, List<EquipmentObject> equipPool, List<EquipmentObject> createdEquipments, byte version)
     {
         int typeId = ReadVarint(reader);
         int level = ReadVarint(reader);
 
         FighterTalent talent = new FighterTalent();
-        ushort packed = reader.ReadUInt16();
+        int packed = version >= 4 ? ReadVarint(reader) : reader.ReadUInt16();
         talent.Strength = (TalentLevel)(packed & 0x7);
         talent.Knowledge = (TalentLevel)((packed >> 3) & 0x7);
         talent.Stamina = (TalentLevel)((packed >> 6) & 0x7);
         talent.Agility = (TalentLevel)((packed >> 9) & 0x7);
         talent.Spirit = (TalentLevel)((packed >> 12) & 0x7);
-        // Only one bit of Luck survives in the 16-bit field, so decoded Luck is 0 or 1.
+        // Codes before version 4 kept only one bit of Luck in their 16-bit field, so theirs is 0 or 1.
         talent.Luck = (TalentLevel)((packed >> 15) & 0x7);
         // Sacrifice counts are not encoded and always come back as zero.
         talent.StrengthSacrificeCount = 0;

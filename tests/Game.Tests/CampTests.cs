@@ -60,8 +60,6 @@ namespace Game.Tests
         private static string[] Script(IEnumerable<string> start, params IEnumerable<string>[] rest) =>
             rest.Aggregate(start, (a, b) => a.Concat(b)).ToArray();
 
-        private static string Dump(string o, [System.Runtime.CompilerServices.CallerMemberName] string n = "") { File.WriteAllText("/tmp/camp-t-" + n + ".txt", o); return o; }
-
         private static JsonNode Save(GameProcess game) => JsonNode.Parse(File.ReadAllText(game.SaveFile(0)));
 
         private static IEnumerable<JsonNode> Fighters(JsonNode save) =>
@@ -104,7 +102,7 @@ namespace Game.Tests
         public void Job18_BuildTheTavern_UpgradeToTheTitleCap_TooLittleWoodForTheBonfire()
         {
             var game = new GameProcess();
-            string output = Dump(game.Run(Script(Title1, new[]
+            string output = game.Run(Script(Title1, new[]
             {
                 "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 0.5",
                 "screen Window_Upgrade_Wood",
@@ -125,7 +123,7 @@ namespace Game.Tests
                 "click Window_Upgrade_Wood/Btn_Confirm",
                 "click Window_Upgrade_Wood/Btn_Close",
                 "screen " + Bonfire + "Btn_Upgrade/Text_Level",
-            }, CloseViewSaveAndExit)));
+            }, CloseViewSaveAndExit));
 
             string build = Screen(output, "Window_Upgrade_Wood");
             Assert.Contains("\"Build the Tavern?\"", build);
@@ -173,13 +171,13 @@ namespace Game.Tests
                 "click Window_Upgrade_Wood/Btn_Confirm", "wait 0.5",
                 "screen Panel_MainFront/TavernView/Btn_Upgrade/Text_Level",
             };
-            string demo = Dump(game.Run(upgrade));
+            string demo = game.Run(upgrade);
             string atCap = Screen(demo, "Panel_MainFront/TavernView/Btn_Upgrade");
             Assert.Contains("{CanUpgrade=No, Max=Yes}", atCap);
             Assert.Contains("\"Lv.3\"", atCap);
             Assert.Contains("error: nothing at Window_Upgrade_Wood", Screen(demo, "Window_Upgrade_Wood"));
 
-            string full = Dump(game.RunFullGame("", Script(upgrade, CloseViewSaveAndExit)));
+            string full = game.RunFullGame("", Script(upgrade, CloseViewSaveAndExit));
             Assert.Contains("{CanUpgrade=Yes, Max=No}", Screen(full, "Panel_MainFront/TavernView/Btn_Upgrade"));
             string window = Screen(full, "Window_Upgrade_Wood");
             Assert.Equal("/480", TextAfter(window, "Icon_Wood", "Text_Need"));
@@ -195,7 +193,7 @@ namespace Game.Tests
         public void Job19_TheBonfireHub_OpensOnEachOfItsFourTabs()
         {
             var game = new GameProcess();
-            string output = Dump(game.Run(Script(Title1, new[]
+            string output = game.Run(Script(Title1, new[]
             {
                 "click " + Bonfire + "closeButton", "wait 0.2",
                 "click " + Bonfire + "Btn_Hint",
@@ -210,7 +208,7 @@ namespace Game.Tests
                 "screen Panel_MainFront/BoneFireView",
                 "click Panel_MainFront/Btn_Character", "wait 0.2",
                 "screen Panel_MainFront/BoneFireView",
-            })));
+            }));
 
             Assert.StartsWith("error: not shown", After(output, "click " + Bonfire + "Btn_Hint"));
             Assert.Contains("CharListComp", Screen(output, Bonfire + "Tab_Character"));
@@ -234,7 +232,7 @@ namespace Game.Tests
         public void Job20_ExploreRewards_AreClaimedInTheCamp()
         {
             var game = new GameProcess();
-            string output = Dump(game.Run(Script(new[]
+            string output = game.Run(Script(new[]
             {
                 "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1",
                 "click Panel_Debug/List/9", "click Panel_Debug/List/12", "key F2", "wait 3",
@@ -254,7 +252,7 @@ namespace Game.Tests
                 "click Panel_Main/Panel_Camp/Btn_ClaimExplore", "wait 0.5",
                 "screen Panel_MainFront/Text_Gold",
                 "screen Panel_Main/Panel_Camp",
-            }, SaveAndExit)));
+            }, SaveAndExit));
 
             Assert.StartsWith("error: not shown", After(output, "click Panel_Main/Panel_Camp/Btn_ClaimExplore"));
             Assert.Contains("Btn_ClaimExplore GButton", Screen(output, "Panel_Main/Panel_Camp/Btn_ClaimExplore"));
@@ -275,25 +273,35 @@ namespace Game.Tests
         public void Job21_PassengersBuy_AndCoinsPopUpOverTheCamp()
         {
             var game = new GameProcess();
+            // Debug: materials (wines among them), every building at level 3. The tavern serves the first
+            // wine from the next day on.
             var cmds = new List<string> { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1",
-                "click Panel_Debug/List/9", "key F2", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1" };
+                "click Panel_Debug/List/4", "click Panel_Debug/List/9", "key F2", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1",
+                "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 0.5",
+                "click Panel_MainFront/TavernView/Tab_Recruit/List_Wine/1", "wait 0.1",
+                "click Panel_MainFront/TavernView/Btn_Close", "wait 610" };
             for (int i = 0; i < 60; i++)
                 cmds.AddRange(new[] { "wait 2", "screen Panel_Main/Panel_Camp" });
-            string output = Dump(game.Run(Script(cmds, SaveAndExit)));
+            string output = game.Run(Script(cmds, SaveAndExit));
 
-            // Each pop shows what a passenger paid (0 when the stall had nothing to sell).
+            // Each pop shows what a passenger paid: 0 at an empty board, the blacksmith's gear, and the
+            // wine, 100 gold at a level-3 tavern (x1.6).
             var costs = output.Split('\n').Where(l => l.TrimStart().StartsWith("Text_Cost GTextField"))
                 .Select(l => int.Parse(l.Split('"')[1])).ToList();
             Assert.Contains("Camp_PopCoins GComponent", output);
-            Assert.Contains(costs, c => c > 0);
-            Assert.True((double)Save(game)["playerData"]["GoldCurrency"] > 0);
+            Assert.Contains(0, costs);
+            Assert.Contains(160, costs);
+            Assert.Contains(costs, c => c > 0 && c != 160);
+            var save = Save(game);
+            Assert.True((double)save["playerData"]["GoldCurrency"] >= 160);
+            Assert.True((bool)save["TavernActiveWines"][1]);
         }
 
         [Fact]
         public void Job22_LevelUp_OnceAndTenTimes_UpToTheBonfireCap()
         {
             var game = new GameProcess();
-            string output = Dump(game.Run(Script(Title1, BuildTavernAndRecruit(2), new[]
+            string output = game.Run(Script(Title1, BuildTavernAndRecruit(2), new[]
             {
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
                 // No experience yet.
@@ -308,7 +316,7 @@ namespace Game.Tests
                 "click " + CharBase + "Button_LevelUp", "wait 0.2",
                 "screen " + CharBase + "TextLv",
                 "screen " + Bonfire + "Tab_Character/CharListComp/CharList",
-            }, CloseViewSaveAndExit)));
+            }, CloseViewSaveAndExit));
 
             Assert.Contains("You do not have enough experience", output);
             Assert.Contains("\"Lv.1/20\"", Screen(output, CharBase + "TextLv"));
@@ -326,7 +334,7 @@ namespace Game.Tests
         public void Job23_Rename_Favourite_AndDismissAFighter()
         {
             var game = new GameProcess();
-            string output = Dump(game.Run(Script(Title1, BuildTavernAndRecruit(2, 0), new[]
+            string output = game.Run(Script(Title1, BuildTavernAndRecruit(2, 0), new[]
             {
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
                 "click " + CharBase + "Button_ChangeName",
@@ -340,7 +348,7 @@ namespace Game.Tests
                 "click " + CharBase + "Button_Delete", "wait 0.1",
                 "click " + CharBase + "Button_DeleteChar", "wait 0.3",
                 "screen " + Bonfire + "Tab_Character/CharListComp/CharList",
-            }, CloseViewSaveAndExit)));
+            }, CloseViewSaveAndExit));
 
             Assert.StartsWith("error: not shown", After(output, "click " + CharBase + "Button_ChangeName"));
             Assert.Contains("\"Bob\"", Screen(output, CharBase + "TextName"));
@@ -359,7 +367,7 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             const string bag = CharBase + "BagWindow/ItemList/";
-            string output = Dump(game.Run(Script(Title2(), BuildTavernAndRecruit(2), new[]
+            string output = game.Run(Script(Title2(), BuildTavernAndRecruit(2), new[]
             {
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
                 "screen " + CharBase + "TextPoint",
@@ -379,7 +387,7 @@ namespace Game.Tests
                 "click Window_EquipDetail/Btn_UnEquip", "wait 0.3",
                 "screen " + CharBase + "TextPoint",
                 "screen " + CharBase + "BagWindow/ItemList",
-            }, CloseViewSaveAndExit)));
+            }, CloseViewSaveAndExit));
 
             int Power(int n) => int.Parse(TextAfter(Screen(output, CharBase + "TextPoint", n), "TextPoint", "TextPoint"));
             Assert.True(Power(1) > Power(0), $"{Power(0)} -> {Power(1)}");
@@ -405,7 +413,7 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             const string talent = "Window_TalentUpgrade/";
-            string output = Dump(game.Run(Script(Title2(), BuildTavernAndRecruit(2), new[]
+            string output = game.Run(Script(Title2(), BuildTavernAndRecruit(2), new[]
             {
                 // Debug: one fighter of every class, level 250 with S talents.
                 "key F2", "wait 0.1", "click Panel_Debug/List/12", "key F2", "wait 0.1",
@@ -417,7 +425,11 @@ namespace Game.Tests
                 "click " + Bonfire + "Tab_Character/CharInfoComp/Btn_TalentUp", "wait 0.3",
                 "click " + talent + "List_Talent/0", "wait 0.2",
                 "screen " + talent + "List_Character",
-                "click " + talent + "List_Character/0", "wait 0.1",
+                // More than the rank needs: the picks past its cost are undone.
+                "click " + talent + "List_Character/0", "click " + talent + "List_Character/1",
+                "click " + talent + "List_Character/2", "click " + talent + "List_Character/3",
+                "click " + talent + "List_Character/4", "wait 0.1",
+                "screen " + talent + "ProgressBar",
                 "click " + talent + "Btn_Upgrade", "wait 0.1",
                 "screen " + talent + "Button_Confirm",
                 "click " + talent + "Button_Confirm", "wait 2",
@@ -425,7 +437,7 @@ namespace Game.Tests
                 "screen " + talent + "List_Character",
                 "click " + talent + "closeButton", "wait 0.2",
                 "screen " + Bonfire + "Tab_Character/CharInfoComp/Text_Strength",
-            }, CloseViewSaveAndExit)));
+            }, CloseViewSaveAndExit));
 
             string before = TextAfter(Screen(output, Bonfire + "Tab_Character/CharInfoComp/Text_Strength"), "Text_Strength", "Text_Strength");
             string after = TextAfter(Screen(output, Bonfire + "Tab_Character/CharInfoComp/Text_Strength", 1), "Text_Strength", "Text_Strength");
@@ -436,16 +448,19 @@ namespace Game.Tests
             string offered = Screen(output, talent + "List_Character");
             Assert.Contains("List_Character GList items=6", offered);
             Assert.DoesNotContain("Icon_Mage", offered);
-            Assert.Contains("List_Character GList items=5", Screen(output, talent + "List_Character", 1));
+            string[] progress = TextAfter(Screen(output, talent + "ProgressBar"), "ProgressBar", "title").Split('/');
+            Assert.Equal(progress[1], progress[0]);
+            int given = int.Parse(progress[0]);
+            Assert.Contains("List_Character GList items=" + (6 - given), Screen(output, talent + "List_Character", 1));
 
-            Assert.Equal(1 + 35 - 1, Fighters(Save(game)).Count());
+            Assert.Equal(1 + 35 - given, Fighters(Save(game)).Count());
         }
 
         [Fact]
         public void Job26_BuildATeam_KickAMember_AndTheCostLimitHolds()
         {
             var game = new GameProcess();
-            string output = Dump(game.Run(Script(Title1, BuildTavernAndRecruit(2), new[]
+            string output = game.Run(Script(Title1, BuildTavernAndRecruit(2), new[]
             {
                 "key F2", "wait 0.1", "click Panel_Debug/List/12", "key F2", "wait 0.1",
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
@@ -461,7 +476,7 @@ namespace Game.Tests
                 "click " + Team + "ListMember/0/Btn_Kick", "wait 0.2",
                 "screen " + Team + "ListMember",
                 "screen " + Team + "TextCost",
-            }, CloseViewSaveAndExit)));
+            }, CloseViewSaveAndExit));
 
             Assert.Contains("\"16/20\"", Screen(output, Team + "TextCost"));
             Assert.Contains("\"Cost limit: 20\"", Screen(output, Team + "Text_CostLimit"));
@@ -481,7 +496,7 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             const string bag = Bonfire + "Tab_Bag/";
-            string output = Dump(game.Run(Script(Title2(), new[]
+            string output = game.Run(Script(Title2(), new[]
             {
                 "click Panel_MainFront/Btn_QuickBag", "wait 0.3",
                 "click " + bag + "Btn_Weapon", "wait 0.2",
@@ -495,7 +510,7 @@ namespace Game.Tests
                 "click " + bag + "List_RareFilter/5", "wait 0.2",
                 "click " + bag + "List_RareFilter/4", "wait 0.2",
                 "screen " + bag + "List_Item",
-            }, CloseViewSaveAndExit)));
+            }, CloseViewSaveAndExit));
 
             string weapons = Screen(output, bag + "List_Item");
             Assert.Contains("List_Item GList items=2", weapons);
