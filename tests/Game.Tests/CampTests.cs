@@ -453,7 +453,7 @@ namespace Game.Tests
             int given = int.Parse(progress[0]);
             Assert.Contains("List_Character GList items=" + (6 - given), Screen(output, talent + "List_Character", 1));
 
-            Assert.Equal(1 + 35 - given, Fighters(Save(game)).Count());
+            Assert.Equal(1 + 42 - given, Fighters(Save(game)).Count());
         }
 
         [Fact]

@@ -279,6 +279,31 @@ namespace Game.Tests
             Assert.Equal(1, (int)save["playerData"]["TotalJobChangeCount"]["2"]);
         }
 
+        [Fact]
+        public void Job32_ARowsClassPickerHoldsItsSixClasses_TheUnlockedOnePickedIsKept()
+        {
+            var game = new GameProcess();
+            string output = game.Run(Script(NewGameWithTavern,
+                "key F2", "wait 0.2", "set Panel_Debug/Input_Index 315", "click Panel_Debug/List/5", "key F2", "wait 0.5",
+                "click Panel_MainFront/TavernView/Btn_TabAutoRecruit", "wait 0.5",
+                "click " + Auto + "List_RecuritSetting/2/Btn_SelectClass", "wait 0.5",
+                "click Comp_SelectClass/Btn_CancelAll",
+                "click Comp_SelectClass/Btn_ClaassItem3",
+                "screen Comp_SelectClass",
+                "click Comp_SelectClass/Btn_Confirm", "wait 0.5",
+                "screen " + Auto + "List_RecuritSetting/2/Btn_SelectClass"));
+
+            // The priests' picker: six classes, the Judicator unlocked from the debug menu and picked.
+            string picker = Screen(output, "Comp_SelectClass");
+            Assert.Equal(6, Count(picker, "Btn_ClaassItem"));
+            Assert.Contains("Btn_ClaassItem3 GButton selected icon=ui://MainPackage/Icon_Judicator", picker);
+            string row = Screen(output, Auto + "List_RecuritSetting/2/Btn_SelectClass");
+            Assert.Contains("List_Class GList items=1", row);
+            Assert.Contains("Icon_Judicator", row);
+            Assert.Equal(new[] { (int)CharacterTypes.Judicator },
+                Save(game)["AutoRecruitSettings"][2]["ClassFilters"].AsArray().Select(c => (int)c));
+        }
+
         // The rules the jobs rest on, on the game's singletons in this process (kept out of parallel runs).
         [Collection("Tavern rules")]
         public class Rules

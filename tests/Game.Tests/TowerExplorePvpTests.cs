@@ -89,7 +89,7 @@ namespace Game.Tests
                 "click " + Tower + "Comp_ChooseAbility/PassiveSkill/1",
                 "click " + Tower + "List_OwnTeam/0/Btn_Selected",
                 "screen " + Tower + "Text_FloorDesc", "screen " + Tower + "List_OwnTeam/0", "screen " + Tower + "Text_Start",
-                "click " + Tower + "Btn_AutoBattle", "wait 4",
+                "click " + Tower + "Btn_AutoBattle", "wait 2.5",
                 "screen " + Battle + "Text_Stage", "screen " + Battle + "Holder_BuffIcon",
                 "wait 20", "screen " + Battle + "Text_Stage",
                 // Floor 10 is a boss floor: the climb stops before it.
@@ -159,15 +159,18 @@ namespace Game.Tests
             // The first player picks three teams and makes the code.
             string first = new GameProcess().Run(Script(NewGameWithThreeTeams, new[]
             {
-                "key F3", "wait 1", "click " + Pvp + "Btn_SelectAll", "screen " + Pvp + "Text_Start",
-                "click " + Pvp + "Btn_Defend", "wait 0.5", "screen " + Pvp + "Input_Own", "screen " + Pvp + "List_Defend",
+                "key F3", "wait 1", "click " + Pvp + "List_OwnTeam/0/Btn_Selected",
+                "click " + Pvp + "List_OwnTeam/1/Btn_Selected", "click " + Pvp + "List_OwnTeam/2/Btn_Selected",
+                "screen " + Pvp + "Text_Start", "click " + Pvp + "Btn_Defend", "wait 0.5",
+                "screen " + Pvp + "Input_Own", "screen " + Pvp + "List_Defend",
             }));
             Assert.Contains("\"(3/3)\"", Screen(first, Pvp + "Text_Start"));
             Assert.Contains("List_Defend GList items=3", Screen(first, Pvp + "List_Defend"));
             string code = Regex.Match(Screen(first, Pvp + "Input_Own"), "GTextInput \"([A-Za-z0-9+/=]+)\"").Groups[1].Value;
             Assert.NotEmpty(code);
 
-            // The second player pastes a mistyped code (refused), then the code, and fights those teams.
+            // The second player takes all three teams, pastes a mistyped code (refused), then the code, and
+            // fights those teams.
             string second = new GameProcess().Run(Script(NewGameWithThreeTeams, new[]
             {
                 "key F3", "wait 1", "click " + Pvp + "Btn_SelectAll",
