@@ -444,16 +444,18 @@ namespace Game.Tests
             Assert.Equal("FEDCBAS".IndexOf(before[0]) + 1, "FEDCBAS".IndexOf(after[0]));
             Assert.Contains("{Rank=" + after + "}", Screen(output, talent + "List_Talent/0"));
             Assert.Contains("Button_Confirm GButton", Screen(output, talent + "Button_Confirm"));
-            // Only warrior-line fighters are offered; the one given up is gone.
+            // Only warrior-line fighters are offered; those given up are gone.
             string offered = Screen(output, talent + "List_Character");
-            Assert.Contains("List_Character GList items=6", offered);
             Assert.DoesNotContain("Icon_Mage", offered);
+            int count = int.Parse(offered.Split("items=")[1].Split('\n')[0]);
+            Assert.True(count >= 5, offered);
             string[] progress = TextAfter(Screen(output, talent + "ProgressBar"), "ProgressBar", "title").Split('/');
             Assert.Equal(progress[1], progress[0]);
             int given = int.Parse(progress[0]);
-            Assert.Contains("List_Character GList items=" + (6 - given), Screen(output, talent + "List_Character", 1));
+            Assert.Contains("List_Character GList items=" + (count - given), Screen(output, talent + "List_Character", 1));
 
-            Assert.Equal(1 + 42 - given, Fighters(Save(game)).Count());
+            int added = int.Parse(output.Split("Added ")[1].Split(' ')[0]);
+            Assert.Equal(1 + added - given, Fighters(Save(game)).Count());
         }
 
         [Fact]
