@@ -234,10 +234,9 @@ public class GuideManager
             Debug.LogError("GuideManager: RegisterEvent: " + eventName + " is not a valid EventType");
             return;
         }
-        // _curEventType is kept so UnRegisterEvent removes the same handler; each step registers
-        // at most one event.
+        // _curEventType is kept so UnRegisterEvent removes the same handlers; each step waits for
+        // one event, with no argument, or the fighter id (ClickBFTeamMember) or a bool (MemberSelectArrow).
         EventManager.Instance.RegisterEvent(_curEventType, OnTriggerEvent);
-        // ClickBFTeamMember is raised with the fighter id and MemberSelectArrow with a bool.
         EventManager.Instance.RegisterEvent<string>(_curEventType, OnTriggerEvent);
         EventManager.Instance.RegisterEvent<bool>(_curEventType, OnTriggerEvent);
     }
@@ -260,7 +259,7 @@ public class GuideManager
     /// <returns>对应的EventType枚举值</returns>
     private EventType GetEventType(string eventName)
     {
-        System.Enum.TryParse(eventName, out EventType eventType);
+        EventType eventType = (EventType)System.Enum.Parse(typeof(EventType), eventName);
         return eventType == EventType.None ? EventType.None : eventType;
     }
 

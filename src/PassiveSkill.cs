@@ -62,7 +62,7 @@ public class PassiveSkill
 
         // The counter starts one below StartWith because every stacking path increments before the
         // value is read. With StartWith 1, the first trigger reads 1 stack; with StartWith 3, it
-        // reads 3. DontStack paths overwrite it with StartWith itself.
+        // reads 3. NoStack paths overwrite it with StartWith itself.
         _stackCount = _stackStartCount - 1;
 
         // Only OnTimeRange passives use _timeRange. For every other trigger it stays 1, so
@@ -215,7 +215,7 @@ public class PassiveSkill
 			var targets = FilterTargets(PassiveTargetSelector.GetTarget(caster, _detail.TargetSelect, _detail.TargetSelectValue));
 
 			// The shared flag lets several passives handled in one event stack only once. After
-			// one passive sets it, later calls skip stacking altogether, including the DontStack
+			// one passive sets it, later calls skip stacking altogether, including the NoStack
 			// reset.
 			CheckStack(ref stackTrigger);
 			// 对指定目标应用效果
@@ -378,7 +378,7 @@ public class PassiveSkill
 			_stackCount++;
 			_stackCount = Mathf.Min(_stackCount, _detail.MaxStack);
 		}
-		// DontStack jumps straight to StartWith, not StartWith minus one, so effects always scale
+		// NoStack jumps straight to StartWith, not StartWith minus one, so effects always scale
 		// by the configured starting stacks.
 		if (_detail.StackType == StackType.NoStack)
 		{
@@ -1116,7 +1116,7 @@ public class PassiveSkill
 
 	private void HandlePermanentBoost(FighterEntity target, StatisticType statType, float finalValue)
 	{
-		// DontStack applies a permanent boost once per instance and stat. Later triggers leave it
+		// NoStack applies a permanent boost once per instance and stat. Later triggers leave it
 		// unchanged.
 		if (!target.HasPermanentBoost(_instanceId, statType))
 		{

@@ -219,7 +219,7 @@ public class TabSell : TabBase
         if (_shopSellItemInfoWindow != null && _shopSellItemInfoWindow.menu.visible)
         {
             // The touched object; sender is the root itself.
-            GObject sender = context.initiator as GObject;
+            GObject sender = GRoot.inst.touchTarget;
             if (sender == null)
                 return;
             if (sender == _shopSellItemInfoWindow.menu || _shopSellItemInfoWindow.menu.IsAncestorOf(sender))

@@ -231,7 +231,7 @@ public class TestBattleUI : MonoBehaviour
                 continue;
             }
 
-            // Every fighter whose team is not Team.Ally goes into the enemy list.
+            // Every fighter whose team is not TeamSide.Left goes into the enemy list.
             if (fighter.Team == TeamSide.Left)
             {
                 if (fighter)

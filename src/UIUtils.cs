@@ -189,7 +189,7 @@ public static void SetTitle(GTextField textField,ItemDetail itemDetail)
         /// <summary>
         /// 设置稀有度 颜色.品质
         /// </summary>
-        /// <param name="isItem">道具类型</param>
+        /// <param name="isEquipment">道具类型</param>
         /// <param name="rare">道具稀有度</param>
         public static void SetRare(this GComponent comp,bool isEquipment,int rare = 0)
         {

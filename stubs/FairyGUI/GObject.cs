@@ -253,7 +253,7 @@ namespace FairyGUI
         // Dispatches an input event from target up to the root; a handler may stop it.
         internal static void BubbleEvent(GObject target, string type, object data)
         {
-            var context = new EventContext { initiator = target, type = type, data = data };
+            var context = new EventContext { initiator = target.displayObject, type = type, data = data };
             for (GObject node = target; node != null; node = node._parent)
             {
                 node.OnSystemEvent(type, context);

@@ -13,6 +13,9 @@ namespace FairyGUI
 
     public class GRoot : GComponent
     {
+        // The object under the touch (the owner of the stage's touch target).
+        public GObject touchTarget => Stage.inst.touchTarget?.gOwner;
+
         internal const float DesignWidth = 1920;
         internal const float DesignHeight = 1080;
 

@@ -347,7 +347,7 @@ namespace Game.Tests
         }
 
         // The rules the jobs rest on, on the game's singletons in this process (kept out of parallel runs).
-        [Collection("Blacksmith rules")]
+        [Collection("InProcessGame")]
         public class Rules
         {
             // A level-`level` blacksmith, the given iron ore, an empty bag, chest and queue.
@@ -478,8 +478,4 @@ namespace Game.Tests
         }
     }
 
-    [CollectionDefinition("Blacksmith rules", DisableParallelization = true)]
-    public class BlacksmithRulesCollection
-    {
-    }
 }

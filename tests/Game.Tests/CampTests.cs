@@ -533,7 +533,7 @@ namespace Game.Tests
             Assert.Contains(save["MaterialObjects"].AsObject(), kv => (double)kv.Value == 999);
         }
         // The rules the jobs rest on, on the game's singletons in this process (kept out of parallel runs).
-        [Collection("Camp rules")]
+        [Collection("InProcessGame")]
         public class Rules
         {
             private const int Wood = 5, Stone = 6, MagicCrystal = 103;
@@ -649,8 +649,4 @@ namespace Game.Tests
         }
     }
 
-    [CollectionDefinition("Camp rules", DisableParallelization = true)]
-    public class CampRulesCollection
-    {
-    }
 }

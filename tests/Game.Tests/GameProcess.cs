@@ -51,4 +51,13 @@ namespace Game.Tests
             return output.Result + error.Result;
         }
     }
+
+    /// <summary>
+    /// Tests that run the game's classes inside this process share its singletons, so they run
+    /// one at a time, after the tests that start the game in processes of their own.
+    /// </summary>
+    [Xunit.CollectionDefinition("InProcessGame", DisableParallelization = true)]
+    public class InProcessGameCollection
+    {
+    }
 }

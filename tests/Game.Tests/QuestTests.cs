@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("InProcessGame")]
     public class QuestTests
     {
         private const string Quest = "Panel_MainFront/BoneFireView/Tab_Quest/";

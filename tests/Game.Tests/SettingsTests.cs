@@ -383,7 +383,7 @@ namespace Game.Tests
 
         // The Steam and DLC rules, on the game's SteamManager in this process with the stand-in client (kept out
         // of parallel runs: they turn the trial flag off and put it back).
-        [Collection("Settings rules")]
+        [Collection("InProcessGame")]
         public class Rules
         {
             private static void BehindTheTrial(Action body)
@@ -456,8 +456,4 @@ namespace Game.Tests
         }
     }
 
-    [CollectionDefinition("Settings rules", DisableParallelization = true)]
-    public class SettingsRulesCollection
-    {
-    }
 }

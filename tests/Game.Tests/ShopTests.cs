@@ -233,7 +233,7 @@ namespace Game.Tests
         }
 
         // The rules the jobs rest on, on the game's singletons in this process (kept out of parallel runs).
-        [Collection("Shop rules")]
+        [Collection("InProcessGame")]
         public class Rules
         {
             private const int Wood = 5, WoodCost = 20, Stone = 6, StoneCost = 30;
@@ -384,8 +384,4 @@ namespace Game.Tests
         }
     }
 
-    [CollectionDefinition("Shop rules", DisableParallelization = true)]
-    public class ShopRulesCollection
-    {
-    }
 }

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection("InProcessGame")]
     public class StartTests
     {
         private const string Start = "Panel_MainFront/Panel_Start/";

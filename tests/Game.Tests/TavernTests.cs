@@ -305,7 +305,7 @@ namespace Game.Tests
         }
 
         // The rules the jobs rest on, on the game's singletons in this process (kept out of parallel runs).
-        [Collection("Tavern rules")]
+        [Collection("InProcessGame")]
         public class Rules
         {
             // A tavern of the given level with no candidates, water configured, no paid refresh and the
@@ -499,8 +499,4 @@ namespace Game.Tests
         }
     }
 
-    [CollectionDefinition("Tavern rules", DisableParallelization = true)]
-    public class TavernRulesCollection
-    {
-    }
 }

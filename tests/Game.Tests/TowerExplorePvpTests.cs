@@ -196,7 +196,7 @@ namespace Game.Tests
         }
 
         /// <summary>The share code the PvP job pastes, made and read by the game's TeamShareCode in this process.</summary>
-        [Collection("TeamShareCode rules")]
+        [Collection("InProcessGame")]
         public class Rules
         {
             private static FighterObject Fighter(CharacterTypes type, int level, TalentLevel luck) => new FighterObject
