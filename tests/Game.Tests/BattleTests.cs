@@ -4,60 +4,31 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using cfg.Fighter;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     public class BattleTests
     {
-        private const string Map = "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Map";
-        private const string Location = "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Btn_Location";
-        private const string Stage = "Panel_MainFront/StageView/";
-        private const string Battle = "Panel_MainFront/Panel_BattleContainer/Panel_Battle1/";
-        private const string Debug = "click Panel_Debug/List/";   // 12 add every class, 9 clear all stages, 8 clear a hell
-        private const string SkipGuide = "click Panel_MainFront/Btn_Skip";
-
         /// <summary>A new game, the tutorial skipped, every class added (debug menu), and team 1 of three.</summary>
-        private static readonly string[] NewGameWithTeam =
-        {
-            "click Panel_MainFront/Panel_Start/Btn_Start", "wait 4", SkipGuide,
-            "key F2", Debug + "12", "key F2",
-            Map, "wait 1", Location + "0", "wait 1",
-            "click " + Stage + "Btn_EditTeam",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/0",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/1",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/1",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/2",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/2",
-            "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
-        };
+        private static readonly string[] NewGameWithTeam = Commands(
+            StartGame, "wait 4", SkipGuide,
+            ToggleDebugMenu, DebugItem(12), ToggleDebugMenu,
+            OpenStage(0),
+            "click " + StageViewPath + "Btn_EditTeam",
+            PutInTeam(0, 0), PutInTeam(1, 1), PutInTeam(2, 2),
+            CloseBonfire, "wait 0.5");
 
         /// <summary>Stage 1 with team 1.</summary>
-        private static readonly string[] FightStage1 =
-        {
-            Map, "wait 1", Location + "0", "wait 1",
-            "click " + Stage + "List_OwnTeam/0/Btn_Selected", "click " + Stage + "Btn_StartBattle",
-            "wait 4", SkipGuide,
-        };
+        private static readonly string[] FightStage1 = Commands(OpenStage(0), StartBattle(0), "wait 4", SkipGuide);
 
-        /// <summary>Saves through the option menu (Escape) and quits.</summary>
-        private static readonly string[] SaveAndExit =
-        {
-            "wait 4", SkipGuide, Map, "wait 1", Location + "0", "wait 1", "click " + Stage + "Btn_Close", "wait 0.5",
-            "key Escape", "wait 0.5", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit",
-        };
-
-        private static string[] Join(params IEnumerable<string>[] parts) => parts.SelectMany(p => p).ToArray();
-
-        private static JsonElement Save(GameProcess game)
-        {
-            Assert.True(File.Exists(game.SaveFile(0)), "no save written");
-            return JsonDocument.Parse(File.ReadAllText(game.SaveFile(0))).RootElement;
-        }
+        /// <summary>Back from stage 1's view, saves through the option menu (Escape) and quits.</summary>
+        private static readonly string[] StageClosedSaveAndExit = Commands(
+            "wait 4", SkipGuide, OpenStage(0), "click " + StageViewPath + "Btn_Close", "wait 0.5",
+            "key Escape", "wait 0.5", ClickSaveAndExit);
 
         private static void NoErrors(string output)
         {
@@ -69,8 +40,7 @@ namespace Game.Tests
         [Fact]
         public void Job43_OpeningTheMapAndPickingAStageShowsTheStage()
         {
-            var output = new GameProcess().Run("click Panel_MainFront/Panel_Start/Btn_Start", "wait 1",
-                Map, "wait 1", Location + "0", "wait 1", "screen Panel_MainFront/StageView");
+            var output = new GameProcess().Run(Commands(StartGame, "wait 1", OpenStage(0), "screen Panel_MainFront/StageView"));
             Assert.Contains("Text_Title GTextField \"Void Battlefield 1\"", output);
             Assert.Contains("List_OwnTeam GList items=1", output);
         }
@@ -79,31 +49,27 @@ namespace Game.Tests
         public void Job44_FarmingAStageWinsGoldExpAndDropsAndGoesOn()
         {
             var game = new GameProcess();
-            var output = game.Run(Join(NewGameWithTeam, FightStage1, new[] { "wait 40", "screen " + Battle + "Text_Progress" }, SaveAndExit));
+            var output = game.Run(Commands(NewGameWithTeam, FightStage1, "wait 40", "screen " + FirstBattlePath + "Text_Progress", StageClosedSaveAndExit));
             NoErrors(output);
             Assert.Contains("Text_Progress GTextField \"100%\"", output);
-            var player = Save(game).GetProperty("playerData");
-            Assert.True(player.GetProperty("GoldCurrency").GetDouble() > 0);
-            Assert.True(player.GetProperty("ExperienceCurrency").GetDouble() > 0);
-            Assert.Equal(1.0, player.GetProperty("MapCompleteState").GetProperty("1").GetDouble());
-            Assert.True(Save(game).GetProperty("MaterialObjects").EnumerateObject().Any());
+            var player = game.Save(0)["playerData"];
+            Assert.True((double)player["GoldCurrency"] > 0);
+            Assert.True((double)player["ExperienceCurrency"] > 0);
+            Assert.Equal(1.0, (double)player["MapCompleteState"]["1"]);
+            Assert.True(game.Save(0)["MaterialObjects"].AsObject().Any());
             // Still farming stage 1 when saved.
-            Assert.Contains(player.GetProperty("ActiveBattles").EnumerateArray(), b => b.GetProperty("StageIndex").GetInt32() == 1);
+            Assert.Contains(player["ActiveBattles"].AsArray(), b => (int)b["StageIndex"] == 1);
         }
 
         [Fact]
         public void Job44_LosingAStageShowsTheFarmFailBanner()
         {
             // One fighter against the last chapter (all chapters opened through the debug menu).
-            var output = new GameProcess().Run("click Panel_MainFront/Panel_Start/Btn_Start", "wait 4", SkipGuide,
-                "key F2", Debug + "12", Debug + "9", "key F2", "wait 1",
-                Map, "wait 1", Location + "46", "wait 1", "click " + Stage + "Btn_EditTeam",
-                "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/34",
-                "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
-                "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
-                Map, "wait 1", Location + "46", "wait 1",
-                "click " + Stage + "List_OwnTeam/0/Btn_Selected", "click " + Stage + "Btn_StartBattle",
-                "wait 60", "screen Panel_MainFront/Text_FailChapter");
+            var output = new GameProcess().Run(Commands(StartGame, "wait 4", SkipGuide,
+                ToggleDebugMenu, DebugItem(12), DebugItem(9), ToggleDebugMenu, "wait 1",
+                OpenStage(46), "click " + StageViewPath + "Btn_EditTeam", PutInTeam(34, 0), CloseBonfire, "wait 0.5",
+                OpenStage(46), StartBattle(0),
+                "wait 60", "screen Panel_MainFront/Text_FailChapter"));
             Assert.Contains("Text_FailChapter GTextField \"Defeated at", output);
         }
 
@@ -111,26 +77,24 @@ namespace Game.Tests
         public void Job45And49_BossFightWithItsDialogUnlocksTheNextMap()
         {
             var game = new GameProcess();
-            var output = game.Run(Join(NewGameWithTeam, FightStage1, new[]
-            {
-                "wait 30", Map, "wait 1", Location + "0", "wait 1",
-                "click " + Stage + "Btn_BossStage", "wait 0.5", "click " + Stage + "List_OwnTeam/0/Btn_Selected",
-                "click " + Stage + "Btn_StartBattle", "wait 4",
+            var output = game.Run(Commands(NewGameWithTeam, FightStage1,
+                "wait 30", OpenStage(0),
+                "click " + StageViewPath + "Btn_BossStage", "wait 0.5", StartBattle(0), "wait 4",
                 // The guardian speaks before the last wave; clicks advance and close the dialog.
                 "screen Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1",
                 "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 0.2",
                 "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 0.2",
                 "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 0.2",
                 "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 30",
-                "click " + Battle + "Btn_OpenChest", "wait 2", "click " + Battle + "Comp_Reward/Btn_EndReward", "wait 3",
-                Map, "wait 1", "screen Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Btn_Location1",
-            }, SaveAndExit));
+                "click " + FirstBattlePath + "Btn_OpenChest", "wait 2", "click " + FirstBattlePath + "Comp_Reward/Btn_EndReward", "wait 3",
+                OpenMap, "wait 1", "screen Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Btn_Location1",
+                StageClosedSaveAndExit));
             NoErrors(output);
             Assert.Contains("Text_Main GTextField \"You dare enter my battlefield?\"", output);
             Assert.Contains("Btn_Location1 GButton icon=ui://MainPackage/UI_MapIcon_1 {Unlocked=1", output);
-            var player = Save(game).GetProperty("playerData");
-            Assert.True(player.GetProperty("MapBossCompleteState").GetProperty("1").GetBoolean());
-            Assert.True(player.GetProperty("MapUnlockState").GetProperty("2").GetBoolean());
+            var player = game.Save(0)["playerData"];
+            Assert.True((bool)player["MapBossCompleteState"]["1"]);
+            Assert.True((bool)player["MapUnlockState"]["2"]);
         }
 
         [Fact]
@@ -138,128 +102,111 @@ namespace Game.Tests
         {
             // Titles and bosses through the debug menu (three teams); area 1's hells: chapter 4 fought, 5 and 6 marked.
             var game = new GameProcess();
-            var output = game.Run(Join(ThreeTeams, new[]
+            var output = game.Run(Commands(ThreeTeams, OpenStage(3), new[]
             {
-                Map, "wait 1", Location + "3", "wait 1", "click " + Stage + "Btn_BossStage", "wait 0.5",
-                "click " + Stage + "List_OwnTeam/0/Btn_Selected", "click " + Stage + "List_OwnTeam/1/Btn_Selected",
-                "click " + Stage + "List_OwnTeam/2/Btn_Selected", "screen " + Stage + "Text_HellBattle",
-                "click " + Stage + "Btn_StartBattle", "wait 40",
-                "click " + Battle + "Btn_OpenChest", "wait 2", "click " + Battle + "Comp_Reward/Btn_EndReward", "wait 3",
-                "key F2", "set Panel_Debug/Input_Index 5", Debug + "8", "set Panel_Debug/Input_Index 6", Debug + "8", "key F2",
-                Map, "wait 1", "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Image_HellHover1", "wait 0.5",
+                "click " + StageViewPath + "Btn_BossStage", "wait 0.5",
+                "click " + StageViewPath + "List_OwnTeam/0/Btn_Selected", "click " + StageViewPath + "List_OwnTeam/1/Btn_Selected",
+                "click " + StageViewPath + "List_OwnTeam/2/Btn_Selected", "screen " + StageViewPath + "Text_HellBattle",
+                "click " + StageViewPath + "Btn_StartBattle", "wait 40",
+                "click " + FirstBattlePath + "Btn_OpenChest", "wait 2", "click " + FirstBattlePath + "Comp_Reward/Btn_EndReward", "wait 3",
+                ToggleDebugMenu, "set Panel_Debug/Input_Index 5", DebugItem(8), "set Panel_Debug/Input_Index 6", DebugItem(8), ToggleDebugMenu,
+                OpenMap, "wait 1", "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Image_HellHover1", "wait 0.5",
                 "screen Panel_MainFront/Window_BuffReward", "click Panel_MainFront/Window_BuffReward",
                 "click Panel_MainFront/Panel_Map/Btn_Close",
-            }, SaveAndExit));
+            }, StageClosedSaveAndExit));
             NoErrors(output);
             Assert.Contains("Text_HellBattle GTextField \"Enter hell\"", output);
             Assert.Contains("Text_Name GTextField \"War Cry\"", output);
-            var player = Save(game).GetProperty("playerData");
-            Assert.True(player.GetProperty("MapHellCompleteState").GetProperty("4").GetBoolean());
-            Assert.Contains(player.GetProperty("PlayerSkillIds").EnumerateArray(), id => id.GetInt32() == 1);
+            var player = game.Save(0)["playerData"];
+            Assert.True((bool)player["MapHellCompleteState"]["4"]);
+            Assert.Contains(player["PlayerSkillIds"].AsArray(), id => (int)id == 1);
         }
 
         [Fact]
         public void Job47_TheTeamAbilityByHandAndOnAuto()
         {
             var game = new GameProcess();
-            var output = game.Run(Join(new[]
-            {
-                "click Panel_MainFront/Panel_Start/Btn_Start", "wait 4", SkipGuide,
-                "key F2", Debug + "12", Debug + "9",
-                "set Panel_Debug/Input_Index 4", Debug + "8", "set Panel_Debug/Input_Index 5", Debug + "8",
-                "set Panel_Debug/Input_Index 6", Debug + "8", "key F2", "wait 1",
-                Map, "wait 1", "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Image_HellHover1", "wait 0.5",
-                "click Panel_MainFront/Window_BuffReward", Location + "0", "wait 1",
-                "click " + Stage + "Btn_EditTeam",
-                "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/0",
-                "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
-                "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
-                Map, "wait 1", Location + "0", "wait 1",
-                "click " + Stage + "List_OwnTeam/0/Btn_ChooseSKill", "wait 0.5",
-                "click " + Stage + "Comp_ChooseAbility/PassiveSkill/1", "wait 0.5",
-                "click " + Stage + "List_OwnTeam/0/Btn_Selected", "click " + Stage + "Btn_StartBattle", "wait 6",
-                "screen " + Battle + "Comp_PlayerSkill/Image_CD",
-                "click " + Battle + "Comp_PlayerSkill/Btn_Ability", "wait 1",
-                "screen " + Battle + "Comp_PlayerSkill/Image_CD",
-                "click " + Battle + "Comp_PlayerSkill/Btn_Auto", "wait 40",
-                "screen " + Battle + "Comp_PlayerSkill",
-            }, SaveAndExit));
+            var output = game.Run(Commands(
+                StartGame, "wait 4", SkipGuide,
+                ToggleDebugMenu, DebugItem(12), DebugItem(9),
+                "set Panel_Debug/Input_Index 4", DebugItem(8), "set Panel_Debug/Input_Index 5", DebugItem(8),
+                "set Panel_Debug/Input_Index 6", DebugItem(8), ToggleDebugMenu, "wait 1",
+                OpenMap, "wait 1", "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Image_HellHover1", "wait 0.5",
+                "click Panel_MainFront/Window_BuffReward", Location(0), "wait 1",
+                "click " + StageViewPath + "Btn_EditTeam", PutInTeam(0, 0), CloseBonfire, "wait 0.5",
+                OpenStage(0),
+                "click " + StageViewPath + "List_OwnTeam/0/Btn_ChooseSKill", "wait 0.5",
+                "click " + StageViewPath + "Comp_ChooseAbility/PassiveSkill/1", "wait 0.5",
+                StartBattle(0), "wait 6",
+                "screen " + FirstBattlePath + "Comp_PlayerSkill/Image_CD",
+                "click " + FirstBattlePath + "Comp_PlayerSkill/Btn_Ability", "wait 1",
+                "screen " + FirstBattlePath + "Comp_PlayerSkill/Image_CD",
+                "click " + FirstBattlePath + "Comp_PlayerSkill/Btn_Auto", "wait 40",
+                "screen " + FirstBattlePath + "Comp_PlayerSkill",
+                StageClosedSaveAndExit));
             NoErrors(output);
             Assert.Contains("Image_CD GImage fill=0\n", output.Replace("\r", ""));
             Assert.Contains("Image_CD GImage fill=0.9", output);              // cast by hand: the cooldown runs
             Assert.Contains("Comp_PlayerSkill GComponent {Auto=Auto}", output);
-            var team = Save(game).GetProperty("TeamDict").GetProperty("0");
-            Assert.Equal(1, team.GetProperty("PlayerSkillId").GetInt32());
-            Assert.True(team.GetProperty("AutoTrigger").GetBoolean());
+            var team = game.Save(0)["TeamDict"]["0"];
+            Assert.Equal(1, (int)team["PlayerSkillId"]);
+            Assert.True((bool)team["AutoTrigger"]);
         }
 
         [Fact]
         public void Job48_JumpToAFighterRetreatAndCancelFromTheMap()
         {
             var game = new GameProcess();
-            var output = game.Run(Join(NewGameWithTeam, FightStage1, new[]
+            var output = game.Run(Commands(NewGameWithTeam, FightStage1, new[]
             {
-                "click " + Battle + "Comp_CharInfo0/Btn_Char", "wait 1", "screen Panel_MainFront/BoneFireView",
-                "click Panel_MainFront/BoneFireView/closeButton", "wait 1",
-                "click " + Battle + "Btn_EndBattle", "wait 0.5", "click Panel_MainFront/Window_Option/Button_Confirm", "wait 2",
-                Map, "wait 1", "screen Panel_MainFront/Panel_Map/List_InBattle", "click Panel_MainFront/Panel_Map/Btn_Close",
+                "click " + FirstBattlePath + "Comp_CharInfo0/Btn_Char", "wait 1", "screen Panel_MainFront/BoneFireView",
+                CloseBonfire, "wait 1",
+                "click " + FirstBattlePath + "Btn_EndBattle", "wait 0.5", "click Panel_MainFront/Window_Option/Button_Confirm", "wait 2",
+                OpenMap, "wait 1", "screen Panel_MainFront/Panel_Map/List_InBattle", "click Panel_MainFront/Panel_Map/Btn_Close",
             }, FightStage1, new[]
             {
-                "click Panel_MainFront/n67", "wait 1", Map, "wait 1",
+                "click Panel_MainFront/n67", "wait 1", OpenMap, "wait 1",
                 "screen Panel_MainFront/Panel_Map/List_InBattle",
                 "click Panel_MainFront/Panel_Map/List_InBattle/0/Btn_CancelBattle", "wait 2",
                 "screen Panel_MainFront/Panel_Map/List_InBattle", "click Panel_MainFront/Panel_Map/Btn_Close",
-            }, SaveAndExit));
+            }, StageClosedSaveAndExit));
             NoErrors(output);
             Assert.Contains("BoneFireView GComponent {Page=Character", output);
             var lists = output.Replace("\r", "").Split("> screen Panel_MainFront/Panel_Map/List_InBattle\n").Skip(1).ToArray();
             Assert.DoesNotContain("Map_InBattleItem", lists[0].Split('>')[0]);   // after the retreat
             Assert.Contains("Map_InBattleItem GComponent {ShowTeam=0}", lists[1]); // fighting again
             Assert.DoesNotContain("Map_InBattleItem", lists[2].Split('>')[0]);   // after the cancel
-            Assert.Empty(Save(game).GetProperty("playerData").GetProperty("ActiveBattles").EnumerateArray());
+            Assert.Empty(game.Save(0)["playerData"]["ActiveBattles"].AsArray());
         }
 
         [Fact]
         public void Job42_TheLootWindowSellsAndSalvagesDropsByRarity()
         {
             var game = new GameProcess();
-            var output = game.Run(Join(NewGameWithTeam, FightStage1, new[]
+            var output = game.Run(Commands(NewGameWithTeam, FightStage1, new[]
             {
-                "click " + Battle + "Btn_Bag", "wait 0.5",
+                "click " + FirstBattlePath + "Btn_Bag", "wait 0.5",
                 "click Battle_Bag/Btn_TickSellWhite", "click Battle_Bag/Btn_TickSellBlue", "click Battle_Bag/Btn_TickSalPurple",
                 "screen Battle_Bag", "wait 40", "click Battle_Bag/closeButton",
-            }, SaveAndExit));
+            }, StageClosedSaveAndExit));
             NoErrors(output);
             Assert.Contains("Text_Title GTextField \"Loot\"", output);
             Assert.Contains("Btn_TickSellBlue GButton selected", output);
             Assert.Contains("Btn_TickSalPurple GButton selected", output);
-            Assert.Empty(Save(game).GetProperty("EquipmentObjects").EnumerateArray());
+            Assert.Empty(game.Save(0)["EquipmentObjects"].AsArray());
             var prefs = File.ReadAllText(Path.Combine(game.DataPath, "PlayerPrefs.json"));
             Assert.Contains("CombatAutoLootV2", prefs);
         }
 
         /// <summary>Every stage and title through the debug menu, then three teams of two.</summary>
-        private static readonly string[] ThreeTeams =
-        {
-            "click Panel_MainFront/Panel_Start/Btn_Start", "wait 4", SkipGuide,
-            "key F2", Debug + "12", Debug + "9", "key F2", "wait 1",
-            Map, "wait 1", Location + "3", "wait 1", "click " + Stage + "Btn_EditTeam", "wait 0.5",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/0",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/1",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/1",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListTeam/1",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/5",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/6",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/1",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListTeam/2",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/10",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/11",
-            "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/1",
-            "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
-        };
+        private static readonly string[] ThreeTeams = Commands(
+            StartGame, "wait 4", SkipGuide,
+            ToggleDebugMenu, DebugItem(12), DebugItem(9), ToggleDebugMenu, "wait 1",
+            OpenStage(3), "click " + StageViewPath + "Btn_EditTeam", "wait 0.5",
+            PutInTeam(0, 0), PutInTeam(1, 1),
+            SelectTeam(1), PutInTeam(5, 0), PutInTeam(6, 1),
+            SelectTeam(2), PutInTeam(10, 0), PutInTeam(11, 1),
+            CloseBonfire, "wait 0.5");
 
         [Fact]
         public void ThreeTeamsFightAtOnce()
@@ -267,20 +214,16 @@ namespace Game.Tests
             var commands = new List<string>(ThreeTeams);
             for (int team = 0; team < 3; team++)
             {
-                commands.AddRange(new[]
-                {
-                    Map, "wait 1", Location + team * 3, "wait 1", "click " + Stage + "Btn_ShowTeam" + team,
-                    "click " + Stage + $"List_OwnTeam/{team}/Btn_Selected", "click " + Stage + "Btn_StartBattle", "wait 2",
-                });
+                commands.AddRange(Commands(OpenStage(team * 3), "click " + StageViewPath + "Btn_ShowTeam" + team, StartBattle(team), "wait 2"));
             }
             commands.AddRange(new[] { "wait 30", "screen Panel_MainFront/Panel_Map/List_InBattle" });
             var game = new GameProcess();
-            var output = game.Run(Join(commands, SaveAndExit));
+            var output = game.Run(Commands(commands, StageClosedSaveAndExit));
             NoErrors(output);
             Assert.Contains("Map_InBattleItem GComponent {ShowTeam=2}", output);
-            var battles = Save(game).GetProperty("playerData").GetProperty("ActiveBattles").EnumerateArray().ToList();
-            Assert.Equal(new[] { 0, 1, 2 }, battles.Select(b => b.GetProperty("ShowTeamIndex").GetInt32()).OrderBy(i => i));
-            Assert.Equal(new[] { 1, 4, 7 }, battles.Select(b => b.GetProperty("StageIndex").GetInt32()).OrderBy(i => i));
+            var battles = game.Save(0)["playerData"]["ActiveBattles"].AsArray().ToList();
+            Assert.Equal(new[] { 0, 1, 2 }, battles.Select(b => (int)b["ShowTeamIndex"]).OrderBy(i => i));
+            Assert.Equal(new[] { 1, 4, 7 }, battles.Select(b => (int)b["StageIndex"]).OrderBy(i => i));
         }
 
         /// <summary>The rules of combat on fighters spawned from their prefabs in a booted game (this process).</summary>
@@ -295,7 +238,7 @@ namespace Game.Tests
                     Directory.CreateDirectory(dataPath);
                     Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
                     Player.Program.Boot();
-                    Player.Program.Execute("click Panel_MainFront/Panel_Start/Btn_Start", TextWriter.Null);
+                    Player.Program.Execute(StartGame, TextWriter.Null);
                     Player.Program.Wait(1f);
                 }
             }

@@ -9,6 +9,7 @@ using cfg.Camp;
 using cfg.Fighter;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -27,53 +28,21 @@ namespace Game.Tests
         // through its upgrade window: it opens on the forge.
         private static List<string> NewGameWithBlacksmith(bool allMaterials, int upgrades = 0)
         {
-            var cmds = new List<string> { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1", "click Panel_Debug/List/2" };
+            var cmds = new List<string> { StartGame, "wait 1", ToggleDebugMenu, "wait 0.1", DebugItem(2) };
             if (allMaterials)
-                cmds.Add("click Panel_Debug/List/4");
-            cmds.AddRange(new[] { "click Panel_Debug/List/10", "wait 0.5", "click Panel_Debug/List/10", "wait 0.5",
-                "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 1" });
+                cmds.Add(DebugItem(4));
+            cmds.AddRange(new[] { DebugItem(10), "wait 0.5", DebugItem(10), "wait 0.5", OpenQuests, "wait 1" });
             for (int i = 0; i < 10; i++)
-                cmds.AddRange(new[] { "click Panel_Debug/List/10", "wait 0.3" });
-            cmds.AddRange(new[] { "wait 1", "key F2", "wait 0.1", "click Panel_MainFront/BoneFireView/closeButton", "wait 4",
-                "click Panel_MainFront/Btn_Skip", "wait 0.5",
+                cmds.AddRange(new[] { DebugItem(10), "wait 0.3" });
+            cmds.AddRange(new[] { "wait 1", ToggleDebugMenu, "wait 0.1", CloseBonfire, "wait 4",
+                SkipGuide, "wait 0.5",
                 "click Panel_Main/Panel_Camp/Btn_BlackSmith", "wait 1", "click Window_Upgrade_Stone/Btn_Confirm", "wait 1" });
             for (int i = 0; i < upgrades; i++)
                 cmds.AddRange(new[] { "click " + View + "Btn_Upgrade", "wait 0.5", "click Window_Upgrade_Stone/Btn_Confirm", "wait 0.5" });
             return cmds;
         }
 
-        private static readonly string[] Continue =
-            { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "click Panel_Main/Panel_Camp/Btn_BlackSmith", "wait 0.5" };
-
-        private static readonly string[] SaveAndExit =
-            { "key Escape", "wait 0.1", "key Escape", "wait 0.1", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit" };
-
-        private static string[] Script(IEnumerable<string> start, params string[] rest) => start.Concat(rest).Concat(SaveAndExit).ToArray();
-
-        private static JsonNode Save(GameProcess game) => JsonNode.Parse(File.ReadAllText(game.SaveFile(0)));
-
-        // The lines the game printed for the n-th "screen path", up to the next command.
-        private static string Screen(string output, string path, int n = 0)
-        {
-            int at = -1;
-            for (int i = 0; i <= n; i++)
-            {
-                at = output.IndexOf("> screen " + path + "\n", at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no screen of " + path);
-            }
-            int end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return output.Substring(at, (end < 0 ? output.Length : end) - at);
-        }
-
-        // The quoted text of the first line in `screen` that starts with `field`.
-        private static string Text(string screen, string field)
-        {
-            string line = screen.Split('\n').First(l => l.TrimStart().StartsWith(field + " "));
-            int q = line.IndexOf('"');
-            return line.Substring(q + 1, line.LastIndexOf('"') - q - 1);
-        }
-
-        private static int Count(string screen, string what) => screen.Split('\n').Count(l => l.Contains(what));
+        private static readonly string[] Continue = { StartGame, "wait 1", "click Panel_Main/Panel_Camp/Btn_BlackSmith", "wait 0.5" };
 
         private static double Material(JsonNode save, int id) => (double?)save["MaterialObjects"][id.ToString()] ?? 0;
 
@@ -89,7 +58,7 @@ namespace Game.Tests
         public void Job35_ForgeByCount_ToTheBagTheChestOrAutoSellAndSalvage_TheQueueGoesOnAfterLoading()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(NewGameWithBlacksmith(allMaterials: true),
+            string output = game.Run(Commands(NewGameWithBlacksmith(allMaterials: true),
                 // Wooden Staff: +1 +10 -1 +100, Max, then the slider to 0.6% of the most (504).
                 "click " + Craft + "EquipmentList/1",
                 "click " + Craft + "PlusButton", "click " + Craft + "+10Button", "click " + Craft + "MinusButton",
@@ -116,7 +85,7 @@ namespace Game.Tests
                 "click " + Craft + "CategoryButtonList/0", "click " + Craft + "EquipmentList/0",
                 "click " + Craft + "PlusButton", "click " + Craft + "PlusButton", "click " + Craft + "PlusButton",
                 "click " + Craft + "ForgeButton", "wait 1",
-                "screen " + Craft + "ForgingList/0"));
+                "screen " + Craft + "ForgingList/0", CloseViewSaveAndExit));
 
             Assert.Contains("x 111", Screen(output, Craft + "Slider_Build"));
             Assert.Contains("value=100 [0..100]", Screen(output, Craft + "Slider_Build", 1));
@@ -128,10 +97,10 @@ namespace Game.Tests
             Assert.Matches(@"value=2\d(\.\d+)?/100", Screen(output, Craft + "SmithProgressBar"));
             Assert.Equal("", Text(Screen(output, Craft + "ForgingList/0", 1), "title"));
             Assert.Equal("Cloth Armor", Text(Screen(output, Craft + "Text_Name"), "Text_Name"));
-            Assert.Equal(2, Count(Screen(output, Chest + "ItemList"), "Icon_Eq20001"));
+            Assert.Equal(2, CountLines(Screen(output, Chest + "ItemList"), "Icon_Eq20001"));
             Assert.Equal("4", Text(Screen(output, Craft + "ForgingList/0", 2), "title"));
 
-            var before = Save(game);
+            var before = game.Save(0);
             Assert.Equal(3, CountOf(Bag(before), WoodenStaff));
             Assert.Equal(2, CountOf(TempChest(before), ClothArmor));
             Assert.Equal("[{\"CraftId\":1,\"Number\":4}]", before["ForgeQueueSaveDatas"].ToJsonString());
@@ -140,14 +109,14 @@ namespace Game.Tests
             Assert.Equal("[2,3]", before["playerData"]["AutoSalvageRares"].ToJsonString());
 
             // Continue: the queue kept in the save goes on forging.
-            output = game.Run(Script(Continue,
+            output = game.Run(Commands(Continue,
                 "screen " + Craft + "ForgingList/0",
                 "wait 21",
-                "screen " + Craft + "ForgingList/0"));
+                "screen " + Craft + "ForgingList/0", CloseViewSaveAndExit));
             Assert.Equal("4", Text(Screen(output, Craft + "ForgingList/0"), "title"));
             Assert.Equal("", Text(Screen(output, Craft + "ForgingList/0", 1), "title"));
 
-            var after = Save(game);
+            var after = game.Save(0);
             Assert.Empty(after["ForgeQueueSaveDatas"].AsArray());
             Assert.Equal(9, Enumerable.Range(1, 6).Sum(r => Forged(after, r)));
             // No sword reached the bag (beyond the two of the title reward); only an epic one could reach the chest.
@@ -165,7 +134,7 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             // The title reward's 10 iron ore make five swords; then the ore runs out and the forge refuses.
-            string output = game.Run(Script(NewGameWithBlacksmith(allMaterials: false),
+            string output = game.Run(Commands(NewGameWithBlacksmith(allMaterials: false),
                 "click " + Craft + "Btn_TempChest", "click " + Chest + "Btn_AutoSendBag",
                 "click " + Craft + "MaxButton",
                 "screen " + Craft + "Slider_Build",
@@ -175,19 +144,19 @@ namespace Game.Tests
                 "screen " + Craft + "ForgeButton",
                 "click " + Craft + "ForgeButton",
                 "wait 26",
-                "screen " + Chest + "ItemList"));
+                "screen " + Chest + "ItemList", CloseViewSaveAndExit));
 
             Assert.Contains("x 5", Screen(output, Craft + "Slider_Build"));
             Assert.Equal("[color=#FF0000]0[/color]", Text(Screen(output, Craft + "MaterialRequireList"), "Text1"));
             Assert.Contains("grayed", Screen(output, Craft + "ForgeButton"));
             Assert.Contains("error: not touchable", output);
-            Assert.Equal(5, Count(Screen(output, Chest + "ItemList"), "BM_StorageItem"));
-            var before = Save(game);
+            Assert.Equal(5, CountLines(Screen(output, Chest + "ItemList"), "BM_StorageItem"));
+            var before = game.Save(0);
             Assert.Equal(5, TempChest(before).Count);
             Assert.Equal(0, Material(before, IronOre));
             Assert.Empty(before["ForgeQueueSaveDatas"].AsArray());
 
-            output = game.Run(Script(Continue,
+            output = game.Run(Commands(Continue,
                 "click " + Craft + "Btn_TempChest",
                 "screen " + Chest + "ItemList",
                 "click " + Chest + "ItemList/0", "click " + Chest + "Btn_Save",
@@ -203,20 +172,20 @@ namespace Game.Tests
                 "click " + Chest + "Btn_SelectAll", "click " + Chest + "Btn_Salvage",
                 "screen " + Chest + "List_SalvageMat",
                 "click " + Chest + "Btn_ConfirmBreak",
-                "screen " + Chest + "ItemList"));
+                "screen " + Chest + "ItemList", CloseViewSaveAndExit));
 
-            Assert.Equal(5, Count(Screen(output, Chest + "ItemList"), "BM_StorageItem"));
-            Assert.Equal(4, Count(Screen(output, Chest + "ItemList", 1), "BM_StorageItem"));
-            Assert.Equal(4, Count(Screen(output, Chest + "ItemList", 2), "BM_StorageItem GButton selected"));
-            Assert.Equal(0, Count(Screen(output, Chest + "ItemList", 3), "selected"));
+            Assert.Equal(5, CountLines(Screen(output, Chest + "ItemList"), "BM_StorageItem"));
+            Assert.Equal(4, CountLines(Screen(output, Chest + "ItemList", 1), "BM_StorageItem"));
+            Assert.Equal(4, CountLines(Screen(output, Chest + "ItemList", 2), "BM_StorageItem GButton selected"));
+            Assert.Equal(0, CountLines(Screen(output, Chest + "ItemList", 3), "selected"));
             int cost = int.Parse(Text(Screen(output, Chest + "Text_Cost"), "Text_Cost"));
-            Assert.Equal(2, Count(Screen(output, Chest + "ItemList", 4), "BM_StorageItem"));
+            Assert.Equal(2, CountLines(Screen(output, Chest + "ItemList", 4), "BM_StorageItem"));
             string salvage = Screen(output, Chest + "List_SalvageMat");
             Assert.Contains("Icon_IronOre", salvage);
             Assert.Contains("BM_SalvageMatIcon GButton \"4\"", salvage);
             Assert.Contains("items=0", Screen(output, Chest + "ItemList", 5));
 
-            var after = Save(game);
+            var after = game.Save(0);
             Assert.Empty(TempChest(after));
             var kept = Bag(after).Select(e => (int)e["uuid"]).Intersect(TempChest(before).Select(e => (int)e["uuid"]));
             Assert.Single(kept);
@@ -230,7 +199,7 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             // Level 1 opens the salvage tab; five swords join the two of the title reward (uncommon, level 5).
-            string output = game.Run(Script(NewGameWithBlacksmith(allMaterials: false, upgrades: 1),
+            string output = game.Run(Commands(NewGameWithBlacksmith(allMaterials: false, upgrades: 1),
                 "click " + Craft + "MaxButton", "click " + Craft + "ForgeButton", "wait 24",
                 "click " + View + "List_TabBtn/1", "wait 0.1",
                 "screen " + Salvage + "List_Item",
@@ -251,24 +220,24 @@ namespace Game.Tests
                 "click " + Salvage + "Btn_Salvage",
                 "screen " + Salvage + "List_Item",
                 "click " + Salvage + "Btn_ClearAllFilter",
-                "screen " + Salvage + "List_Item"));
+                "screen " + Salvage + "List_Item", CloseViewSaveAndExit));
 
-            Assert.Equal(7, Count(Screen(output, Salvage + "List_Item"), "BM_SalvageItem"));
+            Assert.Equal(7, CountLines(Screen(output, Salvage + "List_Item"), "BM_SalvageItem"));
             Assert.Equal("Wooden Sword", Text(Screen(output, Salvage + "Text_Name"), "Text_Name"));
             string uncommon = Screen(output, Salvage + "List_Item", 1);
-            int n = Count(uncommon, "BM_SalvageItem");
+            int n = CountLines(uncommon, "BM_SalvageItem");
             Assert.InRange(n, 2, 7);
-            Assert.Equal(n, Count(uncommon, "Rare=2"));
+            Assert.Equal(n, CountLines(uncommon, "Rare=2"));
             Assert.Contains("items=0", Screen(output, Salvage + "List_Item", 2));   // level 51-100
             Assert.Contains("items=0", Screen(output, Salvage + "List_Item", 3));   // daggers
-            Assert.Equal(n, Count(Screen(output, Salvage + "List_Item", 4), "BM_SalvageItem GButton selected"));
+            Assert.Equal(n, CountLines(Screen(output, Salvage + "List_Item", 4), "BM_SalvageItem GButton selected"));
             Assert.Contains("BM_SalvageMatIcon GButton \"" + 2 * n + "\"", Screen(output, Salvage + "List_SalvageMat"));
             Assert.Contains("items=0", Screen(output, Salvage + "List_Item", 5));
             string left = Screen(output, Salvage + "List_Item", 6);
-            Assert.Equal(7 - n, Count(left, "BM_SalvageItem"));
-            Assert.Equal(0, Count(left, "Rare=2"));
+            Assert.Equal(7 - n, CountLines(left, "BM_SalvageItem"));
+            Assert.Equal(0, CountLines(left, "Rare=2"));
 
-            var save = Save(game);
+            var save = game.Save(0);
             Assert.Equal(7 - n, Bag(save).Count);
             Assert.DoesNotContain(Bag(save), e => (int)e["Rare"] == 2);
             Assert.Equal(2 * n, Material(save, IronOre));
@@ -279,7 +248,7 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             // Level 2 opens the enchant tab. The title reward's uncommon swords have no extra attribute yet.
-            string output = game.Run(Script(NewGameWithBlacksmith(allMaterials: true, upgrades: 2),
+            string output = game.Run(Commands(NewGameWithBlacksmith(allMaterials: true, upgrades: 2),
                 "click " + View + "List_TabBtn/2", "wait 0.1",
                 "click " + Enchant + "List_Item/0",
                 "screen " + Enchant + "Btn_Enchant",
@@ -306,7 +275,7 @@ namespace Game.Tests
                 "screen Window_EquipDetail/Text_Name",
                 "click Window_EquipDetail/Btn_Enchant", "wait 0.2",
                 "screen " + View + "List_TabBtn",
-                "screen " + Enchant + "Loader_Icon"));
+                "screen " + Enchant + "Loader_Icon", CloseViewSaveAndExit));
 
             Assert.Contains("grayed", Screen(output, Enchant + "Btn_Enchant"));   // no attribute slot picked yet
             string first = Text(Screen(output, Enchant + "List_EnchantOption"), "Text_Title");
@@ -331,7 +300,7 @@ namespace Game.Tests
             Assert.Contains("BM_TabBtn GButton \"Enchant\" selected", Screen(output, View + "List_TabBtn"));
             Assert.Contains("Icon_Eq10001", Screen(output, Enchant + "Loader_Icon"));
 
-            var save = Save(game);
+            var save = game.Save(0);
             var enchanted = Bag(save).Single(e => e["BaseStat"]["ExtraAttr"].AsArray().Count > 0);
             var attr = enchanted["BaseStat"]["ExtraAttr"].AsArray().Single();
             Assert.Equal(auto, English("Stat/" + (StatisticType)(int)attr["Type"]));

@@ -2,12 +2,12 @@
 // passengers, fighters, gear, talents, teams, the bag) run through the Player, then the rules they rest on.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using cfg.Camp;
 using cfg.Fighter;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -21,62 +21,30 @@ namespace Game.Tests
         // A new game played to title 1: the first two quests finished in the quest tab (the tavern unlocks).
         private static readonly string[] Title1 =
         {
-            "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "click Panel_MainFront/Dialog_RightClick", "wait 1",
-            "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 1",
+            StartGame, "wait 1", "click Panel_MainFront/Dialog_RightClick", "wait 1",
+            OpenQuests, "wait 1",
             "click " + Bonfire + "Tab_Quest/Btn_FinishQuest", "wait 2",
             "click " + Bonfire + "Tab_Quest/Btn_FinishQuest", "wait 3",
         };
 
         // A new game brought to title 2 with the debug menu (gold, experience, followers, materials, main
         // quests; the quest tab promotes), the tutorial skipped: the title's rewards hold two wooden swords.
-        private static List<string> Title2()
-        {
-            var cmds = new List<string> { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1",
-                "click Panel_Debug/List/0", "click Panel_Debug/List/1", "click Panel_Debug/List/2", "click Panel_Debug/List/4" };
-            for (int i = 0; i < 12; i++)
-                cmds.AddRange(new[] { "click Panel_Debug/List/10", "wait 0.1", "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 0.3" });
-            cmds.AddRange(new[] { "key F2", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1" });
-            return cmds;
-        }
+        private static readonly string[] Title2 = TitleTwo(0, 1, 2, 4);
 
         // The tavern built through its upgrade window (its guide skipped), then the given candidates recruited
         // (the first four are Priest, Archer, Warrior, Mage; each recruit leaves the list).
         private static IEnumerable<string> BuildTavernAndRecruit(params int[] candidates)
         {
             var cmds = new List<string> { "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 0.5", "click Window_Upgrade_Wood/Btn_Confirm",
-                "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1" };
+                "wait 3", SkipGuide, "wait 0.1" };
             foreach (int c in candidates)
                 cmds.AddRange(new[] { $"click Panel_MainFront/TavernView/Tab_Recruit/List_Char/{c}", "wait 0.3",
                     "click Panel_MainFront/TavernView/Tab_Recruit/Comp_CharWindow/RecruitButton", "wait 0.5" });
             return cmds;
         }
 
-        // The right-hand menu (Escape closes an open centre view first) and Save and exit.
-        private static readonly string[] SaveAndExit =
-            { "key Escape", "wait 0.1", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit" };
-        private static readonly string[] CloseViewSaveAndExit =
-            { "key Escape", "wait 0.1", "key Escape", "wait 0.1", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit" };
-
-        private static string[] Script(IEnumerable<string> start, params IEnumerable<string>[] rest) =>
-            rest.Aggregate(start, (a, b) => a.Concat(b)).ToArray();
-
-        private static JsonNode Save(GameProcess game) => JsonNode.Parse(File.ReadAllText(game.SaveFile(0)));
-
         private static IEnumerable<JsonNode> Fighters(JsonNode save) =>
             save["FighterObjectDict"].AsObject().Select(kv => kv.Value);
-
-        // What `screen path` printed (the n-th time it was asked for).
-        private static string Screen(string output, string path, int n = 0)
-        {
-            int at = -1;
-            for (int i = 0; i <= n; i++)
-            {
-                at = output.IndexOf("> screen " + path + "\n", at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no screen of " + path + "\n" + output);
-            }
-            int end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return output.Substring(at, (end < 0 ? output.Length : end) - at);
-        }
 
         // What the game printed right after the first `command`.
         private static string After(string output, string command)
@@ -88,25 +56,15 @@ namespace Game.Tests
             return output.Substring(at, (end < 0 ? output.Length : end) - at);
         }
 
-        // The quoted text of the first line after `from` that names `field`.
-        private static string TextAfter(string screen, string from, string field)
-        {
-            int at = screen.IndexOf(from, StringComparison.Ordinal);
-            Assert.True(at >= 0, "not on screen: " + from + "\n" + screen);
-            string line = screen.Substring(at).Split('\n').First(l => l.TrimStart().StartsWith(field + " "));
-            int q = line.IndexOf('"');
-            return line.Substring(q + 1, line.LastIndexOf('"') - q - 1);
-        }
-
         [Fact]
         public void Job18_BuildTheTavern_UpgradeToTheTitleCap_TooLittleWoodForTheBonfire()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(Title1, new[]
+            string output = game.Run(Commands(Title1, new[]
             {
                 "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 0.5",
                 "screen Window_Upgrade_Wood",
-                "click Window_Upgrade_Wood/Btn_Confirm", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1",
+                "click Window_Upgrade_Wood/Btn_Confirm", "wait 3", SkipGuide, "wait 0.1",
                 "screen Panel_Main/Panel_Camp/Btn_Tavern",
                 "screen Panel_MainFront/TavernView/Btn_Upgrade/Text_Level",
                 "click Panel_MainFront/TavernView/Btn_Upgrade", "wait 0.5",
@@ -140,7 +98,7 @@ namespace Game.Tests
             Assert.Contains("Btn_Confirm GButton \"Confirm\" grayed", bonfire);
             Assert.Contains("\"Lv.0\"", Screen(output, Bonfire + "Btn_Upgrade/Text_Level"));
 
-            var save = Save(game);
+            var save = game.Save(0);
             Assert.Equal(1, (int)save["playerData"]["BuildingLevels"]["Tavern"]);
             Assert.Equal(0, (int)save["playerData"]["BuildingLevels"]["BoneFire"]);
             // 40 wood: 10 to build, 30 to upgrade (an item at 0 leaves the save); gold 3000 less 300.
@@ -153,17 +111,17 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             // Debug: gold, materials, all stages cleared (title 3, every building at level 3).
-            game.Run(Script(new[] { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1",
-                "click Panel_Debug/List/0", "click Panel_Debug/List/4", "click Panel_Debug/List/9", "key F2", "wait 3",
-                "click Panel_MainFront/Btn_Skip", "wait 0.1" }, SaveAndExit));
+            game.Run(Commands(new[] { StartGame, "wait 1", ToggleDebugMenu, "wait 0.1",
+                DebugItem(0), DebugItem(4), DebugItem(9), ToggleDebugMenu, "wait 3",
+                SkipGuide, "wait 0.1" }, SaveAndExit));
             // Title 4 would raise the tavern's cap to 4.
-            var save = Save(game);
+            var save = game.Save(0);
             save["playerData"]["BuildingMaxLevels"]["Tavern"] = 4;
-            File.WriteAllText(game.SaveFile(0), save.ToJsonString());
+            game.WriteSave(0, save);
 
             string[] upgrade =
             {
-                "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "click Panel_MainFront/Btn_Skip", "wait 0.1",
+                StartGame, "wait 1", SkipGuide, "wait 0.1",
                 "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 0.5",
                 "screen Panel_MainFront/TavernView/Btn_Upgrade",
                 "click Panel_MainFront/TavernView/Btn_Upgrade", "wait 0.5",
@@ -177,14 +135,14 @@ namespace Game.Tests
             Assert.Contains("\"Lv.3\"", atCap);
             Assert.Contains("error: nothing at Window_Upgrade_Wood", Screen(demo, "Window_Upgrade_Wood"));
 
-            string full = game.RunFullGame("", Script(upgrade, CloseViewSaveAndExit));
+            string full = game.RunFullGame("", Commands(upgrade, CloseViewSaveAndExit));
             Assert.Contains("{CanUpgrade=Yes, Max=No}", Screen(full, "Panel_MainFront/TavernView/Btn_Upgrade"));
             string window = Screen(full, "Window_Upgrade_Wood");
             Assert.Equal("/480", TextAfter(window, "Icon_Wood", "Text_Need"));
             Assert.Equal("/2", TextAfter(window, "Icon_MagicCrystal", "Text_Need"));
             Assert.Contains("\"Lv.4\"", Screen(full, "Panel_MainFront/TavernView/Btn_Upgrade/Text_Level"));
 
-            save = Save(game);
+            save = game.Save(0);
             Assert.Equal(4, (int)save["playerData"]["BuildingLevels"]["Tavern"]);
             Assert.Equal(999 - 480, (double)save["MaterialObjects"]["5"]);
         }
@@ -193,7 +151,7 @@ namespace Game.Tests
         public void Job19_TheBonfireHub_OpensOnEachOfItsFourTabs()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(Title1, new[]
+            string output = game.Run(Commands(Title1, new[]
             {
                 "click " + Bonfire + "closeButton", "wait 0.2",
                 "click " + Bonfire + "Btn_Hint",
@@ -232,11 +190,11 @@ namespace Game.Tests
         public void Job20_ExploreRewards_AreClaimedInTheCamp()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(new[]
+            string output = game.Run(Commands(new[]
             {
-                "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1",
-                "click Panel_Debug/List/9", "click Panel_Debug/List/12", "key F2", "wait 3",
-                "click Panel_MainFront/Btn_Skip", "wait 0.1",
+                StartGame, "wait 1", ToggleDebugMenu, "wait 0.1",
+                DebugItem(9), DebugItem(12), ToggleDebugMenu, "wait 3",
+                SkipGuide, "wait 0.1",
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
                 "click " + Bonfire + "Btn_TabTeam", "wait 0.2",
                 "click " + Members + "0", "wait 0.2", "click " + Team + "ListMember/0", "wait 0.2",
@@ -263,7 +221,7 @@ namespace Game.Tests
             Assert.Contains("HasExploreReward=0", camp);
             Assert.DoesNotContain("Btn_ClaimExplore", camp);
 
-            var save = Save(game);
+            var save = game.Save(0);
             var info = save["ExploreDeployInfos"].AsArray().Single();
             Assert.Equal(0, (double)info["AccumulatedGold"]);
             Assert.True((double)save["playerData"]["GoldCurrency"] >= after);
@@ -275,14 +233,14 @@ namespace Game.Tests
             var game = new GameProcess();
             // Debug: materials (wines among them), every building at level 3. The tavern serves the first
             // wine from the next day on.
-            var cmds = new List<string> { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1",
-                "click Panel_Debug/List/4", "click Panel_Debug/List/9", "key F2", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1",
+            var cmds = new List<string> { StartGame, "wait 1", ToggleDebugMenu, "wait 0.1",
+                DebugItem(4), DebugItem(9), ToggleDebugMenu, "wait 3", SkipGuide, "wait 0.1",
                 "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 0.5",
                 "click Panel_MainFront/TavernView/Tab_Recruit/List_Wine/1", "wait 0.1",
                 "click Panel_MainFront/TavernView/Btn_Close", "wait 610" };
             for (int i = 0; i < 60; i++)
                 cmds.AddRange(new[] { "wait 2", "screen Panel_Main/Panel_Camp" });
-            string output = game.Run(Script(cmds, SaveAndExit));
+            string output = game.Run(Commands(cmds, SaveAndExit));
 
             // Each pop shows what a passenger paid: 0 at an empty board, the blacksmith's gear, and the
             // wine, 100 gold at a level-3 tavern (x1.6).
@@ -292,7 +250,7 @@ namespace Game.Tests
             Assert.Contains(0, costs);
             Assert.Contains(160, costs);
             Assert.Contains(costs, c => c > 0 && c != 160);
-            var save = Save(game);
+            var save = game.Save(0);
             Assert.True((double)save["playerData"]["GoldCurrency"] >= 160);
             Assert.True((bool)save["TavernActiveWines"][1]);
         }
@@ -301,13 +259,13 @@ namespace Game.Tests
         public void Job22_LevelUp_OnceAndTenTimes_UpToTheBonfireCap()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(Title1, BuildTavernAndRecruit(2), new[]
+            string output = game.Run(Commands(Title1, BuildTavernAndRecruit(2), new[]
             {
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
                 // No experience yet.
                 "click " + CharBase + "Button_LevelUp", "wait 0.2",
                 "screen " + CharBase + "TextLv",
-                "key F2", "wait 0.1", "click Panel_Debug/List/1", "key F2", "wait 0.1",
+                ToggleDebugMenu, "wait 0.1", DebugItem(1), ToggleDebugMenu, "wait 0.1",
                 "click " + CharBase + "Button_LevelUp", "wait 0.2",
                 "screen " + CharBase + "TextLv",
                 "click " + CharBase + "Button_LevelUp10", "wait 0.2",
@@ -325,7 +283,7 @@ namespace Game.Tests
             Assert.Contains("\"Lv.20/20\"", Screen(output, CharBase + "TextLv", 3));
             Assert.Equal("20", TextAfter(Screen(output, Bonfire + "Tab_Character/CharListComp/CharList"), "Char_ListItem", "Level"));
 
-            var warrior = Fighters(Save(game)).Single();
+            var warrior = Fighters(game.Save(0)).Single();
             Assert.Equal((int)CharacterTypes.Warrior, (int)warrior["Type"]);
             Assert.Equal(20, (int)warrior["Level"]);
         }
@@ -334,7 +292,7 @@ namespace Game.Tests
         public void Job23_Rename_Favourite_AndDismissAFighter()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(Title1, BuildTavernAndRecruit(2, 0), new[]
+            string output = game.Run(Commands(Title1, BuildTavernAndRecruit(2, 0), new[]
             {
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
                 "click " + CharBase + "Button_ChangeName",
@@ -357,7 +315,7 @@ namespace Game.Tests
             Assert.Contains("CharList GList items=1", after);
             Assert.Contains("Icon_Warrior", after);
 
-            var bob = Fighters(Save(game)).Single();
+            var bob = Fighters(game.Save(0)).Single();
             Assert.Equal("Bob", (string)bob["Name"]);
             Assert.True((bool)bob["Favorite"]);
         }
@@ -367,7 +325,7 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             const string bag = CharBase + "BagWindow/ItemList/";
-            string output = game.Run(Script(Title2(), BuildTavernAndRecruit(2), new[]
+            string output = game.Run(Commands(Title2, BuildTavernAndRecruit(2), new[]
             {
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
                 "screen " + CharBase + "TextPoint",
@@ -402,7 +360,7 @@ namespace Game.Tests
             Assert.Contains("ItemList GList items=2", Screen(output, CharBase + "BagWindow/ItemList"));
             Assert.Contains("ItemList GList items=0", Screen(output, CharBase + "BagWindow/ItemList", 1));
 
-            var swords = Save(game)["EquipmentObjects"].AsArray();
+            var swords = game.Save(0)["EquipmentObjects"].AsArray();
             Assert.Equal(2, swords.Count);
             Assert.All(swords, s => Assert.Null(s["CurrentEquipFighterId"]?.GetValue<string>()));
             Assert.Single(swords, s => (bool)s["IsLock"]);
@@ -413,10 +371,10 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             const string talent = "Window_TalentUpgrade/";
-            string output = game.Run(Script(Title2(), BuildTavernAndRecruit(2), new[]
+            string output = game.Run(Commands(Title2, BuildTavernAndRecruit(2), new[]
             {
                 // Debug: one fighter of every class, level 250 with S talents.
-                "key F2", "wait 0.1", "click Panel_Debug/List/12", "key F2", "wait 0.1",
+                ToggleDebugMenu, "wait 0.1", DebugItem(12), ToggleDebugMenu, "wait 0.1",
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
                 // Warriors only: the recruit (level 1) comes first.
                 "click " + Bonfire + "Tab_Character/CharListComp/List_Filter/1", "wait 0.2",
@@ -455,16 +413,16 @@ namespace Game.Tests
             Assert.Contains("List_Character GList items=" + (count - given), Screen(output, talent + "List_Character", 1));
 
             int added = int.Parse(output.Split("Added ")[1].Split(' ')[0]);
-            Assert.Equal(1 + added - given, Fighters(Save(game)).Count());
+            Assert.Equal(1 + added - given, Fighters(game.Save(0)).Count());
         }
 
         [Fact]
         public void Job26_BuildATeam_KickAMember_AndTheCostLimitHolds()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(Title1, BuildTavernAndRecruit(2), new[]
+            string output = game.Run(Commands(Title1, BuildTavernAndRecruit(2), new[]
             {
-                "key F2", "wait 0.1", "click Panel_Debug/List/12", "key F2", "wait 0.1",
+                ToggleDebugMenu, "wait 0.1", DebugItem(12), ToggleDebugMenu, "wait 0.1",
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
                 "click " + Bonfire + "Btn_TabTeam", "wait 0.2",
                 // Strongest first: three rank-5 fighters of cost 8 against a limit of 20.
@@ -487,7 +445,7 @@ namespace Game.Tests
             Assert.Equal(1, members.Split('\n').Count(l => l.Contains("State=inTeam")));
             Assert.Contains("\"8/20\"", Screen(output, Team + "TextCost", 2));
 
-            var save = Save(game);
+            var save = game.Save(0);
             var ids = save["TeamDict"]["0"]["TeamMembersId"].AsArray().Select(n => (string)n).Where(s => !string.IsNullOrEmpty(s)).ToList();
             var member = Assert.Single(ids);
             Assert.Equal(0, (int)save["FighterObjectDict"][member]["Team"]);
@@ -498,7 +456,7 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             const string bag = Bonfire + "Tab_Bag/";
-            string output = game.Run(Script(Title2(), new[]
+            string output = game.Run(Commands(Title2, new[]
             {
                 "click Panel_MainFront/Btn_QuickBag", "wait 0.3",
                 "click " + bag + "Btn_Weapon", "wait 0.2",
@@ -528,7 +486,7 @@ namespace Game.Tests
             Assert.Contains("Icon_MasterManual", rare);
 
             // The bag shows what the save holds: the two swords and 999 of the badges.
-            var save = Save(game);
+            var save = game.Save(0);
             Assert.Equal(2, save["EquipmentObjects"].AsArray().Count);
             Assert.Contains(save["MaterialObjects"].AsObject(), kv => (double)kv.Value == 999);
         }

@@ -1,12 +1,10 @@
 // Jobs 28 (quests, title rank-up, daily quests) and 29 (the tutorial guide) run through the Player, then
 // the rules they rest on: each group of task types progresses on the event its raisers send.
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using cfg.Camp;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -15,25 +13,12 @@ namespace Game.Tests
     {
         private const string Quest = "Panel_MainFront/BoneFireView/Tab_Quest/";
 
-        // The lines the game printed for the n-th "screen path", up to the next command.
-        private static string Screen(string output, string path, int n = 0)
-        {
-            int at = -1;
-            for (int i = 0; i <= n; i++)
-            {
-                at = output.IndexOf("> screen " + path + "\n", at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no screen of " + path);
-            }
-            int end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return output.Substring(at, (end < 0 ? output.Length : end) - at);
-        }
-
         [Fact]
         public void Job28_QuestsRaiseTheTitle_DailyQuestMarkedAndCancelled()
         {
             var game = new GameProcess();
-            string output = game.Run(
-                "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1",
+            string output = game.Run(Commands(
+                StartGame, "wait 1",
                 "click Panel_MainFront/Dialog_RightClick",
                 "click Panel_Main/Panel_Camp/Btn_Bonefire",
                 "click Panel_MainFront/BoneFireView/Btn_QuestTab", "wait 1",
@@ -43,7 +28,7 @@ namespace Game.Tests
                 "click " + Quest + "Btn_FinishQuest", "wait 1",
                 "screen " + Quest + "Text_Title",
                 "screen " + Quest + "Comp_UpRank",
-                "click Panel_MainFront/BoneFireView/closeButton",
+                CloseBonfire,
                 "screen Panel_Main/Panel_Camp/Btn_Tavern",
                 // A day of play brings a daily quest; open it from the quick-quest panel.
                 "wait 600",
@@ -54,8 +39,7 @@ namespace Game.Tests
                 "click " + Quest + "List_Info/1/Btn_CancelQuest", "wait 0.1",
                 "click Panel_MainFront/Window_Option/Button_Confirm", "wait 1",
                 "screen " + Quest + "List_Quest",
-                "key Escape", "wait 0.1", "key Escape", "wait 0.1",
-                "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit");
+                CloseViewSaveAndExit));
 
             Assert.Contains("\"A Fire in the Dark\"", Screen(output, Quest + "List_Quest"));
             Assert.Contains("\"Lv.1 Camp Keeper\"", Screen(output, Quest + "Text_Title"));
@@ -69,7 +53,7 @@ namespace Game.Tests
             Assert.Contains("items=1", list);
             Assert.DoesNotContain("[Daily]", list);
 
-            var save = JsonNode.Parse(File.ReadAllText(game.SaveFile(0)));
+            var save = game.Save(0);
             var player = save["playerData"];
             Assert.Equal(1, (int)player["TitleLevel"]);
             Assert.True((bool)player["QuestCompleteState"]["10000"]);
@@ -87,23 +71,21 @@ namespace Game.Tests
         [Fact]
         public void Job28_TheDemoStopsTheTitleAtThreeWithItsNotice_TheFullGameGoesOn()
         {
-            var cmds = new List<string> { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1", "click Panel_Debug/List/9" };
-            for (int i = 0; i < 80; i++)
-                cmds.AddRange(new[] { "click Panel_Debug/List/10", "wait 0.1", "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 0.3" });
-            cmds.AddRange(new[] { "key F2", "wait 0.1", "screen " + Quest + "Text_Title", "screen Panel_MainFront/Window_Notice",
-                "wait 3", "click Panel_MainFront/Btn_Skip", "key Escape", "wait 0.1", "key Escape", "wait 0.1", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit" });
+            string[] cmds = Commands(StartGame, "wait 1", ToggleDebugMenu, "wait 0.1", DebugItem(9), CompleteMainQuests(80),
+                ToggleDebugMenu, "wait 0.1", "screen " + Quest + "Text_Title", "screen Panel_MainFront/Window_Notice",
+                "wait 3", SkipGuide, CloseViewSaveAndExit);
 
             var demo = new GameProcess();
-            string output = demo.Run(cmds.ToArray());
+            string output = demo.Run(cmds);
             Assert.Contains("\"Lv.3 Town Warden\"", Screen(output, Quest + "Text_Title"));
             Assert.Contains("Thank you for playing the demo!", Screen(output, "Panel_MainFront/Window_Notice"));
-            Assert.Equal(3, (int)JsonNode.Parse(File.ReadAllText(demo.SaveFile(0)))["playerData"]["TitleLevel"]);
+            Assert.Equal(3, (int)demo.Save(0)["playerData"]["TitleLevel"]);
 
             var full = new GameProcess();
-            output = full.RunFullGame("", cmds.ToArray());
+            output = full.RunFullGame("", cmds);
             Assert.Contains("\"Lv.15 Myth\"", Screen(output, Quest + "Text_Title"));
             Assert.Contains("error: nothing at", Screen(output, "Panel_MainFront/Window_Notice"));
-            var player = JsonNode.Parse(File.ReadAllText(full.SaveFile(0)))["playerData"];
+            var player = full.Save(0)["playerData"];
             Assert.Equal(15, (int)player["TitleLevel"]);
             // Title 4's reward sets the bonfire's level, past the demo's cap.
             Assert.True((int)player["BuildingLevels"]["BoneFire"] >= 4);
@@ -114,8 +96,8 @@ namespace Game.Tests
         {
             const string Front = "Panel_MainFront/";
             var game = new GameProcess();
-            string output = game.Run(
-                "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1",
+            string output = game.Run(Commands(
+                StartGame, "wait 1",
                 // Guide 100: a dialog to click, then steps that wait for the player's clicks.
                 "screen " + Front + "Dialog_RightClick",
                 "click " + Front + "Dialog_RightClick",
@@ -126,7 +108,7 @@ namespace Game.Tests
                 "screen " + Front + "Dialog_Left",
                 "click " + Quest + "Btn_FinishQuest", "wait 1",
                 "click " + Quest + "Btn_FinishQuest", "wait 1",
-                "click " + Front + "BoneFireView/closeButton",
+                CloseBonfire,
                 "click Panel_Main/Panel_Camp/Btn_Tavern",
                 "click Window_Upgrade_Wood/Btn_Confirm", "wait 1",
                 // Guide 500 comes with the recruiting quest.
@@ -134,14 +116,14 @@ namespace Game.Tests
                 "click " + Quest + "Btn_FinishQuest", "wait 1",
                 "screen " + Front + "Dialog_RightClick",
                 "click " + Front + "Dialog_RightClick",
-                "click " + Front + "BoneFireView/closeButton",
+                CloseBonfire,
                 "click Panel_Main/Panel_Camp/Btn_Tavern",
                 "click " + Front + "TavernView/Tab_Recruit/Comp_CharWindow/RecruitButton",
                 "click " + Front + "TavernView/Btn_Close", "wait 1",
                 // The team quest's camp dialog, then guide 400: a team slot, then a fighter for it.
                 "click " + Front + "Comp_QuickQuest/Btn_Quest1", "wait 1",
                 "click " + Quest + "Btn_FinishQuest", "wait 1",
-                "click " + Front + "BoneFireView/closeButton", "wait 3",
+                CloseBonfire, "wait 3",
                 "click " + Front + "Panel_Camp_Front/Comp_CampDialog", "wait 3",
                 "click " + Front + "Panel_Camp_Front/Comp_CampDialog", "wait 1",
                 "click Panel_Main/Panel_Camp/Btn_Bonefire",
@@ -154,18 +136,16 @@ namespace Game.Tests
                 "click " + Front + "Comp_QuickQuest/Btn_Quest1", "wait 1",
                 "click " + Quest + "Btn_FinishQuest", "wait 1",
                 "click " + Front + "Dialog_RightClick",
-                "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Map", "wait 1",
+                OpenMap, "wait 1",
                 "screen " + Front + "Dialog_Right",
-                "click " + Front + "Panel_Map/Comp_Container/Comp_Map/Btn_Location0", "wait 1",
-                "click " + Front + "StageView/List_OwnTeam/0/Btn_Selected",
-                "click " + Front + "StageView/Btn_StartBattle", "wait 1",
+                Location(0), "wait 1",
+                StartBattle(0), "wait 1",
                 "screen " + Front + "Dialog_UpClick",
                 "click " + Front + "Dialog_UpClick", "wait 4",
                 "screen " + Front + "Dialog_UpClick",
-                "click " + Front + "Btn_Skip", "wait 1",
+                SkipGuide, "wait 1",
                 "screen " + Front + "Dialog_UpClick",
-                "key Escape", "wait 0.1",
-                "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit");
+                SaveAndExit));
 
             Assert.Contains("Welcome, commander!", Screen(output, Front + "Dialog_RightClick"));
             Assert.Contains("Click the bonfire", Screen(output, Front + "Dialog_Up"));
@@ -179,7 +159,7 @@ namespace Game.Tests
             Assert.Contains("The battle is paused", Screen(output, Front + "Dialog_UpClick", 1));
             Assert.Contains("error: nothing at", Screen(output, Front + "Dialog_UpClick", 2));
 
-            var player = JsonNode.Parse(File.ReadAllText(game.SaveFile(0)))["playerData"];
+            var player = game.Save(0)["playerData"];
             Assert.False((bool)player["IsFirstEnterBattle"]);
             Assert.True((bool)player["QuestCompleteState"]["10004"]);
         }

@@ -6,46 +6,23 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Steamworks;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     public class SettingsTests
     {
-        private const string Start = "click Panel_MainFront/Panel_Start/Btn_Start";
         private const string OpenSettings = "click Panel_MainFront/Panel_Start/Btn_Setting";
         private const string Setting = "Panel_MainFront/SettingView/SettingComp/";
         private const string Reward = "Panel_MainFront/Comp_OnlineReward/";
-        private const string SkipGuide = "click Panel_MainFront/Btn_Skip";
-        private const string Debug = "click Panel_Debug/List/";   // 9 clear all stages, 10 complete the main quest, 12 add every class
-        private const string Map = "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Map";
-        private const string Location = "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Btn_Location";
-        private const string Stage = "Panel_MainFront/StageView/";
-        private const string Team = "click Panel_MainFront/BoneFireView/Tab_Team/";
-        private static readonly string[] SaveAndExit = { "key Escape", "wait 0.1", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit" };
-
-        // The lines the game printed for the n-th "screen path", up to the next command.
-        private static string Screen(string output, string path, int n = 0)
-        {
-            output = output.Replace("\r", "");
-            int at = -1;
-            for (int i = 0; i <= n; i++)
-            {
-                at = output.IndexOf("> screen " + path + "\n", at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no screen of " + path);
-            }
-            int end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return output.Substring(at, (end < 0 ? output.Length : end) - at);
-        }
 
         private static string Prefs(GameProcess game) => File.ReadAllText(Path.Combine(game.DataPath, "PlayerPrefs.json")).Replace(" ", "").Replace("\n", "").Replace("\r", "");
 
-        private static JsonNode Save(GameProcess game) => JsonNode.Parse(File.ReadAllText(game.SaveFile(0)));
-
         private static void EditSave(GameProcess game, Action<JsonNode> edit)
         {
-            var save = Save(game);
+            var save = game.Save(0);
             edit(save["playerData"]);
-            File.WriteAllText(game.SaveFile(0), save.ToJsonString());
+            game.WriteSave(0, save);
         }
 
         [Fact]
@@ -122,7 +99,7 @@ namespace Game.Tests
             var game = new GameProcess();
             string output = game.RunFullGame("--dlc 5083510", OpenSettings, "screen " + Setting + "Btn_Season",
                 "set " + Setting + "Btn_Season/Combo Summer", "click Panel_MainFront/SettingView/Btn_Close",
-                Start, "wait 1", "screen Panel_Main/Panel_Camp");
+                StartGame, "wait 1", "screen Panel_Main/Panel_Camp");
             Assert.Contains("[DlcManager] TryLatchAll: SupportPack = true", output);
             Assert.Contains("Combo GComboBox \"Auto (by date)\"", Screen(output, Setting + "Btn_Season"));
             Assert.Contains("Panel_Camp GComponent {Season=Summer", Screen(output, "Panel_Main/Panel_Camp"));
@@ -150,7 +127,7 @@ namespace Game.Tests
         public void Job11_AlwaysOnTopMinimiseAndDragFromTheMainScreen()
         {
             var game = new GameProcess();
-            string output = game.Run(Start, "wait 1",
+            string output = game.Run(StartGame, "wait 1",
                 "click Panel_MainFront/Btn_AlwaysTop", "click Panel_MainFront/Btn_HideApp", "click Panel_MainFront/Btn_Move",
                 "screen Panel_MainFront/Btn_AlwaysTop", "wait 4", SkipGuide,
                 "key Escape", "wait 0.1", "click Panel_MainFront/Comp_RightOption/Btn_Setting", "screen " + Setting + "Toggle_AlwaysTop");
@@ -166,8 +143,8 @@ namespace Game.Tests
         public void Job12_TheWindowCallsFailAtUser32_AndTheGameGoesOn()
         {
             string output = new GameProcess().Run(
-                "click Panel_MainFront/Panel_Start/Btn_Setting", "click " + Setting + "Btn_Reset/Btn_ResetWindow",
-                "click Panel_MainFront/SettingView/Btn_Close", Start, "wait 2", "screen Panel_Main/Panel_Camp/Btn_Bonefire");
+                OpenSettings, "click " + Setting + "Btn_Reset/Btn_ResetWindow",
+                "click Panel_MainFront/SettingView/Btn_Close", StartGame, "wait 2", "screen Panel_Main/Panel_Camp/Btn_Bonefire");
             // At boot (the orientation change) and on "reset window" the transparency reaches user32 and is logged.
             int boot = output.IndexOf("DllNotFoundException", StringComparison.Ordinal);
             Assert.True(boot >= 0 && boot < output.IndexOf("> click", StringComparison.Ordinal));
@@ -177,27 +154,20 @@ namespace Game.Tests
         }
 
         /// <summary>Two teams (debug: every class and stage), fighting stages 1 and 4 as show teams 0 and 1.</summary>
-        private static readonly string[] TwoTeamsFighting =
-        {
-            Start, "wait 4", SkipGuide, "key F2", Debug + "12", Debug + "9", "key F2", "wait 1",
-            Map, "wait 1", Location + "0", "wait 1", "click " + Stage + "Btn_EditTeam", "wait 0.5",
-            Team + "TeamMemberComp/CharList/0", Team + "TeamEditComp/ListMember/0",
-            Team + "TeamEditComp/ListTeam/1", Team + "TeamMemberComp/CharList/5", Team + "TeamEditComp/ListMember/0",
-            "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
-            Map, "wait 1", Location + "0", "wait 1", "click " + Stage + "Btn_ShowTeam0",
-            "click " + Stage + "List_OwnTeam/0/Btn_Selected", "click " + Stage + "Btn_StartBattle", "wait 2",
-            Map, "wait 1", Location + "3", "wait 1", "click " + Stage + "Btn_ShowTeam1",
-            "click " + Stage + "List_OwnTeam/1/Btn_Selected", "click " + Stage + "Btn_StartBattle", "wait 4", SkipGuide, "wait 1",
-        };
+        private static readonly string[] TwoTeamsFighting = Commands(
+            StartGame, "wait 4", SkipGuide, ToggleDebugMenu, DebugItem(12), DebugItem(9), ToggleDebugMenu, "wait 1",
+            OpenStage(0), "click " + StageViewPath + "Btn_EditTeam", "wait 0.5",
+            PutInTeam(0, 0), SelectTeam(1), PutInTeam(5, 0),
+            CloseBonfire, "wait 0.5",
+            OpenStage(0), "click " + StageViewPath + "Btn_ShowTeam0", StartBattle(0), "wait 2",
+            OpenStage(3), "click " + StageViewPath + "Btn_ShowTeam1", StartBattle(1), "wait 4", SkipGuide, "wait 1");
 
         [Fact]
         public void Job13_ExtendStacksTheFightingTeams_CollapseShowsOne()
         {
-            string output = new GameProcess().Run(TwoTeamsFighting.Concat(new[]
-            {
+            string output = new GameProcess().Run(Commands(TwoTeamsFighting,
                 "click Panel_MainFront/Btn_Extend", "wait 0.5", "screen Panel_MainFront/Panel_BattleContainer",
-                "click Panel_MainFront/Btn_Collapes", "wait 0.5", "screen Panel_MainFront/Panel_BattleContainer",
-            }).ToArray());
+                "click Panel_MainFront/Btn_Collapes", "wait 0.5", "screen Panel_MainFront/Panel_BattleContainer"));
             string extended = Screen(output, "Panel_MainFront/Panel_BattleContainer");
             Assert.Contains("Panel_BattleContainer GComponent {Extend=Extended", extended);
             Assert.Contains("Panel_Battle1 GComponent", extended);
@@ -211,12 +181,10 @@ namespace Game.Tests
         public void Job14_PickingATeamTabShowsItsBattle()
         {
             const string Container = "Panel_MainFront/Panel_BattleContainer";
-            string output = new GameProcess().Run(TwoTeamsFighting.Concat(new[]
-            {
+            string output = new GameProcess().Run(Commands(TwoTeamsFighting,
                 "click " + Container + "/List_ShowTeamBtn/0", "wait 0.5", "screen " + Container,
                 "click " + Container + "/List_ShowTeamBtn/1", "wait 0.5", "screen " + Container,
-                "click " + Container + "/List_ShowTeamBtn/2",
-            }).ToArray());
+                "click " + Container + "/List_ShowTeamBtn/2"));
             string first = Screen(output, Container);
             Assert.Contains("{Extend=Normal, ShowTeam=0}", first);
             Assert.Contains("  Panel_Battle1 GComponent", first);
@@ -250,23 +218,21 @@ namespace Game.Tests
         {
             // The first guardian beaten (debug: stage 1's boss) brings the reminder in the demo.
             var game = new GameProcess();
-            string[] beatFirstBoss = { "key F2", "wait 0.1", "set Panel_Debug/Input_Index 1", "wait 0.1", Debug + "7", "key F2", "wait 1" };
-            string output = game.Run(new[] { Start, "wait 1" }.Concat(beatFirstBoss).Concat(new[]
-            {
+            string[] beatFirstBoss = { ToggleDebugMenu, "wait 0.1", "set Panel_Debug/Input_Index 1", "wait 0.1", DebugItem(7), ToggleDebugMenu, "wait 1" };
+            string output = game.Run(Commands(StartGame, "wait 1", beatFirstBoss,
                 "screen Panel_MainFront", "click Panel_MainFront/Window_WishList/Btn_WishList", "wait 0.5",
-                "screen Panel_MainFront", "wait 3", SkipGuide,
-            }).Concat(SaveAndExit).ToArray());
+                "screen Panel_MainFront", "wait 3", SkipGuide, SaveAndExit));
             Assert.Contains("  Window_WishList GComponent", Screen(output, "Panel_MainFront"));
             Assert.Contains("OpenURL: https://store.steampowered.com/app/", output);
             string after = Screen(output, "Panel_MainFront", 1);
             Assert.DoesNotContain("Window_WishList", after);
             Assert.Contains("Text_Exp GTextField \"10.0K\"", after);
             Assert.Contains("\"HasWishList\":{\"type\":\"int\",\"value\":1}", Prefs(game));
-            Assert.Equal(10000, (double)Save(game)["playerData"]["ExperienceCurrency"]);
+            Assert.Equal(10000, (double)game.Save(0)["playerData"]["ExperienceCurrency"]);
 
             // A new game on the same machine: the guardian beaten again brings no reminder.
             File.Delete(game.SaveFile(0));
-            output = game.Run(new[] { Start, "wait 1" }.Concat(beatFirstBoss).Concat(new[] { "screen Panel_MainFront" }).ToArray());
+            output = game.Run(Commands(StartGame, "wait 1", beatFirstBoss, "screen Panel_MainFront"));
             Assert.DoesNotContain("Window_WishList", Screen(output, "Panel_MainFront"));
         }
 
@@ -274,12 +240,10 @@ namespace Game.Tests
         public void Job17_TheDemoEndNoticeWhenTheLastDemoQuestEnds()
         {
             // Every stage and main quest through the debug menu (the quest tab open, so titles rise) up to quest 10360.
-            var cmds = new System.Collections.Generic.List<string> { Start, "wait 1", "key F2", "wait 0.1", Debug + "9" };
-            for (int i = 0; i < 80; i++)
-                cmds.AddRange(new[] { Debug + "10", "wait 0.1", "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 0.3" });
-            cmds.AddRange(new[] { "key F2", "wait 0.1", "screen Panel_MainFront/Window_Notice",
-                "click Panel_MainFront/Window_Notice/Btn_WishList", "click Panel_MainFront/Window_Notice/btn_close", "wait 0.5", "screen Panel_MainFront" });
-            string output = new GameProcess().Run(cmds.ToArray());
+            string output = new GameProcess().Run(Commands(
+                StartGame, "wait 1", ToggleDebugMenu, "wait 0.1", DebugItem(9), CompleteMainQuests(80),
+                ToggleDebugMenu, "wait 0.1", "screen Panel_MainFront/Window_Notice",
+                "click Panel_MainFront/Window_Notice/Btn_WishList", "click Panel_MainFront/Window_Notice/btn_close", "wait 0.5", "screen Panel_MainFront"));
             string notice = Screen(output, "Panel_MainFront/Window_Notice");
             Assert.Contains("Window_Notice GComponent {Status=DemoEnd}", notice);
             Assert.Contains("Text_DemoEnd GTextField \"Thank you for playing the demo!\"", notice);
@@ -291,7 +255,7 @@ namespace Game.Tests
         public void Job53_OnlineAndDailyRewardsAreClaimedWhenTheirTimeIsPlayed_AndTheDayResets()
         {
             var game = new GameProcess();
-            game.Run(new[] { Start, "wait 4", SkipGuide }.Concat(SaveAndExit).ToArray());
+            game.Run(Commands(StartGame, "wait 4", SkipGuide, SaveAndExit));
             // Five minutes online and ten today, as kept in the save (the timers run on the clock).
             int today = OnlineRewardManager.GetBeijingDay(DateTime.Now);
             EditSave(game, p =>
@@ -301,7 +265,7 @@ namespace Game.Tests
                 p["DailyRewardLastClaimBeijingDay"] = today;
             });
 
-            string output = game.Run(Start, "wait 1.5", "screen " + Reward + "Comp_CurItem",
+            string output = game.Run(StartGame, "wait 1.5", "screen " + Reward + "Comp_CurItem",
                 "click " + Reward + "Comp_CurItem", "screen Panel_MainFront/Comp_CommonReward", "click Panel_MainFront/Comp_CommonReward",
                 "wait 1.5", "screen " + Reward + "Comp_CurItem",
                 "click " + Reward + "n169", "wait 1.5", "screen " + Reward + "Comp_CurItem",
@@ -316,7 +280,7 @@ namespace Game.Tests
             Assert.Contains("title GTextField \"10:00/30:00\"", Screen(output, Reward + "Comp_CurItem", 3));
             Assert.Contains("\"1.5K\"", Screen(output, "Panel_MainFront/Text_Gold"));
             Assert.DoesNotContain("KeyNotFoundException", output);   // the daily list shows its equipment reward
-            var player = Save(game)["playerData"];   // each claim saves
+            var player = game.Save(0)["playerData"];   // each claim saves
             Assert.Equal(new[] { 1 }, player["OnlineRewardClaimedIds"].AsArray().Select(n => (int)n));
             Assert.Equal(new[] { 1 }, player["DailyRewardClaimedIds"].AsArray().Select(n => (int)n));
             Assert.True((double)player["OnlineRewardAccumulatedSeconds"] >= 300);
@@ -324,8 +288,8 @@ namespace Game.Tests
             // A later Beijing day: from 04:00 the daily rewards start again (the online ones stay claimed).
             EditSave(game, p => p["DailyRewardLastClaimBeijingDay"] = OnlineRewardManager.GetBeijingDay(DateTime.Now.AddDays(-1)));
             bool resets = OnlineRewardManager.GetBeijingHour(DateTime.Now) >= 4;
-            output = game.Run(Start, "wait 1.5", "click " + Reward + "n169", "wait 1.5", "screen " + Reward + "Comp_CurItem");
-            player = Save(game)["playerData"];
+            output = game.Run(StartGame, "wait 1.5", "click " + Reward + "n169", "wait 1.5", "screen " + Reward + "Comp_CurItem");
+            player = game.Save(0)["playerData"];
             Assert.Equal(resets ? 0 : 1, player["DailyRewardClaimedIds"].AsArray().Count);
             Assert.Equal(resets ? "\"0:00/10:00\"" : "\"10:00/30:00\"", Screen(output, Reward + "Comp_CurItem").Split("title GTextField ")[1].Split('\n')[0]);
             Assert.Equal(new[] { 1 }, player["OnlineRewardClaimedIds"].AsArray().Select(n => (int)n));
@@ -335,44 +299,36 @@ namespace Game.Tests
         public void Job54_AnAchievementIsUnlockedOnSteamWhenPlayReachesIt()
         {
             // Quests 10000-10004 through the debug menu; the player clears stage 1 and finishes "First Blood" (10005).
-            var cmds = new System.Collections.Generic.List<string> { Start, "wait 4", SkipGuide, "key F2", "wait 0.1", Debug + "12" };
-            for (int i = 0; i < 5; i++)
-                cmds.AddRange(new[] { Debug + "10", "wait 0.1", "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 0.3" });
-            cmds.AddRange(new[]
-            {
-                "key F2", "click Panel_MainFront/BoneFireView/closeButton", "wait 0.2",
-                Map, "wait 1", Location + "0", "wait 1", "click " + Stage + "Btn_EditTeam",
-                Team + "TeamMemberComp/CharList/0", Team + "TeamEditComp/ListMember/0",
-                Team + "TeamMemberComp/CharList/1", Team + "TeamEditComp/ListMember/1",
-                "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
-                Map, "wait 1", Location + "0", "wait 1",
-                "click " + Stage + "List_OwnTeam/0/Btn_Selected", "click " + Stage + "Btn_StartBattle", "wait 4", SkipGuide, "wait 40",
-                "click Panel_MainFront/n67", "wait 1", "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 1",
+            string[] cmds = Commands(
+                StartGame, "wait 4", SkipGuide, ToggleDebugMenu, "wait 0.1", DebugItem(12), CompleteMainQuests(5),
+                ToggleDebugMenu, CloseBonfire, "wait 0.2",
+                OpenStage(0), "click " + StageViewPath + "Btn_EditTeam", PutInTeam(0, 0), PutInTeam(1, 1), CloseBonfire, "wait 0.5",
+                OpenStage(0), StartBattle(0), "wait 4", SkipGuide, "wait 40",
+                "click Panel_MainFront/n67", "wait 1", OpenQuests, "wait 1",
                 "screen Panel_MainFront/BoneFireView/Tab_Quest/List_Quest",
                 "click Panel_MainFront/BoneFireView/Tab_Quest/Btn_FinishQuest", "wait 1",
-                "click Panel_MainFront/BoneFireView/closeButton",
-            });
-            cmds.AddRange(SaveAndExit);
+                CloseBonfire,
+                SaveAndExit);
 
             var full = new GameProcess();
-            string output = full.RunFullGame("", cmds.ToArray());
+            string output = full.RunFullGame("", cmds);
             Assert.Contains("[SteamManager] SteamAPI initialized successfully.", output);
             Assert.Contains("Text_Title GTextField \"First Blood\"", Screen(output, "Panel_MainFront/BoneFireView/Tab_Quest/List_Quest"));
             // Set and stored by the stand-in client (the line is written only when both succeed): nothing pending.
             Assert.Contains("[SteamManager] Achievement unlocked: ARH_START", output);
-            var player = Save(full)["playerData"];
+            var player = full.Save(0)["playerData"];
             Assert.True((bool)player["QuestCompleteState"]["10005"]);
             Assert.Empty(player["PendingAchievementIds"].AsArray());
 
             // The demo makes no Steam calls.
-            Assert.DoesNotContain("Achievement unlocked", new GameProcess().Run(cmds.ToArray()));
+            Assert.DoesNotContain("Achievement unlocked", new GameProcess().Run(cmds));
         }
 
         [Fact]
         public void Job56_CrashLogsAreWrittenOnAnErrorAndOnQuitting()
         {
             var game = new GameProcess();
-            game.Run(Start, "wait 1", "quit");
+            game.Run(StartGame, "wait 1", "quit");
             string logs = Path.Combine(game.DataPath, "CrashLogs");
             Assert.True(File.Exists(Path.Combine(logs, "manager_started.txt")));
             Assert.True(File.Exists(Path.Combine(logs, "last_state.log")));

@@ -2,12 +2,11 @@
 // the Player, then the ShopManager rules they rest on.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using cfg.Camp;
 using FairyGUI;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -18,47 +17,14 @@ namespace Game.Tests
 
         // A new game brought to title 2 with the debug menu (followers, materials, main quests; the quest
         // tab promotes), the tutorial skipped, then the shop built through its upgrade window: it opens.
-        private static List<string> NewGameWithShop()
-        {
-            var cmds = new List<string> { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1", "key F2", "wait 0.1",
-                "click Panel_Debug/List/2", "click Panel_Debug/List/4" };
-            for (int i = 0; i < 12; i++)
-                cmds.AddRange(new[] { "click Panel_Debug/List/10", "wait 0.1", "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 0.3" });
-            cmds.AddRange(new[] { "key F2", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1",
-                "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5", "click Window_Upgrade_Wood/Btn_Confirm", "wait 0.5" });
-            return cmds;
-        }
-
-        private static readonly string[] SaveAndExit =
-            { "key Escape", "wait 0.1", "key Escape", "wait 0.1", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit" };
-
-        private static string[] Script(List<string> start, params string[] rest) => start.Concat(rest).Concat(SaveAndExit).ToArray();
-
-        private static JsonNode Save(GameProcess game) => JsonNode.Parse(File.ReadAllText(game.SaveFile(0)));
-
-        // The text of the first line after `from` that names `field` ("field GTextField \"text\"").
-        private static string TextAfter(string output, string from, string field)
-        {
-            int at = output.IndexOf(from, StringComparison.Ordinal);
-            Assert.True(at >= 0, "not on screen: " + from);
-            string line = output.Substring(at).Split('\n').First(l => l.TrimStart().StartsWith(field + " "));
-            int q = line.IndexOf('"');
-            return line.Substring(q + 1, line.LastIndexOf('"') - q - 1);
-        }
-
-        private static string Screen(string output, string path)
-        {
-            int at = output.IndexOf("> screen " + path + "\n", StringComparison.Ordinal);
-            Assert.True(at >= 0, "no screen of " + path);
-            int end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return output.Substring(at, (end < 0 ? output.Length : end) - at);
-        }
+        private static readonly string[] NewGameWithShop = Commands(TitleTwo(2, 4),
+            "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5", "click Window_Upgrade_Wood/Btn_Confirm", "wait 0.5");
 
         [Fact]
         public void Job39_CartRefreshAndAutoBuy_NotEnoughGoldKeepsTheCart()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(NewGameWithShop(),
+            string output = game.Run(Commands(NewGameWithShop,
                 "click Panel_MainFront/ShopView/Btn_TabSell", "wait 0.1",
                 "screen " + Sell + "SellItemList",
                 "click Panel_MainFront/ShopView/Btn_TabBuy", "wait 0.1",
@@ -86,7 +52,7 @@ namespace Game.Tests
                 "click " + Buy + "Btn_AutoReset",
                 "screen " + Buy + "List_AutoBuy",
                 "click " + Buy + "List_AutoBuy/1", "click " + Buy + "Btn_AutoConfirm",
-                "screen " + Buy + "Btn_TabShop"));
+                "screen " + Buy + "Btn_TabShop", CloseViewSaveAndExit));
 
             double woodBefore = double.Parse(TextAfter(Screen(output, Sell + "SellItemList"), "Icon_Wood", "TextCount"));
             Assert.Equal("20.0K", TextAfter(Screen(output, Buy + "Text_RefreshPrice"), "Text_RefreshPrice", "Text_RefreshPrice"));
@@ -116,7 +82,7 @@ namespace Game.Tests
             Assert.DoesNotContain("inCart=1", Screen(output, Buy + "List_AutoBuy"));
             Assert.Contains("selected", Screen(output, Buy + "Btn_TabShop"));
 
-            var save = Save(game);
+            var save = game.Save(0);
             Assert.Equal(gold - wood * 20, (double)save["playerData"]["GoldCurrency"]);
             Assert.Equal(woodBefore + wood, (double)save["MaterialObjects"]["5"]);
             Assert.Equal(50 - wood, (int)save["ShopDynamicStock"]["1"]);
@@ -131,7 +97,7 @@ namespace Game.Tests
         public void Job40_BuyAnAuctionOffer_TheHourRenewsTheOffers()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(NewGameWithShop(),
+            string output = game.Run(Commands(NewGameWithShop,
                 "screen " + Buy + "List_Auction",
                 "click " + Buy + "List_Auction/0", "wait 0.1",
                 "screen Window_ShopItemDetailSingle",
@@ -139,7 +105,7 @@ namespace Game.Tests
                 "screen " + Buy + "List_Auction/0",
                 // A bought offer opens nothing more.
                 "click " + Buy + "List_Auction/0", "wait 0.1",
-                "screen Window_ShopItemDetailSingle"));
+                "screen Window_ShopItemDetailSingle", CloseViewSaveAndExit));
 
             string offer = Screen(output, "Window_ShopItemDetailSingle");
             Assert.NotEqual("", TextAfter(offer, "Text_Name", "Text_Name"));
@@ -148,7 +114,7 @@ namespace Game.Tests
             Assert.Contains("Status=Purchased", Screen(output, Buy + "List_Auction/0"));
             Assert.Contains("error: nothing at Window_ShopItemDetailSingle", output);
 
-            var save = Save(game);
+            var save = game.Save(0);
             var slot = save["ShopAuctionData"]["Slots"][0];
             Assert.True((bool)slot["IsPurchased"]);
             Assert.Equal(cost, (int)slot["TotalCost"]);
@@ -159,16 +125,16 @@ namespace Game.Tests
             // The offers are renewed on the hour of the wall clock: come back as if that hour had passed.
             var due = DateTime.Parse((string)save["ShopAuctionData"]["NextRefreshTime"]).AddHours(-1);
             save["ShopAuctionData"]["NextRefreshTime"] = due.ToString("s");
-            File.WriteAllText(game.SaveFile(0), save.ToJsonString());
-            output = game.Run(new[] { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1",
+            game.WriteSave(0, save);
+            output = game.Run(Commands(StartGame, "wait 1",
                 "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5",
-                "screen " + Buy + "List_Auction", "screen " + Buy + "Text_TimeRefresh" }.Concat(SaveAndExit).ToArray());
+                "screen " + Buy + "List_Auction", "screen " + Buy + "Text_TimeRefresh", CloseViewSaveAndExit));
 
             string renewed = Screen(output, Buy + "List_Auction");
             Assert.Contains("List_Auction GList items=3", renewed);
             Assert.DoesNotContain("Purchased", renewed);
             Assert.Matches(@"^[0-5]\d:[0-5]\d$", TextAfter(Screen(output, Buy + "Text_TimeRefresh"), "Text_TimeRefresh", "Text_TimeRefresh"));
-            save = Save(game);
+            save = game.Save(0);
             Assert.All(save["ShopAuctionData"]["Slots"].AsArray(), s => Assert.False((bool)s["IsPurchased"]));
             Assert.True(DateTime.Parse((string)save["ShopAuctionData"]["NextRefreshTime"]) > DateTime.Now);
             Assert.Equal(gold, (double)save["playerData"]["GoldCurrency"]);
@@ -179,12 +145,11 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             // Passengers come once the tavern stands: build it too.
-            var start = NewGameWithShop();
-            start.AddRange(new[] { "click Panel_MainFront/ShopView/closeButton", "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 0.5",
-                "click Window_Upgrade_Wood/Btn_Confirm", "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1",
-                "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5" });
+            var start = Commands(NewGameWithShop, "click Panel_MainFront/ShopView/closeButton", "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 0.5",
+                "click Window_Upgrade_Wood/Btn_Confirm", "wait 3", SkipGuide, "wait 0.1",
+                "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5");
             // The sell list: equipment first, then items by rarity (Badge 6, Dragon Scale 5, Master Manual 4, Gemstone 3, ...).
-            string output = game.Run(Script(start,
+            string output = game.Run(Commands(start,
                 "click Panel_MainFront/ShopView/Btn_TabSell", "wait 0.1",
                 "screen " + Sell + "SellItemList",
                 "click " + Sell + "SellItemList/0",
@@ -199,7 +164,7 @@ namespace Game.Tests
                 "click Window_ShopItemDetail/+10Button", "click Window_ShopItemDetail/SelectButton",
                 "click " + Sell + "Btn_OnBoard", "wait 0.1",
                 "screen " + Sell + "List_BoardSelling",
-                "screen " + Sell + "Text_BoardLimit"));
+                "screen " + Sell + "Text_BoardLimit", CloseViewSaveAndExit));
 
             string list = Screen(output, Sell + "SellItemList");
             Assert.Equal(2, list.Split('\n').Count(l => l.Contains("Icon_Eq")));
@@ -215,18 +180,18 @@ namespace Game.Tests
             Assert.Equal("11", TextAfter(board, "Icon_Gemstone", "TextCount"));
             Assert.Equal("2/3", TextAfter(Screen(output, Sell + "Text_BoardLimit"), "Text_BoardLimit", "Text_BoardLimit"));
 
-            var save = Save(game);
+            var save = game.Save(0);
             Assert.Empty(save["EquipmentObjects"].AsArray());
             Assert.Equal(gems - 22, (double)save["MaterialObjects"]["104"]);
             Assert.Equal(2, save["ShopBoardItems"].AsArray().Count);
             double gold = (double)save["playerData"]["GoldCurrency"];
 
             // Later, in camp, passers-by buy what is on the board.
-            output = game.Run(new[] { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 600",
+            output = game.Run(Commands(StartGame, "wait 600",
                 "click Panel_Main/Panel_Camp/Btn_Shop", "wait 0.5", "click Panel_MainFront/ShopView/Btn_TabSell", "wait 0.1",
-                "screen " + Sell + "Text_BoardLimit" }.Concat(SaveAndExit).ToArray());
+                "screen " + Sell + "Text_BoardLimit", CloseViewSaveAndExit));
             Assert.Equal("0/3", TextAfter(Screen(output, Sell + "Text_BoardLimit"), "Text_BoardLimit", "Text_BoardLimit"));
-            save = Save(game);
+            save = game.Save(0);
             Assert.Empty(save["ShopBoardItems"].AsArray());
             // The board pays three times the sell price: 11 gemstones alone bring 33 x their price.
             Assert.True((double)save["playerData"]["GoldCurrency"] >= gold + 33 * price);

@@ -3,9 +3,9 @@
 // then the SaveManager rules the slots rest on.
 using System;
 using System.IO;
-using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -16,26 +16,7 @@ namespace Game.Tests
         private const string Slots = Start + "Comp_Save/";
 
         // The tutorial that opens a new game is skipped, so Escape reaches the right-hand menu.
-        private static readonly string[] SkipGuide = { "wait 3", "click Panel_MainFront/Btn_Skip", "wait 0.1" };
-
-        private static string[] Commands(params object[] parts) =>
-            parts.SelectMany(p => p is string s ? new[] { s } : (string[])p).ToArray();
-
-        // The lines the game printed for the n-th "screen path", up to the next command.
-        private static string Screen(string output, string path, int n = 0)
-        {
-            int at = -1;
-            for (int i = 0; i <= n; i++)
-            {
-                at = output.IndexOf(path.Length == 0 ? "> screen\n" : "> screen " + path + "\n", at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no screen of " + path);
-            }
-            int end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return output.Substring(at, (end < 0 ? output.Length : end) - at);
-        }
-
-        private static JsonNode PlayerData(GameProcess game, int slot) =>
-            JsonNode.Parse(File.ReadAllText(game.SaveFile(slot)))["playerData"];
+        private static readonly string[] SkipOpeningGuide = { "wait 3", Play.SkipGuide, "wait 0.1" };
 
         [Fact]
         public void Job1_NewGameInAnEmptySlot_SaveAndExitWritesThatSlot()
@@ -45,10 +26,10 @@ namespace Game.Tests
                 "click " + Start + "Btn_LoadGame",
                 "screen " + Slots + "Comp_SaveSlot1",
                 "click " + Slots + "Comp_SaveSlot1/Btn_StartNew", "wait 1",
-                "screen Panel_MainFront", SkipGuide,
+                "screen Panel_MainFront", SkipOpeningGuide,
                 "key Escape",
                 "screen Panel_MainFront/Comp_RightOption",
-                "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit",
+                ClickSaveAndExit,
                 "screen"));
 
             Assert.Contains("Btn_StartNew GButton \"New game\"", Screen(output, Slots + "Comp_SaveSlot1"));
@@ -64,7 +45,7 @@ namespace Game.Tests
             Assert.DoesNotContain("> screen\n", output);
             Assert.Equal(0, game.ExitCode);
             Assert.False(File.Exists(game.SaveFile(0)));
-            var player = PlayerData(game, 1);
+            var player = game.Save(1)["playerData"];
             Assert.True(DateTime.Parse((string)player["LastSaveTime"]) > DateTime.MinValue);
             Assert.True(TimeSpan.Parse((string)player["PlayTime"]) >= TimeSpan.FromSeconds(3));
         }
@@ -74,10 +55,10 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             game.Run(Commands(
-                "click " + Start + "Btn_Start", "wait 1", SkipGuide,
-                "key F2", "click Panel_Debug/List/0", "click Panel_Debug/List/4", "key F2",
+                StartGame, "wait 1", SkipOpeningGuide,
+                ToggleDebugMenu, DebugItem(0), DebugItem(4), ToggleDebugMenu,
                 "wait 600",
-                "key Escape", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit"));
+                "key Escape", ClickSaveAndExit));
             string output = game.Run(
                 "click " + Start + "Btn_LoadGame",
                 "screen " + Slots + "Comp_SaveSlot0",
@@ -87,7 +68,7 @@ namespace Game.Tests
             string slot = Screen(output, Slots + "Comp_SaveSlot0");
             Assert.Contains("{Empty=HasSave}", slot);
             Assert.Contains("Progress: 0 - 1\nDay 2\nGold: 10,000,000,999", slot);
-            var saved = DateTime.Parse((string)PlayerData(game, 0)["LastSaveTime"]);
+            var saved = DateTime.Parse((string)game.Save(0)["playerData"]["LastSaveTime"]);
             Assert.Contains("Saved:\n" + saved.ToString("yyyy/MM/dd HH:mm:ss"), slot);
             string camp = Screen(output, "Panel_MainFront");
             Assert.Contains("Text_Gold GTextField \"10.0B\"", camp);
@@ -101,13 +82,13 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             game.Run(Commands(
-                "click " + Start + "Btn_Start", "wait 1", SkipGuide,
+                StartGame, "wait 1", SkipOpeningGuide,
                 "key Escape", "click Panel_MainFront/Comp_RightOption/Btn_ReturnMain", "wait 1",
                 "click " + Start + "Btn_LoadGame",
-                "click " + Slots + "Comp_SaveSlot1/Btn_StartNew", "wait 1", SkipGuide,
-                "key F2", "click Panel_Debug/List/0", "key F2",
-                "key Escape", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit"));
-            string output = game.Run("click " + Start + "Btn_Start", "wait 1", "screen Panel_MainFront/Text_Gold");
+                "click " + Slots + "Comp_SaveSlot1/Btn_StartNew", "wait 1", SkipOpeningGuide,
+                ToggleDebugMenu, DebugItem(0), ToggleDebugMenu,
+                "key Escape", ClickSaveAndExit));
+            string output = game.Run(StartGame, "wait 1", "screen Panel_MainFront/Text_Gold");
 
             Assert.Contains("\"10.0B\"", Screen(output, "Panel_MainFront/Text_Gold"));
         }
@@ -117,7 +98,7 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             string output = game.Run(Commands(
-                "click " + Start + "Btn_Start", "wait 1", SkipGuide,
+                StartGame, "wait 1", SkipOpeningGuide,
                 "key Escape", "click Panel_MainFront/Comp_RightOption/Btn_ReturnMain", "wait 1",
                 "click " + Start + "Btn_LoadGame",
                 "click " + Slots + "Comp_SaveSlot0/Btn_Delete",
@@ -141,8 +122,8 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             string output = game.Run(Commands(
-                "click " + Start + "Btn_Start", "wait 1", SkipGuide,
-                "key F2", "click Panel_Debug/List/0", "key F2",
+                StartGame, "wait 1", SkipOpeningGuide,
+                ToggleDebugMenu, DebugItem(0), ToggleDebugMenu,
                 "key Escape", "click Panel_MainFront/Comp_RightOption/Btn_ReturnMain", "wait 1",
                 "screen Panel_MainFront"));
 
@@ -151,7 +132,7 @@ namespace Game.Tests
             Assert.Contains("RightOption=Closed", title);
             Assert.Contains("Btn_Start GButton \"Start\"", title);
             Assert.DoesNotContain("Text_Gold", title);
-            Assert.Equal(10_000_000_000, (double)PlayerData(game, 0)["GoldCurrency"]);
+            Assert.Equal(10_000_000_000, (double)game.Save(0)["playerData"]["GoldCurrency"]);
         }
 
         [Fact]
@@ -168,7 +149,7 @@ namespace Game.Tests
         public void Job4_SaveAndExitOnTheTitleEndsWithoutWritingASlot()
         {
             var game = new GameProcess();
-            string output = game.Run("key Escape", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit", "screen");
+            string output = game.Run("key Escape", ClickSaveAndExit, "screen");
 
             Assert.DoesNotContain("> screen\n", output);
             Assert.Empty(Directory.GetFiles(game.DataPath, "Save*"));
@@ -211,26 +192,24 @@ namespace Game.Tests
         [Fact]
         public void Job14_CampAndBattleTabs()
         {
-            const string Team = "Panel_MainFront/BoneFireView/Tab_Team/";
             var game = new GameProcess();
             string output = game.Run(Commands(
-                "click " + Start + "Btn_Start", "wait 1", SkipGuide,
+                StartGame, "wait 1", SkipOpeningGuide,
                 // No team fights yet: the battle tab opens the map instead.
                 "click Panel_MainFront/Btn_Battle", "wait 1",
                 "screen Panel_MainFront",
                 "click Panel_MainFront/Panel_Map/Btn_Close",
                 // Fighters and open stages from the debug menu; a team of one, sent to the first stage.
-                "key F2", "click Panel_Debug/List/12", "click Panel_Debug/List/9", "key F2",
+                ToggleDebugMenu, DebugItem(12), DebugItem(9), ToggleDebugMenu,
                 "click Panel_MainFront/Btn_Battle", "wait 1",
-                "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Btn_Location0", "wait 1",
-                "click Panel_MainFront/StageView/Btn_EditTeam", "wait 1",
-                "click " + Team + "TeamEditComp/ListMember/0",
-                "click " + Team + "TeamMemberComp/CharList/0", "wait 0.1",
-                "click Panel_MainFront/BoneFireView/closeButton",
+                Location(0), "wait 1",
+                "click " + StageViewPath + "Btn_EditTeam", "wait 1",
+                "click " + TeamTabPath + "TeamEditComp/ListMember/0",
+                "click " + TeamTabPath + "TeamMemberComp/CharList/0", "wait 0.1",
+                CloseBonfire,
                 "click Panel_MainFront/Btn_Battle", "wait 1",
-                "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Btn_Location0", "wait 1",
-                "click Panel_MainFront/StageView/List_OwnTeam/0/Btn_Selected",
-                "click Panel_MainFront/StageView/Btn_StartBattle", SkipGuide,
+                Location(0), "wait 1",
+                StartBattle(0), SkipOpeningGuide,
                 "click Panel_MainFront/Panel_Map/Btn_Close",
                 "screen Panel_MainFront",
                 "click Panel_MainFront/n67", "wait 0.1",

@@ -3,12 +3,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using cfg.Camp;
 using cfg.Fighter;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
@@ -23,13 +22,13 @@ namespace Game.Tests
         // built through its upgrade window: it opens on the recruit tab with the four starter candidates.
         private static readonly string[] NewGameWithTavern =
         {
-            "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1",
+            StartGame, "wait 1",
             "click Panel_MainFront/Dialog_RightClick",
             "click Panel_Main/Panel_Camp/Btn_Bonefire",
             "click Panel_MainFront/BoneFireView/Btn_QuestTab", "wait 1",
             "click Panel_MainFront/BoneFireView/Tab_Quest/Btn_FinishQuest", "wait 1",
             "click Panel_MainFront/BoneFireView/Tab_Quest/Btn_FinishQuest", "wait 1",
-            "click Panel_MainFront/BoneFireView/closeButton",
+            CloseBonfire,
             "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 1",
             "click Window_Upgrade_Wood/Btn_Confirm", "wait 2",
         };
@@ -39,56 +38,33 @@ namespace Game.Tests
         // window, every class at Lv.250 from the debug menu, then the first of them sent to stage 1.
         private static List<string> NewGameWithTrainingAndABattle(int battleSeconds)
         {
-            var cmds = new List<string> { "click Panel_MainFront/Panel_Start/Btn_Start", "wait 1",
-                "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Quest", "wait 1", "key F2", "wait 0.2",
-                "set Panel_Debug/Input_Index 3", "click Panel_Debug/List/7", "click Panel_Debug/List/2" };
+            var cmds = new List<string> { StartGame, "wait 1",
+                OpenQuests, "wait 1", ToggleDebugMenu, "wait 0.2",
+                "set Panel_Debug/Input_Index 3", DebugItem(7), DebugItem(2) };
             for (int i = 0; i < 33; i++)
-                cmds.AddRange(new[] { "click Panel_Debug/List/10", "wait 0.3" });
-            cmds.AddRange(new[] { "key F2", "wait 1", "click Panel_MainFront/BoneFireView/closeButton", "wait 1",
+                cmds.AddRange(new[] { DebugItem(10), "wait 0.3" });
+            cmds.AddRange(new[] { ToggleDebugMenu, "wait 1", CloseBonfire, "wait 1",
                 "click Panel_Main/Panel_Camp/Btn_Training", "wait 1", "click Window_Upgrade_Wood/Btn_Confirm", "wait 3",
-                "click Panel_MainFront/Btn_Skip", "wait 0.5",
-                "key F2", "wait 0.2", "click Panel_Debug/List/12", "key F2", "wait 0.5",
+                SkipGuide, "wait 0.5",
+                ToggleDebugMenu, "wait 0.2", DebugItem(12), ToggleDebugMenu, "wait 0.5",
                 "click Panel_MainFront/TrainingView/closeButton",
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "click Panel_MainFront/BoneFireView/Btn_TabTeam", "wait 1",
-                "click Panel_MainFront/BoneFireView/Tab_Team/TeamEditComp/ListMember/0",
-                "click Panel_MainFront/BoneFireView/Tab_Team/TeamMemberComp/CharList/0", "wait 0.5",
-                "click Panel_MainFront/BoneFireView/closeButton",
-                "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Map", "wait 1",
-                "click Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/Btn_Location0", "wait 1",
-                "click Panel_MainFront/StageView/List_OwnTeam/0/Btn_Selected", "wait 0.5",
-                "click Panel_MainFront/StageView/Btn_StartBattle", "wait " + battleSeconds,
+                "click " + TeamTabPath + "TeamEditComp/ListMember/0",
+                "click " + TeamTabPath + "TeamMemberComp/CharList/0", "wait 0.5",
+                CloseBonfire,
+                OpenMap, "wait 1", Location(0), "wait 1",
+                "click " + StageViewPath + "List_OwnTeam/0/Btn_Selected", "wait 0.5",
+                "click " + StageViewPath + "Btn_StartBattle", "wait " + battleSeconds,
                 "click Panel_MainFront/n67", "wait 0.5",
                 "click Panel_Main/Panel_Camp/Btn_Training", "wait 1" });
             return cmds;
         }
 
-        private static readonly string[] SaveAndExit =
-            { "key Escape", "wait 0.1", "key Escape", "wait 0.1", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit" };
-
-        private static string[] Script(IEnumerable<string> start, params string[] rest) => start.Concat(rest).Concat(SaveAndExit).ToArray();
-
-        private static JsonNode Save(GameProcess game) => JsonNode.Parse(File.ReadAllText(game.SaveFile(0)));
-
-        // The lines the game printed for the n-th "screen path", up to the next command.
-        private static string Screen(string output, string path, int n = 0)
-        {
-            int at = -1;
-            for (int i = 0; i <= n; i++)
-            {
-                at = output.IndexOf("> screen " + path + "\n", at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no screen of " + path);
-            }
-            int end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return output.Substring(at, (end < 0 ? output.Length : end) - at);
-        }
-
-        private static int Count(string text, string part) => (text.Length - text.Replace(part, "").Length) / part.Length;
-
         [Fact]
         public void Job30_RecruitRemoveRefreshAndFilter_TooLittleGoldRefusesTheRefresh()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(NewGameWithTavern,
+            string output = game.Run(Commands(NewGameWithTavern,
                 "screen " + Recruit + "Text_Max",
                 "click " + Recruit + "List_Char/1", "wait 0.5",
                 "screen " + Recruit + "Comp_CharWindow/TextCharName",
@@ -97,7 +73,7 @@ namespace Game.Tests
                 // 2.0K gold against a 10.0K refresh: the button stays grayed and the click is refused.
                 "click " + Recruit + "Btn_Refresh", "wait 1",
                 "screen " + Recruit + "Text_Max",
-                "key F2", "wait 0.2", "click Panel_Debug/List/0", "key F2", "wait 0.5",
+                ToggleDebugMenu, "wait 0.2", DebugItem(0), ToggleDebugMenu, "wait 0.5",
                 "click " + Recruit + "Btn_Remove", "wait 0.5",
                 "screen " + Recruit + "Text_Max",
                 "click " + Recruit + "Btn_Refresh", "wait 20",
@@ -111,7 +87,7 @@ namespace Game.Tests
                 "screen " + Recruit + "Text_Max",
                 "click " + Recruit + "Btn_Refresh10", "wait 30",
                 "screen " + Recruit + "Text_Max",
-                "screen " + Recruit + "TextCoin"));
+                "screen " + Recruit + "TextCoin", CloseViewSaveAndExit));
 
             Assert.Contains("\"Candidates: 4/4\"", Screen(output, Recruit + "Text_Max"));
             Assert.Contains("\"Archer\"", Screen(output, Recruit + "Comp_CharWindow/TextCharName"));
@@ -126,7 +102,7 @@ namespace Game.Tests
             Assert.Contains("\"Candidates: 4/4\"", Screen(output, Recruit + "Text_Max", 5));
             Assert.Contains("\"21.0K\"", Screen(output, Recruit + "TextCoin"));      // 11 paid refreshes
 
-            var save = Save(game);
+            var save = game.Save(0);
             var roster = save["FighterObjectDict"].AsObject().Select(f => f.Value).ToList();
             Assert.Equal(new[] { (int)CharacterTypes.Archer }, roster.Select(f => (int)f["Type"]));
             Assert.Equal(1, (int)save["playerData"]["TotalFightersRecruited"]);
@@ -134,7 +110,7 @@ namespace Game.Tests
             Assert.Equal(11, (int)save["TavernRefreshCount"]);
 
             // The save is read back: the candidates and the refresh price are as they were left.
-            output = game.Run("click Panel_MainFront/Panel_Start/Btn_Start", "wait 1",
+            output = game.Run(StartGame, "wait 1",
                 "click Panel_Main/Panel_Camp/Btn_Tavern", "wait 1",
                 "screen " + Recruit + "Text_Max", "screen " + Recruit + "TextCoin");
             Assert.Contains("\"Candidates: 4/4\"", Screen(output, Recruit + "Text_Max"));
@@ -145,13 +121,13 @@ namespace Game.Tests
         public void Job31_AConfiguredWineIsServedAndABottleDrunkOnTheNextDay()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(NewGameWithTavern,
-                "key F2", "wait 0.2", "click Panel_Debug/List/4", "key F2", "wait 0.5",
+            string output = game.Run(Commands(NewGameWithTavern,
+                ToggleDebugMenu, "wait 0.2", DebugItem(4), ToggleDebugMenu, "wait 0.5",
                 "click " + Recruit + "List_Wine/1", "wait 0.5",
                 "screen " + Recruit + "Text_WineDesc",
                 "wait 600",
                 "screen Panel_MainFront/Text_Day",
-                "screen " + Recruit + "List_Wine"));
+                "screen " + Recruit + "List_Wine", CloseViewSaveAndExit));
 
             Assert.Contains("\"Warrior Ale: attracts warriors.\"", Screen(output, Recruit + "Text_WineDesc"));
             Assert.Contains("\"DAY 2\"", Screen(output, "Panel_MainFront/Text_Day"));
@@ -163,7 +139,7 @@ namespace Game.Tests
             Assert.Equal(1, Count(wines, "Image_Process"));
             Assert.Contains("\"998\"", wines);
 
-            var save = Save(game);
+            var save = game.Save(0);
             Assert.True((bool)save["TavernConfiguredWines"][1]);
             Assert.Equal(new[] { false, true, false, false, false, false, false, false },
                 save["TavernActiveWines"].AsArray().Select(w => (bool)w));
@@ -176,7 +152,7 @@ namespace Game.Tests
             var game = new GameProcess();
             var cmds = new List<string>(NewGameWithTavern)
             {
-                "key F2", "wait 0.2", "click Panel_Debug/List/0", "key F2", "wait 0.5",
+                ToggleDebugMenu, "wait 0.2", DebugItem(0), ToggleDebugMenu, "wait 0.5",
                 "click Panel_MainFront/TavernView/Btn_TabAutoRecruit", "wait 0.5",
             };
             foreach (int row in new[] { 0, 1, 3, 4, 5, 6 })
@@ -188,7 +164,7 @@ namespace Game.Tests
             for (int i = 0; i < 4; i++)
                 cmds.AddRange(new[] { "click " + Recruit + "Btn_Refresh10", "wait 15" });
             cmds.Add("screen " + Recruit + "List_Char");
-            string output = game.Run(Script(cmds));
+            string output = game.Run(Commands(cmds, CloseViewSaveAndExit));
 
             string rows = Screen(output, Auto + "List_RecuritSetting");
             Assert.Equal(6, Count(rows, "{Select=Off"));
@@ -199,7 +175,7 @@ namespace Game.Tests
             Assert.True(icons > 0, list);
             Assert.Equal(icons, Count(list, "Icon_Priest"));
 
-            var save = Save(game);
+            var save = game.Save(0);
             Assert.Equal(new[] { false, false, true, false, false, false, false },
                 save["AutoRecruitSettings"].AsArray().Select(s => (bool)s["IsActive"]));
             Assert.All(save["TavernRecruitList"].AsArray(), f => Assert.Equal((int)CharacterTypes.Priest, (int)f["Type"]));
@@ -209,14 +185,14 @@ namespace Game.Tests
         public void Job33_TheGalleryUnlocksTheFighterClass_OnceItsQuestIsDone_ForItsManual()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(NewGameWithTrainingAndABattle(120).Concat(new[]
+            string output = game.Run(Commands(NewGameWithTrainingAndABattle(120), new[]
             {
                 "click " + Gallery + "Comp_Fighter1", "wait 1.5",
                 "screen " + Gallery + "Comp_CharInfo",
                 "click " + Gallery + "Comp_CharInfo/Btn_Unlock", "wait 0.5",
                 "screen " + Gallery.TrimEnd('/'),
-                "click Panel_MainFront/Btn_Skip", "wait 0.1",
-            })));
+                SkipGuide, "wait 0.1",
+            }, CloseViewSaveAndExit));
 
             // Five warriors fell in stage 1 (one a wave), so the quest is done; quests and titles gave 8 manuals.
             string before = Screen(output, Gallery + "Comp_CharInfo");
@@ -229,7 +205,7 @@ namespace Game.Tests
             Assert.Contains("\"Fighter can now be recruited!\"", after);
             Assert.Contains("Text_ItemAmount GTextField \"7/1\"", after);
 
-            var save = Save(game);
+            var save = game.Save(0);
             Assert.True((bool)save["playerData"]["ClassUnlockState"]["102"]);
             Assert.Equal(1, (int)save["playerData"]["TotalClassUnlockRankCount"]["2"]);
             Assert.Equal(7, (double)save["MaterialObjects"]["201"]);
@@ -239,7 +215,7 @@ namespace Game.Tests
         public void Job34_TheBusyFighterIsRecalled_ThenChangesClassForTheManualAndGold()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(NewGameWithTrainingAndABattle(5).Concat(new[]
+            string output = game.Run(Commands(NewGameWithTrainingAndABattle(5), new[]
             {
                 "click Panel_MainFront/TrainingView/Btn_TabClassChange", "wait 1",
                 "click " + Change + "Comp_CharList/FilterButton2", "wait 0.5",
@@ -255,8 +231,8 @@ namespace Game.Tests
                 "click " + Change + "Btn_ClassUp", "wait 0.5",
                 "screen " + Change,
                 "screen Panel_MainFront/TrainingView/Text_GoldOwn",
-                "click Panel_MainFront/Btn_Skip", "wait 0.1",
-            })));
+                SkipGuide, "wait 0.1",
+            }, CloseViewSaveAndExit));
 
             // The first warrior is the one fighting: the tab locks it behind the recall button.
             string busy = Screen(output, Change + "Comp_CharList/CharList");
@@ -272,7 +248,7 @@ namespace Game.Tests
                 .Split('"')[1].TrimEnd('K'), CultureInfo.InvariantCulture);
             Assert.Equal(4.9, Gold(0) - Gold(1), 1);
 
-            var save = Save(game);
+            var save = game.Save(0);
             var member = save["TeamDict"]["0"]["TeamMembersId"][0].ToString();
             Assert.Equal((int)CharacterTypes.Fighter, (int)save["FighterObjectDict"][member]["Type"]);
             Assert.Equal(0, (int)save["TeamDict"]["0"]["State"]);
@@ -283,15 +259,15 @@ namespace Game.Tests
         public void Job32_ARowsClassPickerHoldsItsSixClasses_TheUnlockedOnePickedIsKept()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(NewGameWithTavern,
-                "key F2", "wait 0.2", "set Panel_Debug/Input_Index 315", "click Panel_Debug/List/5", "key F2", "wait 0.5",
+            string output = game.Run(Commands(NewGameWithTavern,
+                ToggleDebugMenu, "wait 0.2", "set Panel_Debug/Input_Index 315", DebugItem(5), ToggleDebugMenu, "wait 0.5",
                 "click Panel_MainFront/TavernView/Btn_TabAutoRecruit", "wait 0.5",
                 "click " + Auto + "List_RecuritSetting/2/Btn_SelectClass", "wait 0.5",
                 "click Comp_SelectClass/Btn_CancelAll",
                 "click Comp_SelectClass/Btn_ClaassItem3",
                 "screen Comp_SelectClass",
                 "click Comp_SelectClass/Btn_Confirm", "wait 0.5",
-                "screen " + Auto + "List_RecuritSetting/2/Btn_SelectClass"));
+                "screen " + Auto + "List_RecuritSetting/2/Btn_SelectClass", CloseViewSaveAndExit));
 
             // The priests' picker: six classes, the Judicator unlocked from the debug menu and picked.
             string picker = Screen(output, "Comp_SelectClass");
@@ -301,7 +277,7 @@ namespace Game.Tests
             Assert.Contains("List_Class GList items=1", row);
             Assert.Contains("Icon_Judicator", row);
             Assert.Equal(new[] { (int)CharacterTypes.Judicator },
-                Save(game)["AutoRecruitSettings"][2]["ClassFilters"].AsArray().Select(c => (int)c));
+                game.Save(0)["AutoRecruitSettings"][2]["ClassFilters"].AsArray().Select(c => (int)c));
         }
 
         // The rules the jobs rest on, on the game's singletons in this process (kept out of parallel runs).

@@ -2,70 +2,41 @@
 // FullGameRunner, behind the trial flag), then the TeamShareCode rules the PvP job rests on.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using cfg.Fighter;
 using Xunit;
+using static Game.Tests.Play;
 
 namespace Game.Tests
 {
     public class TowerExplorePvpTests
     {
-        private const string Debug = "click Panel_Debug/List/";   // 8 clear a hell stage, 9 clear all stages, 12 add every class
-        private const string Map = "click Panel_Main/Panel_Camp/Btn_MapQuest/Btn_Map";
         private const string MapCore = "Panel_MainFront/Panel_Map/Comp_Container/Comp_Map/";
-        private const string Team = "click Panel_MainFront/BoneFireView/Tab_Team/";
         private const string Tower = "Panel_MainFront/TowerView/";
         private const string Deploy = "Panel_MainFront/ExploreView/Tab_Deploy/";
         private const string Pvp = "Panel_MainFront/PvpView/";
-        private const string Battle = "Panel_MainFront/Panel_BattleContainer/Panel_Battle1/";
 
         /// <summary>A new game, the tutorial skipped, every stage cleared and every class added (debug menu), then
         /// three teams made in the team tab: team 1 of three fighters, teams 2 and 3 of one.</summary>
-        private static readonly string[] NewGameWithThreeTeams =
-        {
-            "click Panel_MainFront/Panel_Start/Btn_Start", "wait 4", "click Panel_MainFront/Btn_Skip",
-            "key F2", Debug + "9", Debug + "12", "key F2",
-            Map, "wait 1", "click " + MapCore + "Btn_Location0", "wait 1",
-            "click Panel_MainFront/StageView/Btn_EditTeam",
-            Team + "TeamMemberComp/CharList/0", Team + "TeamEditComp/ListMember/0",
-            Team + "TeamMemberComp/CharList/1", Team + "TeamEditComp/ListMember/1",
-            Team + "TeamMemberComp/CharList/2", Team + "TeamEditComp/ListMember/2",
-            Team + "TeamEditComp/ListTeam/1",
-            Team + "TeamMemberComp/CharList/3", Team + "TeamEditComp/ListMember/0",
-            Team + "TeamEditComp/ListTeam/2",
-            Team + "TeamMemberComp/CharList/4", Team + "TeamEditComp/ListMember/0",
-            "click Panel_MainFront/BoneFireView/closeButton", "wait 0.5",
-        };
+        private static readonly string[] NewGameWithThreeTeams = Commands(
+            StartGame, "wait 4", SkipGuide,
+            ToggleDebugMenu, DebugItem(9), DebugItem(12), ToggleDebugMenu,
+            OpenStage(0), "click " + StageViewPath + "Btn_EditTeam",
+            PutInTeam(0, 0), PutInTeam(1, 1), PutInTeam(2, 2),
+            SelectTeam(1), PutInTeam(3, 0),
+            SelectTeam(2), PutInTeam(4, 0),
+            CloseBonfire, "wait 0.5");
 
-        private static readonly string[] SaveAndExit =
-            { "key Escape", "wait 0.5", "click Panel_MainFront/Comp_RightOption/Btn_SaveAndExit" };
-
-        private static string[] Script(params IEnumerable<string>[] parts) => parts.SelectMany(p => p).ToArray();
-
-        private static JsonNode Save(GameProcess game) => JsonNode.Parse(File.ReadAllText(game.SaveFile(0)));
-
-        // The lines the game printed for the n-th "screen path", up to the next command.
-        private static string Screen(string output, string path, int n = 0)
-        {
-            int at = -1;
-            for (int i = 0; i <= n; i++)
-            {
-                at = output.IndexOf("> screen " + path + "\n", at + 1, StringComparison.Ordinal);
-                Assert.True(at >= 0, "no screen of " + path);
-            }
-            int end = output.IndexOf("\n> ", at + 1, StringComparison.Ordinal);
-            return output.Substring(at, (end < 0 ? output.Length : end) - at);
-        }
+        // Half a second for the right-hand menu, then Save and exit.
+        private static readonly string[] SaveAndExit = { "key Escape", "wait 0.5", ClickSaveAndExit };
 
         [Fact]
         public void Job50_InTheDemoTheMapShowsTheTowerLocked()
         {
-            string output = new GameProcess().Run(Script(NewGameWithThreeTeams, new[]
+            string output = new GameProcess().Run(Commands(NewGameWithThreeTeams, new[]
             {
-                Map, "wait 1", "screen " + MapCore.TrimEnd('/'),
+                OpenMap, "wait 1", "screen " + MapCore.TrimEnd('/'),
                 "click " + MapCore + "Btn_Tower", "wait 1", "screen Panel_MainFront",
             }));
             Assert.Contains("Comp_Map GComponent {Location=0, TowerUnlock=Locked}", Screen(output, MapCore.TrimEnd('/')));
@@ -77,12 +48,12 @@ namespace Game.Tests
         public void Job50_TowerFloorTeamAndAbility_AutoClimbsWithTheFloorBuffsAndKeepsTheProgress()
         {
             var game = new GameProcess();
-            string output = game.RunFullGame("", Script(NewGameWithThreeTeams, new[]
+            string output = game.RunFullGame("", Commands(NewGameWithThreeTeams, new[]
             {
                 // The ability of area 1: its three hell stages cleared (debug menu), its reward claimed on the map.
-                "key F2", "set Panel_Debug/Input_Index 4", Debug + "8", "set Panel_Debug/Input_Index 5", Debug + "8",
-                "set Panel_Debug/Input_Index 6", Debug + "8", "key F2",
-                Map, "wait 1", "click " + MapCore + "Image_HellHover1", "wait 1", "click Panel_MainFront/Window_BuffReward",
+                ToggleDebugMenu, "set Panel_Debug/Input_Index 4", DebugItem(8), "set Panel_Debug/Input_Index 5", DebugItem(8),
+                "set Panel_Debug/Input_Index 6", DebugItem(8), ToggleDebugMenu,
+                OpenMap, "wait 1", "click " + MapCore + "Image_HellHover1", "wait 1", "click Panel_MainFront/Window_BuffReward",
                 "click " + MapCore + "Btn_Tower", "wait 1",
                 "click " + Tower + "List_Tower/3/List_LevelBtn/4",
                 "click " + Tower + "List_OwnTeam/0/Btn_ChooseSKill",
@@ -90,29 +61,29 @@ namespace Game.Tests
                 "click " + Tower + "List_OwnTeam/0/Btn_Selected",
                 "screen " + Tower + "Text_FloorDesc", "screen " + Tower + "List_OwnTeam/0", "screen " + Tower + "Text_Start",
                 "click " + Tower + "Btn_AutoBattle", "wait 2.5",
-                "screen " + Battle + "Text_Stage", "screen " + Battle + "Holder_BuffIcon",
-                "wait 20", "screen " + Battle + "Text_Stage",
+                "screen " + FirstBattlePath + "Text_Stage", "screen " + FirstBattlePath + "Holder_BuffIcon",
+                "wait 20", "screen " + FirstBattlePath + "Text_Stage",
                 // Floor 10 is a boss floor: the climb stops before it.
                 "wait 300", "click " + MapCore + "Btn_Tower", "wait 1", "screen " + Tower + "List_Tower",
             }, SaveAndExit));
             Assert.Contains("\"Wither: healing received is lowered.\"", Screen(output, Tower + "Text_FloorDesc"));
             Assert.Contains("Loader_PlayerSkill GLoader url=ui://MainPackage/BattleBuff_1", Screen(output, Tower + "List_OwnTeam/0"));
             Assert.Contains("\"Fight\"", Screen(output, Tower + "Text_Start"));
-            Assert.Contains("\"Tower - 1\"", Screen(output, Battle + "Text_Stage"));
-            Assert.Equal(3, Regex.Matches(Screen(output, Battle + "Holder_BuffIcon"), "TowerBuff_1").Count);
-            Assert.Contains("\"Tower - 2\"", Screen(output, Battle + "Text_Stage", 1));
+            Assert.Contains("\"Tower - 1\"", Screen(output, FirstBattlePath + "Text_Stage"));
+            Assert.Equal(3, Regex.Matches(Screen(output, FirstBattlePath + "Holder_BuffIcon"), "TowerBuff_1").Count);
+            Assert.Contains("\"Tower - 2\"", Screen(output, FirstBattlePath + "Text_Stage", 1));
             string floors = Screen(output, Tower + "List_Tower");
             Assert.Contains("Tower_LevelBtn GButton \"10\" selected {Status=Current}", floors);
             Assert.Contains("Tower_LevelBtn GButton \"9\" {Status=Cleared}", floors);
             Assert.Contains("Tower_LevelBtn GButton \"11\" {Status=Locked}", floors);
-            Assert.Equal(10, (int)Save(game)["playerData"]["TowerProgress"]);
+            Assert.Equal(10, (int)game.Save(0)["playerData"]["TowerProgress"]);
         }
 
         [Fact]
         public void Job51_ExploreDeploysATeam_IdleRewardsGrowWithTime_ClaimAndRecall()
         {
             var game = new GameProcess();
-            string output = game.Run(Script(NewGameWithThreeTeams, new[]
+            string output = game.Run(Commands(NewGameWithThreeTeams, new[]
             {
                 "click Panel_Main/Panel_Camp/Btn_Explore", "wait 1",
                 "click " + Deploy + "List_OwnTeam/0", "click " + Deploy + "List_Stage/2",
@@ -150,14 +121,14 @@ namespace Game.Tests
             Assert.Contains("{Status=Idle", recalled);
             Assert.Contains("Text_CurrentDeploy GTextField \"\"", recalled);
             Assert.Contains("\"0/2\"", Screen(output, Deploy + "Text_MaxTeam", 1));
-            Assert.Empty(Save(game)["ExploreDeployStages"].AsArray());
+            Assert.Empty(game.Save(0)["ExploreDeployStages"].AsArray());
         }
 
         [Fact]
         public void Job52_OnePlayersShareCodeIsPastedAndFoughtByAnother_ABadCodeIsRefused()
         {
             // The first player picks three teams and makes the code.
-            string first = new GameProcess().Run(Script(NewGameWithThreeTeams, new[]
+            string first = new GameProcess().Run(Commands(NewGameWithThreeTeams, new[]
             {
                 "key F3", "wait 1", "click " + Pvp + "List_OwnTeam/0/Btn_Selected",
                 "click " + Pvp + "List_OwnTeam/1/Btn_Selected", "click " + Pvp + "List_OwnTeam/2/Btn_Selected",
@@ -171,7 +142,7 @@ namespace Game.Tests
 
             // The second player takes all three teams, pastes a mistyped code (refused), then the code, and
             // fights those teams.
-            string second = new GameProcess().Run(Script(NewGameWithThreeTeams, new[]
+            string second = new GameProcess().Run(Commands(NewGameWithThreeTeams, new[]
             {
                 "key F3", "wait 1", "click " + Pvp + "Btn_SelectAll",
                 "set " + Pvp + "Input_Challenge not-a-code", "click " + Pvp + "Btn_Enter", "wait 0.5",
@@ -180,8 +151,8 @@ namespace Game.Tests
                 "set " + Pvp + "Input_Challenge " + code, "click " + Pvp + "Btn_Enter", "wait 0.5",
                 "screen " + Pvp + "List_Challenge", "screen " + Pvp + "Text_Start",
                 "click " + Pvp + "Btn_StartBattle", "wait 4",
-                "screen " + Battle + "Text_Stage", "screen " + Battle + "Comp_CharInfo4",
-                "wait 150", "screen " + Battle + "Text_CountDown", "screen Panel_MainFront",
+                "screen " + FirstBattlePath + "Text_Stage", "screen " + FirstBattlePath + "Comp_CharInfo4",
+                "wait 150", "screen " + FirstBattlePath + "Text_CountDown", "screen Panel_MainFront",
             }));
             Assert.Contains("\"The team code could not be read.\"", Screen(second, "Panel_MainFront/Window_Error"));
             Assert.Contains("List_Challenge GList items=0", Screen(second, Pvp + "List_Challenge"));
@@ -189,9 +160,9 @@ namespace Game.Tests
             Assert.Contains("List_Challenge GList items=3", pasted);
             Assert.Contains("Icon_Warrior", pasted);
             Assert.Contains("\"Fight\"", Screen(second, Pvp + "Text_Start"));
-            Assert.Contains("\"PVP\"", Screen(second, Battle + "Text_Stage"));
-            Assert.Contains("Icon GLoader url=ui://MainPackage/Icon_Warrior", Screen(second, Battle + "Comp_CharInfo4"));
-            Assert.Contains("\"Returning to camp in", Screen(second, Battle + "Text_CountDown"));
+            Assert.Contains("\"PVP\"", Screen(second, FirstBattlePath + "Text_Stage"));
+            Assert.Contains("Icon GLoader url=ui://MainPackage/Icon_Warrior", Screen(second, FirstBattlePath + "Comp_CharInfo4"));
+            Assert.Contains("\"Returning to camp in", Screen(second, FirstBattlePath + "Text_CountDown"));
             Assert.Contains("{RightOption=Closed, Tab=Camp, InBattle=0", Screen(second, "Panel_MainFront"));
         }
 
