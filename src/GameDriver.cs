@@ -65,6 +65,8 @@ public class GameDriver : MonoBehaviour
             _teamCameras[i].orthographic = true;
         }
         ApplyCameraLayout();
+        // The saved always-on-top setting, once at start (later changes come from the settings' clicks).
+        ApplyTopmostState(SettingWindow.GetTopmostEnabled());
     }
 
     private void OnEnable()

@@ -490,7 +490,7 @@ public class PassengerManager : MonoBehaviour
                         {
                             var gold = ShopManager.Instance.PurchaseRandomBoardItem();
                             EventManager.Instance.InvokeEvent(EventType.PassengerPopUp, 
-                                (new Vector3(1480, 50, 0), gold, OptionalWaypoint.Shop));
+                                (new Vector3(1480, 50, 0), (int)gold, OptionalWaypoint.Shop));
                             yield return new WaitForSecondsRealtime(2f);
                         }
                         
@@ -528,7 +528,6 @@ public class PassengerManager : MonoBehaviour
                         var gold = PurchaseRandomForgeEquipmentByPassenger();
                         if (gold > 0)
                         {
-                            PlayerDataManager.Instance.AddGold(gold);
                             EventManager.Instance.InvokeEvent(EventType.PassengerPopUp, 
                                 (new Vector3(462, 50, 0), gold, OptionalWaypoint.BlackSmith));
                         }
@@ -768,8 +767,8 @@ public class PassengerManager : MonoBehaviour
         // = 180 gold. A sale is always worth at least 1 gold.
         var sellGoldValue = equipmentDetail.SellCost * rareSellMultiplier * blacksmithSellBonusMultiplier;
         var goldGain = Mathf.Max(1, Mathf.RoundToInt(sellGoldValue));
-        // Gold is already added here. The BlackSmith branch of the route coroutine calls AddGold
-        // again with the returned value.
+        // Gold is added here. The BlackSmith branch of the route coroutine only shows the returned
+        // value in its popup.
         PlayerDataManager.Instance.AddGold(goldGain);
         EventManager.Instance.InvokeEvent(EventType.RefreshGoldCurrency);
         return goldGain;

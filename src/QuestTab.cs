@@ -51,6 +51,7 @@ public class QuestTab : TabBase
 
     private const int DailyQuestType = 4;
     private bool _refreshingQuestList;
+    private bool _questListRefreshPending;
 
     public QuestTab(GComponent panel)
     {
@@ -274,17 +275,23 @@ public class QuestTab : TabBase
     {
         // Reentrancy guard. Rebuilding the list can lead, through CheckCanUpgradeTitle and the
         // title and follower refreshes, to code that raises RefreshQuest again. Without the guard
-        // that would call back into this method while the list is half rebuilt. The flag is reset
-        // in finally so a thrown exception cannot leave refreshes blocked for good.
+        // that would call back into this method while the list is half rebuilt, so such a refresh
+        // is kept pending and the list is rebuilt once more after the current rebuild. The flag is
+        // reset in finally so a thrown exception cannot leave refreshes blocked for good.
         if (_refreshingQuestList)
         {
+            _questListRefreshPending = true;
             return;
         }
 
         _refreshingQuestList = true;
         try
         {
-            RefreshQuestListInternal();
+            do
+            {
+                _questListRefreshPending = false;
+                RefreshQuestListInternal();
+            } while (_questListRefreshPending);
         }
         finally
         {

@@ -811,8 +811,8 @@ public class TabClassChange : TabBase
         _rank2Controller.selectedIndex = typeDetail.Rank;
 
         // The button state from CheckCanChangeJob covers level, materials and gold only. A class
-        // that is locked by building level or unlock state can still leave the button enabled
-        // here.
+        // that is locked by building level or unlock state is covered by the Lock controller set
+        // below: the view hides the button on its Locked page.
         bool canChangeJob = CheckCanChangeJob(info);
         _btnChangeJob.touchable = canChangeJob;
         _btnChangeJob.grayed = !canChangeJob;

@@ -853,6 +853,7 @@ public class TeamTab : TabBase
         // Runs after removal so teams drop the id of the fighter that was just deleted.
         FighterManager.Instance.CleanInvalidFightersFromTeams();
         ClearCurrentSelection();
+        RefreshFighterList();
         RemoveAllInfo();
         _deleteController.selectedIndex = 0;
     }

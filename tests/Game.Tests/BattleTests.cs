@@ -81,7 +81,7 @@ namespace Game.Tests
                 "wait 30", OpenStage(0),
                 "click " + StageViewPath + "Btn_BossStage", "wait 0.5", StartBattle(0), "wait 4",
                 // The guardian speaks before the last wave; clicks advance and close the dialog.
-                "screen Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1",
+                "screen Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1", "screen Panel_MainFront/Text_DialogHint",
                 "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 0.2",
                 "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 0.2",
                 "click Panel_Main/Panel_BattleBaseContainer/Panel_BattleBase1/Comp_BattleDialog", "wait 0.2",
@@ -91,6 +91,7 @@ namespace Game.Tests
                 StageClosedSaveAndExit));
             NoErrors(output);
             Assert.Contains("Text_Main GTextField \"You dare enter my battlefield?\"", output);
+            Assert.Contains("\"A battle is waiting for you.\"", Screen(output, "Panel_MainFront/Text_DialogHint"));
             Assert.Contains("Btn_Location1 GButton icon=ui://MainPackage/UI_MapIcon_1 {Unlocked=1", output);
             var player = game.Save(0)["playerData"];
             Assert.True((bool)player["MapBossCompleteState"]["1"]);
@@ -232,8 +233,13 @@ namespace Game.Tests
         {
             public sealed class BootedGame
             {
+                private static bool s_Booted;
+
                 public BootedGame()
                 {
+                    // Booted once a process, for each class that uses it.
+                    if (s_Booted) return;
+                    s_Booted = true;
                     var dataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
                     Directory.CreateDirectory(dataPath);
                     Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);

@@ -292,7 +292,7 @@ namespace Game.Tests
         public void Job23_Rename_Favourite_AndDismissAFighter()
         {
             var game = new GameProcess();
-            string output = game.Run(Commands(Title1, BuildTavernAndRecruit(2, 0), new[]
+            string output = game.Run(Commands(Title1, BuildTavernAndRecruit(2, 0, 0), new[]
             {
                 "click Panel_Main/Panel_Camp/Btn_Bonefire", "wait 0.5",
                 "click " + CharBase + "Button_ChangeName",
@@ -306,14 +306,23 @@ namespace Game.Tests
                 "click " + CharBase + "Button_Delete", "wait 0.1",
                 "click " + CharBase + "Button_DeleteChar", "wait 0.3",
                 "screen " + Bonfire + "Tab_Character/CharListComp/CharList",
+                // The team tab dismisses the other one: it leaves that tab's list too.
+                "click " + Bonfire + "Btn_TabTeam", "wait 0.5",
+                "click " + Members + "1", "wait 0.2",
+                "click " + Bonfire + "Tab_Team/TeamCharInfoComp/TeamCharInfo/Button_Delete", "wait 0.1",
+                "click " + Bonfire + "Tab_Team/TeamCharInfoComp/Button_DeleteChar", "wait 0.3",
+                "screen " + Members.TrimEnd('/'),
             }, CloseViewSaveAndExit));
 
             Assert.StartsWith("error: not shown", After(output, "click " + CharBase + "Button_ChangeName"));
             Assert.Contains("\"Bob\"", Screen(output, CharBase + "TextName"));
             Assert.Contains("Char_ListItem GButton selected {Fav=Yes}", Screen(output, Bonfire + "Tab_Character/CharListComp/CharList"));
             string after = Screen(output, Bonfire + "Tab_Character/CharListComp/CharList", 1);
-            Assert.Contains("CharList GList items=1", after);
+            Assert.Contains("CharList GList items=2", after);
             Assert.Contains("Icon_Warrior", after);
+            string team = Screen(output, Members.TrimEnd('/'));
+            Assert.Contains("CharList GList items=1", team);
+            Assert.Contains("Icon_Warrior", team);
 
             var bob = Fighters(game.Save(0)).Single();
             Assert.Equal("Bob", (string)bob["Name"]);
@@ -492,7 +501,7 @@ namespace Game.Tests
         }
         // The rules the jobs rest on, on the game's singletons in this process (kept out of parallel runs).
         [Collection("InProcessGame")]
-        public class Rules
+        public class Rules : IClassFixture<BattleTests.Rules.BootedGame>
         {
             private const int Wood = 5, Stone = 6, MagicCrystal = 103;
 
@@ -578,6 +587,36 @@ namespace Game.Tests
                 // A class unlocked later joins them.
                 PlayerDataManager.Instance.UnlockClass((int)CharacterTypes.Knight);
                 Assert.True(PlayerDataManager.Instance.GetClassUnlockState((int)CharacterTypes.Knight));
+            }
+
+            // Passengers walk the booted game's camp until one has bought from the board and one at the blacksmith.
+            [Fact]
+            public void PassengersPayWhatTheirPopUpsShow_AtTheBoardAndAtTheBlacksmith()
+            {
+                NewGame(0, 0);
+                PlayerDataManager.Instance.SetBuildingLevel(BuildingType.Shop, 0);
+                PlayerDataManager.Instance.SetBuildingLevel(BuildingType.BlackSmith, 0);
+                ShopManager.Instance.LoadBoardFromSave(new List<ShopBoardItemSaveData> { new() { ItemId = Wood, Amount = 50 } });
+                var pops = new List<(int cost, OptionalWaypoint at)>();
+                EventManager.EventDelegate<(UnityEngine.Vector3, int, OptionalWaypoint)> onPop = pop => pops.Add((pop.Item2, pop.Item3));
+                EventManager.Instance.RegisterEvent(EventType.PassengerPopUp, onPop);
+                try
+                {
+                    for (int i = 0; i < 100 && !(pops.Any(p => p.at == OptionalWaypoint.Shop && p.cost > 0) && pops.Any(p => p.at == OptionalWaypoint.BlackSmith)); i++)
+                    {
+                        PassengerManager.Instance.SpawnPassenger(CharacterTypes.Warrior);
+                        Player.Program.Wait(5f);
+                    }
+                }
+                finally
+                {
+                    EventManager.Instance.RemoveEvent(EventType.PassengerPopUp, onPop);
+                    PassengerManager.Instance.RemoveAllPassengers();
+                }
+
+                Assert.Contains((5 * 3 * 50, OptionalWaypoint.Shop), pops);
+                Assert.Contains(pops, p => p.at == OptionalWaypoint.BlackSmith && p.cost > 0);
+                Assert.Equal(pops.Sum(p => p.cost), PlayerDataManager.Instance.GoldCurrency);
             }
 
             [Fact]

@@ -1,6 +1,8 @@
 // Tests of the shipped Luban data in src/Resources/DataConfigs/Data (copied beside the test build).
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using SimpleJSON;
 using Xunit;
 
@@ -26,6 +28,12 @@ namespace Game.Tests
             Assert.NotNull(tables.Character.Get((int)cfg.Fighter.CharacterTypes.Priest));
             Assert.NotNull(tables.Dialog.Get(3));
             Assert.NotNull(tables.LocalizationKey.GetOrDefault("Building/Tavern"));
+
+            // Every text key of the views has its row, so no view shows a bare key.
+            var views = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Resources/FGUI"), "*.xml", SearchOption.AllDirectories);
+            var missing = views.SelectMany(view => Regex.Matches(File.ReadAllText(view), "\\b(?:title|text)=\"([^\"]+/[^\"]+)\"")
+                .Select(m => m.Groups[1].Value)).Where(key => tables.LocalizationKey.GetOrDefault(key) == null);
+            Assert.Empty(missing);
         }
     }
 }

@@ -28,6 +28,7 @@ namespace Game.Tests
                 "click " + Quest + "Btn_FinishQuest", "wait 1",
                 "screen " + Quest + "Text_Title",
                 "screen " + Quest + "Comp_UpRank",
+                "screen " + Quest + "List_Quest",
                 CloseBonfire,
                 "screen Panel_Main/Panel_Camp/Btn_Tavern",
                 // A day of play brings a daily quest; open it from the quick-quest panel.
@@ -44,12 +45,14 @@ namespace Game.Tests
             Assert.Contains("\"A Fire in the Dark\"", Screen(output, Quest + "List_Quest"));
             Assert.Contains("\"Lv.1 Camp Keeper\"", Screen(output, Quest + "Text_Title"));
             Assert.Contains("\"Unlocks Tavern\"", Screen(output, Quest + "Comp_UpRank"));
+            // The quest the rank-up adds is listed at once.
+            Assert.Contains("\"A Place to Gather\"", Screen(output, Quest + "List_Quest", 1));
             Assert.Contains("Status=ReadyToBuild", Screen(output, "Panel_Main/Panel_Camp/Btn_Tavern"));
             string quick = Screen(output, "Panel_MainFront/Comp_QuickQuest");
             Assert.Contains("A Place to Gather", quick);
             Assert.Contains("[Daily]", quick);
-            Assert.Contains("{Mark=Yes, Status=Seen}", Screen(output, Quest + "List_Quest", 1));
-            string list = Screen(output, Quest + "List_Quest", 2);
+            Assert.Contains("{Mark=Yes, Status=Seen}", Screen(output, Quest + "List_Quest", 2));
+            string list = Screen(output, Quest + "List_Quest", 3);
             Assert.Contains("items=1", list);
             Assert.DoesNotContain("[Daily]", list);
 

@@ -137,6 +137,8 @@ namespace Game.Tests
             Assert.Contains("Btn_AlwaysTop GButton selected", Screen(output, "Panel_MainFront/Btn_AlwaysTop"));
             Assert.Contains("{Toggle=On}", Screen(output, Setting + "Toggle_AlwaysTop"));
             Assert.Contains("\"Topmost\":{\"type\":\"int\",\"value\":1}", Prefs(game));
+            // The kept setting is applied again when the game starts.
+            Assert.Contains("[GameDriver] ApplyTopmostState failed", game.Run("wait 0.1"));
         }
 
         [Fact]

@@ -32,8 +32,8 @@ namespace Game.Tests
                 "click " + Buy + "Btn_Refresh", "wait 0.5",
                 "screen " + Buy + "Text_RefreshPrice",
                 "screen Panel_MainFront/ShopView/Text_GoldCurrency",
-                // Wood: as many as the gold pays for; then stone the same: together more than the gold.
-                "click " + Buy + "BuyItemList/0", "click Window_ShopItemDetail/MaxButton",
+                // Wood: as many as the gold pays for (the slider at its far right); then stone the same: together more than the gold.
+                "click " + Buy + "BuyItemList/0", "set Window_ShopItemDetail/BuySlider 100",
                 "screen Window_ShopItemDetail",
                 "click Window_ShopItemDetail/SelectButton",
                 "screen " + Buy + "BuyItemList/0",
@@ -155,6 +155,8 @@ namespace Game.Tests
                 "click " + Sell + "SellItemList/0",
                 "click " + Sell + "SellItemList/5", "wait 0.1",
                 "screen Window_ShopItemDetail",
+                // The slider at its far right offers every gemstone; at its far left one, and ten more.
+                "set Window_ShopItemDetail/BuySlider 100", "screen Window_ShopItemDetail/BuySlider", "set Window_ShopItemDetail/BuySlider 0",
                 "click Window_ShopItemDetail/+10Button", "click Window_ShopItemDetail/SelectButton",
                 "screen " + Sell + "TotalPrice",
                 "click " + Sell + "SellButton", "wait 0.1",
@@ -172,6 +174,7 @@ namespace Game.Tests
             string detail = Screen(output, "Window_ShopItemDetail");
             Assert.Equal("Gemstone", TextAfter(detail, "Text_Name", "Text_Name"));
             int price = int.Parse(TextAfter(detail, "Text_Price", "Text_Price"));
+            Assert.Equal("x" + gems, TextAfter(Screen(output, "Window_ShopItemDetail/BuySlider"), "grip", "Text_Amount"));
             int total = int.Parse(TextAfter(Screen(output, Sell + "TotalPrice"), "TotalPrice", "TotalPrice"));
             Assert.True(total > 11 * price);
             Assert.Equal((gems - 11).ToString(), TextAfter(Screen(output, Sell + "SellItemList/4"), "Icon_Gemstone", "TextCount"));

@@ -228,6 +228,10 @@ namespace Game.Tests
                 "screen Panel_MainFront/TrainingView/Text_GoldOwn",
                 "click " + Change + "Comp_ClassIcon1", "wait 0.5",
                 "screen " + Change + "Text_GoldCost",
+                // The Fighter is still locked: the tab hides its button; unlocked from the debug menu it shows.
+                "click " + Change + "Btn_ClassUp",
+                ToggleDebugMenu, "wait 0.2", "set Panel_Debug/Input_Index 102", DebugItem(5), ToggleDebugMenu, "wait 0.5",
+                "click " + Change + "Comp_ClassIcon1", "wait 0.5",
                 "click " + Change + "Btn_ClassUp", "wait 0.5",
                 "screen " + Change,
                 "screen Panel_MainFront/TrainingView/Text_GoldOwn",
@@ -240,9 +244,10 @@ namespace Game.Tests
             Assert.Contains("Btn_Cancel GButton \"Recall\"", Screen(output, Change + "Btn_Cancel"));
             Assert.Contains("\"T1\" selected {Fav=No, Status=Idle", Screen(output, Change + "Comp_CharList/CharList", 1));
             Assert.Contains("\"4.9K\"", Screen(output, Change + "Text_GoldCost"));   // 5000 less the 2% discount
+            Assert.Contains("> click " + Change + "Btn_ClassUp\nerror: not shown", output.Replace("\r", ""));
             string changed = Screen(output, Change);
             Assert.Contains("BusyLock=No", changed);
-            Assert.Contains("Comp_ClassIcon1 GButton selected {Lock=Locked, Status=Current}", changed);
+            Assert.Contains("Comp_ClassIcon1 GButton selected {Lock=Unlocked, Status=Current}", changed);
             Assert.Contains("Loader_CharIcon GLoader url=ui://MainPackage/Icon_Fighter", changed);
             double Gold(int n) => double.Parse(Screen(output, "Panel_MainFront/TrainingView/Text_GoldOwn", n)
                 .Split('"')[1].TrimEnd('K'), CultureInfo.InvariantCulture);
