@@ -46,16 +46,6 @@ namespace Game.Tests
         private static IEnumerable<JsonNode> Fighters(JsonNode save) =>
             save["FighterObjectDict"].AsObject().Select(kv => kv.Value);
 
-        // What the game printed right after the first `command`.
-        private static string After(string output, string command)
-        {
-            int at = output.IndexOf("> " + command + "\n", StringComparison.Ordinal);
-            Assert.True(at >= 0, "not run: " + command);
-            at += command.Length + 3;
-            int end = output.IndexOf("\n> ", at - 1, StringComparison.Ordinal);
-            return output.Substring(at, (end < 0 ? output.Length : end) - at);
-        }
-
         [Fact]
         public void Job18_BuildTheTavern_UpgradeToTheTitleCap_TooLittleWoodForTheBonfire()
         {

@@ -141,6 +141,16 @@ namespace Game.Tests
             return output.Substring(at, (end < 0 ? output.Length : end) - at);
         }
 
+        /// <summary>What the game printed right after the first `command`.</summary>
+        public static string After(string output, string command)
+        {
+            int at = output.IndexOf("> " + command + "\n", StringComparison.Ordinal);
+            Assert.True(at >= 0, "not run: " + command);
+            at += command.Length + 3;
+            int end = output.IndexOf("\n> ", at - 1, StringComparison.Ordinal);
+            return output.Substring(at, (end < 0 ? output.Length : end) - at);
+        }
+
         /// <summary>The quoted text of the first line in the screen that starts with the field's name.</summary>
         public static string Text(string screen, string field)
         {

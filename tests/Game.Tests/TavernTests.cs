@@ -244,7 +244,7 @@ namespace Game.Tests
             Assert.Contains("Btn_Cancel GButton \"Recall\"", Screen(output, Change + "Btn_Cancel"));
             Assert.Contains("\"T1\" selected {Fav=No, Status=Idle", Screen(output, Change + "Comp_CharList/CharList", 1));
             Assert.Contains("\"4.9K\"", Screen(output, Change + "Text_GoldCost"));   // 5000 less the 2% discount
-            Assert.Contains("> click " + Change + "Btn_ClassUp\nerror: not shown", output.Replace("\r", ""));
+            Assert.StartsWith("error: not shown", After(output, "click " + Change + "Btn_ClassUp"));
             string changed = Screen(output, Change);
             Assert.Contains("BusyLock=No", changed);
             Assert.Contains("Comp_ClassIcon1 GButton selected {Lock=Unlocked, Status=Current}", changed);
