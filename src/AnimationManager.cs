@@ -45,6 +45,10 @@ public class AnimationManager : MonoBehaviour
     /// Holds pooled objects so they sit under the manager while inactive.
     /// </summary>
     private Transform _poolParent;
+    /// <summary>
+    /// Timed return coroutines still waiting, keyed by the object they will return.
+    /// </summary>
+    private readonly Dictionary<GameObject, Coroutine> _pendingReturns = new Dictionary<GameObject, Coroutine>();
 
     GameObject LoadPrefab(int animationId)
     {
@@ -124,7 +128,7 @@ public class AnimationManager : MonoBehaviour
         }
         else if (duration != -1)
         {
-            StartCoroutine(ReturnToPoolAfterSecondsLoop(realObject, type, duration));
+            _pendingReturns[realObject] = StartCoroutine(ReturnToPoolAfterSecondsLoop(realObject, type, duration));
         }
         
         return realObject;
@@ -169,7 +173,7 @@ public class AnimationManager : MonoBehaviour
             }
             else
             {
-                StartCoroutine(ReturnToPoolAfterSecondsLoop(realObject, type, duration));
+                _pendingReturns[realObject] = StartCoroutine(ReturnToPoolAfterSecondsLoop(realObject, type, duration));
             }
         }
 
@@ -199,6 +203,11 @@ public class AnimationManager : MonoBehaviour
         }
 
         StopAllCoroutinesOnObject(go);
+        if (_pendingReturns.TryGetValue(go, out var pending))
+        {
+            if (pending != null) StopCoroutine(pending);
+            _pendingReturns.Remove(go);
+        }
 
         // Removed from every team's list, since the caller does not say which team it belonged to.
         foreach (var activeAnimations in _activeAnimationsByTeam)
@@ -227,7 +236,7 @@ public class AnimationManager : MonoBehaviour
         if (this)
         {
 
-            StartCoroutine(ReturnToPoolAfterSecondsCoroutine(go, type, duration));
+            _pendingReturns[go] = StartCoroutine(ReturnToPoolAfterSecondsCoroutine(go, type, duration));
         }
     }
     
@@ -241,6 +250,7 @@ public class AnimationManager : MonoBehaviour
     IEnumerator ReturnToPoolAfterSecondsLoop(GameObject go, int type, float duration)
     {
         yield return new WaitForSeconds(duration + 0.5f);
+        _pendingReturns.Remove(go);
         ReturnToPool(go, type);
     }
     
@@ -255,6 +265,7 @@ public class AnimationManager : MonoBehaviour
     IEnumerator ReturnToPoolAfterSecondsCoroutine(GameObject go, int type, float duration)
     {
         yield return new WaitForSeconds(duration);
+        _pendingReturns.Remove(go);
         ReturnToPool(go, type);
     }
 
