@@ -12,6 +12,8 @@ public class AntiHealBuff : IBuffEffect
 
     private GameObject _fx;
 
+    private static readonly Dictionary<FighterEntity, int> _activeCounts = new Dictionary<FighterEntity, int>();
+
     public int BuffId => Detail.IdBuff;
     public BuffDetail Detail { get; }
     public FighterEntity Target { get; }
@@ -31,15 +33,23 @@ public class AntiHealBuff : IBuffEffect
     public void Apply()
     {
 _fx = FxManager.Instance.PlayEffect(Detail.FxPath, Target);
-        // A plain flag with no count of overlapping anti-heal buffs.
+        // Counts overlapping anti-heal buffs per target.
+        _activeCounts.TryGetValue(Target, out var count);
+        _activeCounts[Target] = count + 1;
         Target.CanHeal = false;
     }
 
     public void Remove()
     {
 FxManager.Instance.ReturnEffect(_fx);
-        // Healing is re-enabled on any removal, even if another anti-heal buff remains on the
-        // target.
+        // Healing is re-enabled only when the last anti-heal buff on the target is removed.
+        _activeCounts.TryGetValue(Target, out var count);
+        if (count > 1)
+        {
+            _activeCounts[Target] = count - 1;
+            return;
+        }
+        _activeCounts.Remove(Target);
         Target.CanHeal = true;
     }
 
