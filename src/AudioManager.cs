@@ -885,6 +885,10 @@ public class AudioManager : MonoBehaviour
         SetMixerVolume(_masterVolumeParam, _masterVolume);
 
         PlayerPrefs.SetFloat("MasterVolume", _masterVolume);
+        if (Stage.inst != null)
+        {
+            Stage.inst.soundVolume = _sfxVolume * _masterVolume;
+        }
 
         if (CombatManager.Instance != null)
         {
@@ -930,9 +934,8 @@ public class AudioManager : MonoBehaviour
         PlayerPrefs.SetFloat("SFXVolume", _sfxVolume);
         if (Stage.inst != null)
         {
-            // This uses the current _masterVolume, so changing only the master volume leaves the
-            // UI sound level unchanged until the effect volume is set again or the game is
-            // reloaded.
+            // This uses the current _masterVolume. SetMasterVolume updates the UI sound level in
+            // the same way.
             Stage.inst.soundVolume = _sfxVolume * _masterVolume;
         }
 
