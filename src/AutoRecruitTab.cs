@@ -642,13 +642,14 @@ public class AutoRecruitTab : TabBase
             return;
         }
 
-        // Only as many buttons as the class has advanced classes get set up. Any others keep the
-        // data and icon from an earlier slot, and RefreshClassItemSelectedState still reads them.
+        // Only as many buttons as the class has advanced classes get set up. Any others are
+        // hidden and their data is cleared, so no earlier slot's fighter id stays on them.
         for (int i = 0; i < _classItemButtons.Count && i < upgradeDetail.UpgradeInfo.Count; i++)
         {
             GButton btn = _classItemButtons[i];
             if (btn != null)
             {
+                btn.visible = true;
                 int fighterId = upgradeDetail.UpgradeInfo[i].FighterId;
                 CharacterDetail charDetail = LubanManager.Instance.GetCharacterDetail(fighterId);
                 if (charDetail != null)
@@ -672,6 +673,17 @@ public class AutoRecruitTab : TabBase
                     btn.touchable = unlocked;
                     btn.grayed = !unlocked;
                 }
+            }
+        }
+
+        for (int i = upgradeDetail.UpgradeInfo.Count; i < _classItemButtons.Count; i++)
+        {
+            GButton btn = _classItemButtons[i];
+            if (btn != null)
+            {
+                btn.data = null;
+                btn.touchable = false;
+                btn.visible = false;
             }
         }
     }
@@ -712,9 +724,9 @@ public class AutoRecruitTab : TabBase
         {
             if (btn != null)
             {
-                // This assumes every non-null button has an int in data. A button never set up by
-                // InitClassSelectorItems would fail this cast.
-                bool selected = _editingClassFilters.Contains((int)btn.data);
+                // A button never set up by InitClassSelectorItems has no int in data and is shown
+                // as not selected.
+                bool selected = btn.data is int fighterId && _editingClassFilters.Contains(fighterId);
                 btn.selected = selected;
             }
         }
