@@ -496,9 +496,10 @@ public class BagWindow : Window
     // ï¿½ï¿½ï¿½×¾ç¾µï¿½ï¿½Ì¿Ë¾ï¿½ï¿½ï¿½Ç·ï¿½ï¿½×°ï¿½ï¿½ï¿½ï¿½ä¼¶ï¿½ï¿½ï¿½Ò£ï¿½Ê¼ï¿½Õ´ï¿½ï¿½ï¿½Øµï¿½Ç°å¡´ï¿½Ò¡ï¿½ï¿½
     private void ToggleEquip(object dat)
     {
-        // The right-click handler receives the row button; in item view the cast to
-        // EquipmentObject throws.
-        EquipmentObject temp = (EquipmentObject)((GButton)dat).data;
+        // The right-click handler receives the row button; in item view the data is not an
+        // EquipmentObject, so nothing happens.
+        EquipmentObject temp = ((GButton)dat).data as EquipmentObject;
+        if (temp == null) return;
         // ï¿½ï¿½ï¿½ï¿½ï¿½Ë¥Ë©ï¿½ï¿½ï¿½ï¿½Ë½ï¿½ï¿½ï¿½ä£º½ï¿½Ö¹ï¿½ï¿½ï¿½Ò°ï¿½×°
         if (_curFighterObj != null && temp.IsRestrictedByRole(_curFighterObj))
             return;
