@@ -38,12 +38,13 @@ public class BlackSmithView : ViewBase
     public void Show()
     {
         // Listeners are only registered while the view is shown, so level and gold events received
-        // while hidden do not refresh it; Show refreshes the level itself.
+        // while hidden do not refresh it; Show refreshes the level and gold itself.
         RegisterListener();
         contentPane.visible = true;
         // Show always reopens on the craft tab.
         _tabController.selectedIndex = 0;
         RefreshBuildingLevel();
+        RefreshGoldCurrency();
         ShowCurrentTab();
     }
 
