@@ -27,7 +27,7 @@ public class BuffManager : MonoBehaviour
     {
         get
         {
-            if (_instance is null)
+            if (_instance == null)
             {
                 _instance = new GameObject("BuffManager").AddComponent<BuffManager>();
             }
@@ -106,6 +106,11 @@ public class BuffManager : MonoBehaviour
 
         // 计算最终持续时间
         duration = CalculateBuffDuration(owner, target, detail, currentDuration);
+        // A debuff reduced to no duration is negated rather than applied.
+        if (detail.Type == 2 && duration <= 0f)
+        {
+            return;
+        }
 
         // 检查是否已存在相同Buff
         if (buffs.TryGetValue(key, out var buff))
@@ -123,9 +128,8 @@ public class BuffManager : MonoBehaviour
             }
             else // 2:可重复生效但不刷新持续时间
             {
-                // Stacks cap at MaxStack; the timer still resets to the new duration.
+                // Stacks cap at MaxStack; the timer keeps its remaining time.
                 buff.Stack(Mathf.Min(buff.StackCount + 1, detail.MaxStack));
-                _buffTimers[target][key] = duration;
                 return; // 直接返回，不需要重新创建
             }
         }
