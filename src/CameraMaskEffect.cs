@@ -204,12 +204,12 @@ public class CameraMaskEffect : MonoBehaviour
         float bottomY = -0.5f;
         float topY = 0.5f;
         
-        // Maps 0..1 viewport to -1..1, e.g. x 0.25 becomes -0.5, so the default rect's hole
-        // reaches the outer edge, which spans only -0.5..0.5.
-        float maskLeft = (maskRect.x - 0.5f) * 2;
-        float maskRight = (maskRect.x + maskRect.width - 0.5f) * 2;
-        float maskBottom = (maskRect.y - 0.5f) * 2;
-        float maskTop = (maskRect.y + maskRect.height - 0.5f) * 2;
+        // Maps 0..1 viewport to -0.5..0.5, e.g. x 0.25 becomes -0.25, matching the outer edge,
+        // which spans -0.5..0.5.
+        float maskLeft = maskRect.x - 0.5f;
+        float maskRight = maskRect.x + maskRect.width - 0.5f;
+        float maskBottom = maskRect.y - 0.5f;
+        float maskTop = maskRect.y + maskRect.height - 0.5f;
         
         Vector3[] vertices = new Vector3[]
         {
