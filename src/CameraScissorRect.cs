@@ -272,6 +272,7 @@ public class CameraScissorRect : MonoBehaviour
             // CreateUIMask destroys any material-method effect first, so the two methods are never
             // active at the same time.
             CreateUIMask();
+            UpdateMask();
         }
         else
         {
@@ -425,18 +426,8 @@ public class CameraScissorRect : MonoBehaviour
             if (maskEffect == null) return;
 
             // 转换坐标
+            // CalculateAdjustedMaskRect has already converted pixels to normalized values.
             var finalRect = adjustedRect;
-            // CalculateAdjustedMaskRect has already converted pixels to normalized values, so this
-            // divides them by the screen size a second time.
-            if (usePixelCoordinates)
-            {
-                finalRect = new Rect(
-                    adjustedRect.x / Screen.width,
-                    adjustedRect.y / Screen.height,
-                    adjustedRect.width / Screen.width,
-                    adjustedRect.height / Screen.height
-                );
-            }
 
             maskEffect.maskRect = finalRect;
             maskEffect.maskColor = maskColor;
