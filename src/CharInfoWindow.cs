@@ -156,12 +156,12 @@ public class CharInfoWindow : Window
             // Uses realtime waits and unscaled time so scrolling goes on while the game is paused
             // or time-scaled.
             yield return new WaitForSecondsRealtime(3);
-            // Both lists scroll by the attack list's content height, so the ability text moves in
-            // step with the attack text rather than by its own length.
+            // Each list scrolls by its own content height over the same duration.
             float targetY = _attackTextList.scrollPane.contentHeight;
+            float abilityTargetY = _abilityTextList.scrollPane.contentHeight;
             // The coroutine ends for good if there is nothing to scroll; it starts again only on
             // the next refresh.
-            if (targetY <= 0) yield break;
+            if (targetY <= 0 && abilityTargetY <= 0) yield break;
 
             // 向下滚动 targetY，用无缩放时间驱动
             float elapsed = 0;
@@ -174,7 +174,7 @@ public class CharInfoWindow : Window
                 float t = Mathf.Clamp01(elapsed / 3f);
                 float y = Mathf.Lerp(0, targetY, t);
                 _attackTextList.scrollPane.posY = y;
-                _abilityTextList.scrollPane.posY = y;
+                _abilityTextList.scrollPane.posY = Mathf.Lerp(0, abilityTargetY, t);
                 yield return null;
             }
 
