@@ -996,13 +996,12 @@ public class CrashLogManager : MonoBehaviour
             // flags gives 53, so the 3 names that sort first are deleted.
             if (crashFiles.Length + fatalFiles.Length <= MaxCrashFiles) return;
 
-            // crash 和 fatal 文件合在一起按文件名排序,总共超限就从前往后删
+            // crash 和 fatal 文件合在一起按文件名中的时间戳排序,总共超限就从前往后删
             var all = new List<string>(crashFiles);
             all.AddRange(fatalFiles);
-            // The timestamps in the names are fixed width, so sorting by name orders files by time
-            // within each prefix. "crash_" sorts before "fatal_", so all crash reports are deleted
-            // before any fatal flag.
-            all.Sort();
+            // Both prefixes are 6 characters and the timestamps after them are fixed width, so
+            // comparing that part orders crash reports and fatal flags together, oldest first.
+            all.Sort((a, b) => string.CompareOrdinal(Path.GetFileName(a), 6, Path.GetFileName(b), 6, 19));
             int excess = all.Count - MaxCrashFiles;
             for (int i = 0; i < excess; i++)
             {
