@@ -60,6 +60,7 @@ public class ElementalDamageBuff : IBuffEffect
 
         StackCount = stackCount;
         _elementalBonus = CreateElementalBonus(StackCount);
+        FxManager.Instance.ReturnEffect(_fx);
         Apply();
         return true;
     }
