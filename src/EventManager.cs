@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Listeners are keyed by EventType; a handler runs only from the InvokeEvent overload whose
-/// delegate type it matches exactly.
+/// delegate type it matches exactly, except an Action&lt;object&gt; handler, which runs from InvokeEvent&lt;T&gt; for any T.
 /// </summary>
 public class EventManager
 {
@@ -116,6 +116,18 @@ public class EventManager
                     {
                         var m = typedDelegate.Method;
                         Debug.LogError($"[EventManager] listener threw on {eventType}(T) → {m?.DeclaringType?.FullName}.{m?.Name}: {e.GetType().Name} - {e.Message}\n{e.StackTrace}");
+                    }
+                }
+                else if (listener is Action<object> objectAction)
+                {
+                    try
+                    {
+                        objectAction(arg1);
+                    }
+                    catch (Exception e)
+                    {
+                        var m = objectAction.Method;
+                        Debug.LogError($"[EventManager] listener threw on {eventType}(object) → {m?.DeclaringType?.FullName}.{m?.Name}: {e.GetType().Name} - {e.Message}\n{e.StackTrace}");
                     }
                 }
             }
