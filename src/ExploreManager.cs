@@ -879,6 +879,7 @@ public class ExploreManager : MonoBehaviour
                 // A saved duration of zero or less is replaced by the default so the modulo never
                 // divides by zero.
                 float duration = info.Duration > 0 ? info.Duration : DeployDuration;
+                info.Duration = duration;
                 // The saved StartTime came from an earlier session's clock, so it is rebuilt from
                 // the time carried into the current batch. For example, 130 s accumulated with a
                 // 60 s duration starts 10 s ago.
