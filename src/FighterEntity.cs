@@ -2871,7 +2871,7 @@ public class  FighterEntity : MonoBehaviour {
     AddPermanentBoost(0, StatisticType.PhyAtt, CurStat.PhysicalAttack * 0.2f);
     AddPermanentBoost(0, StatisticType.ApAtt, CurStat.ApAttack * 0.2f);
     AddPermanentBoost(0, StatisticType.PhyDef, CurStat.PhysicalDefense * 0.2f);
-    AddPermanentBoost(0, StatisticType.ApAtt, CurStat.ApDefense * 0.2f);
+    AddPermanentBoost(0, StatisticType.ApDef, CurStat.ApDefense * 0.2f);
 
     AddBossLabel();
   }
@@ -3087,6 +3087,7 @@ public class  FighterEntity : MonoBehaviour {
 
     try {
       float flat = 0f, percent = 0f;
+      var applySideEffects = false;
       foreach (var skill in PassiveSkills.ToList()) {
         var skillDetail = skill.GetDetail();
         // A passive whose target is "Self" reads the attacker. Otherwise it reads the target. The
@@ -3111,9 +3112,13 @@ public class  FighterEntity : MonoBehaviour {
           else {
             // Passives on this trigger that add no damage are applied as side effects while the
             // bonus is being calculated.
-            ApplyPassiveSkills(trig);
+            applySideEffects = true;
           }
         }
+      }
+
+      if (applySideEffects) {
+        ApplyPassiveSkills(trig);
       }
 
       return (flat, percent);
