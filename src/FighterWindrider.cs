@@ -36,15 +36,14 @@ public class FighterWindrider : FighterEntity
             AudioManager.Instance.PlaySkillAudio(_curAbilityAudio.AudioInputs, BattleTeamIndex,
                 _currentAbilityAudioKey, 1f);
         }
-        // Counts each hit tick, so a multi-tick ability advances the rotation more than once per
-        // cast.
-        _abilityCount++;
         // Damage uses the rotated skill detail, not the base ability detail.
         CastSkillHit(_curSkillDetail, false, _abilityTickCount);
 
         //首次命中时清空怒气
         if (_abilityTickCount == 0)
         {
+            // Counts once per cast, on the first hit tick.
+            _abilityCount++;
             SetMp(0f);
             _attackState = AttackState.AttackHit;
             if (Team == TeamSide.Left)
@@ -61,12 +60,12 @@ public class FighterWindrider : FighterEntity
     /// </summary>
     private void ChangeAbilityRotate()
     {
-        // Only an exact count of 2 triggers the unique cast; if ticks push the count past 2, it
-        // never resets.
+        // Only an exact count of 2 triggers the unique cast; the count is set to -1 so the unique
+        // cast's own first hit brings it back to 0.
         if (_abilityCount == 2)
         {
             _curAbilityAudio = _uniqueAbilityAudioInputs;
-            _abilityCount = 0;
+            _abilityCount = -1;
             RefreshAnimatorController(true);
         }
         else
