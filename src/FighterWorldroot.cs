@@ -20,11 +20,14 @@ public class FighterWorldroot : FighterEntity
                 _currentAttackAudioKey, 1f);
         }
 
-        // With the count at 0, 1 or 2 this is a summon, from 3 onward a plain attack; the count
-        // rises on every hit tick.
-        var tacticsId = _rootCount < 3 ? _attackSummonId : _attackId;
+        // The count rises on the first hit tick of each attack; attacks 1 to 3 summon, later
+        // attacks are plain, and every tick of one attack uses the same skill.
+        if (_attackTickCount == 0)
+        {
+            _rootCount++;
+        }
+        var tacticsId = _rootCount <= 3 ? _attackSummonId : _attackId;
         SkillDetail tactics = LubanManager.Instance.GetSkillDetail(tacticsId);
-        _rootCount++;
         CastSkillHit(tactics, false, _attackTickCount);
         // Mana, cooldown reset and hit state happen only on the first attack tick.
         if (_attackTickCount == 0)
