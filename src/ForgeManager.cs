@@ -265,6 +265,9 @@ public class ForgeManager : MonoBehaviour
         int BuildingLevel = PlayerDataManager.Instance.GetBuildingLevel(BuildingType.BlackSmith);
         if (BuildingLevel < 0)
         {
+            // Wait one frame so the caller has stored the handle before it is cleared.
+            yield return null;
+            _forgeCoroutine = null;
             yield break;
         }
         while (_forgeQueue.Count > 0)
