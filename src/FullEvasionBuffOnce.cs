@@ -37,10 +37,11 @@ public class FullEvasionBuffOnce : IBuffEffect
 
     public void Remove()
     {
-        FxManager.Instance.ReturnEffect(_fx);
         // The active flag keeps a repeated Remove from clearing evasion flags a second time.
         if (_active)
         {
+            FxManager.Instance.ReturnEffect(_fx);
+            _fx = null;
             _active = false;
             Target.ForceFullEvasion = false;
             Target.ForceFullEvasionOnce = false;
