@@ -215,6 +215,11 @@ public class GalleryTab : TabBase
         {
             return;
         }
+        int buildingLevel = PlayerDataManager.Instance.GetBuildingLevel(BuildingType.Training);
+        if (UnderDevelopList.Contains(info.FighterId) || !IsEnoughLevel(buildingLevel, info.FighterId))
+        {
+            return;
+        }
         RefreshQuestList(info.FighterId);
     }
 
@@ -251,8 +256,8 @@ public class GalleryTab : TabBase
 
         // 职业训练所等级
         var buildingLevel = PlayerDataManager.Instance.GetBuildingLevel(BuildingType.Training);
-        // Only the first UpgradeInfo.Count cards are written here. The loop assumes the count
-        // never exceeds the 13 cards.
+        // The loop writes the first UpgradeInfo.Count cards; the rest are cleared after it. The
+        // loop assumes the count never exceeds the 13 cards.
         for (int i = 0; i < upgradeLibrary.UpgradeInfo.Count; i++)
         {
             var fighter = _fighterList[i];
@@ -263,6 +268,7 @@ public class GalleryTab : TabBase
             {
                 fighter.GetChild("Loader").asLoader.url = "";
                 fighter.GetController("State").selectedIndex = 3;
+                fighter.data = null;
                 continue;
             }
             var recruitDetail = LubanManager.Instance.GetRecruitUnlockDetail(info.FighterId);
@@ -304,6 +310,15 @@ public class GalleryTab : TabBase
             // Stored last. RefreshCharInfo, RefreshMaterial, the hover handler and the unlock
             // handler all read the selected card's UpgradeInfo back from here.
             fighter.data = info;
+        }
+        for (int i = upgradeLibrary.UpgradeInfo.Count; i < _fighterList.Count; i++)
+        {
+            var fighter = _fighterList[i];
+            fighter.GetChild("Loader").asLoader.url = "";
+            fighter.GetChild("Text_Class").asTextField.text = "";
+            fighter.GetChild("Text_Unlock").asTextField.text = "";
+            fighter.GetController("State").selectedIndex = 3;
+            fighter.data = null;
         }
     }
 
@@ -391,6 +406,7 @@ public class GalleryTab : TabBase
         var info = (UpgradeInfo)_fighterList[_selectedFighterIndex].data;
         if (info == null)
         {
+            ClearCharInfo();
             return;
         }
 
