@@ -115,6 +115,7 @@ public class GlobalStageManager : MonoBehaviour
         for (int i = 0; i < 3; i++)
         {
             ExploreManager.Instance.ForceRecallTeamsByShowTeamIndex(i);
+            ResetTeamStates(i);
             Reset(i);
         }
     }
@@ -148,6 +149,10 @@ public class GlobalStageManager : MonoBehaviour
 
         // PvP 不复用多数情况的 EnterStage，避免把极影切成 Tower / Boss 页面
         ForceEndOtherShowTeamIfTeamInBattle(teamIds, showTeamIndex);
+        if (_curTypes[showTeamIndex] != StageManagerType.None)
+        {
+            ForceEndSelectShowTeam(showTeamIndex);
+        }
 
         PvpManager pvp = _pvps[showTeamIndex];
         pvp.SetChallengeData(challengeTeams, challengeFighters, challengeEquipments);
