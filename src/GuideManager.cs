@@ -145,6 +145,7 @@ public class GuideManager
         // Suppression is checked again here because ShowGuide can also be called directly.
         if (CheckSpecialGuide(guideDetail.Key)) { return; }
 
+        UnRegisterEvent();
         _curGuideInputList = guideDetail.GuideParam;
         _inputIndex = 0;
         _isGuideActive = true;
