@@ -79,9 +79,9 @@ public class HealOverTimeBuff : IBuffEffect
     protected virtual float CalculateHealPerSecond()
     {
         float add = Detail.MinNum.Count > 0 ? Detail.MinNum[0] : 0;
-        // With no Mutiplier entry the ratio defaults to 1, that is a full max health heal per
+        // With no Mutiplier entry the ratio defaults to 0, that is only the flat amount per
         // tick.
-        float ratio = Detail.Mutiplier.Count > 0 ? Detail.Mutiplier[0] : 1;
+        float ratio = Detail.Mutiplier.Count > 0 ? Detail.Mutiplier[0] : 0;
         // Example: add 5, ratio 0.02, max health 1000, heal bonus 0.5, 2 stacks gives (5 + 0.02 *
         // 1000 * 1.5) * 2 = 70 per second.
         return (add + ratio * Target.CurStat.MaxHealth * (1 + Target.CurStat.HealBonus)) * StackCount;
