@@ -91,7 +91,7 @@ public class HellStageManager : BaseStageManager
 			MaxTeam = _maxTeamNum,
 			LeftTeamNum = _ownTeamNum,
 			RightTeamNum = _enemyTeamNum,
-			OwnTeamId = _ownTeamNum >= _maxTeamNum ? 0 : _currentTeamIds[_ownTeamNum],
+			OwnTeamId = _ownTeamNum >= _maxTeamNum || _ownTeamNum >= _currentTeamIds.Count ? 0 : _currentTeamIds[_ownTeamNum],
 			ShowTeamIndex = _showTeamIndex,
 			StageType = StageManagerType.Hell,
 			Area = _chapterDetail.Area,
@@ -126,7 +126,7 @@ public class HellStageManager : BaseStageManager
 	public override ContinueBattleStatus GetContinueBattle()
 	{
 		// The stage stops as soon as either side has no teams left.
-		bool canOwnContinue = _ownTeamNum < _maxTeamNum;
+		bool canOwnContinue = _ownTeamNum < _maxTeamNum && _ownTeamNum < _currentTeamIds.Count;
 		bool canEnemyContinue = _enemyTeamNum < _maxTeamNum;
 
 		if (!canOwnContinue || !canEnemyContinue)
@@ -211,7 +211,7 @@ public class HellStageManager : BaseStageManager
 			// takes it on.
 			UpdateFighterObjects(battleResult.Fighters, battleResult.Enemies);
 			_ownTeamNum++;
-			if (_ownTeamNum < _maxTeamNum)
+			if (_ownTeamNum < _maxTeamNum && _ownTeamNum < _currentTeamIds.Count)
 			{
 				_curFighterTeams = GetTeamFighters(_currentTeamIds[_ownTeamNum]);
 			}
@@ -292,7 +292,7 @@ public class HellStageManager : BaseStageManager
 		}
 		else
 		{
-			if (_ownTeamNum >= _maxTeamNum) // 失败
+			if (_ownTeamNum >= _maxTeamNum || _ownTeamNum >= _currentTeamIds.Count) // 失败
 			{
 				SetUIInfo();
 				await panel.PlayBattleAnim("BossLose");
