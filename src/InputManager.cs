@@ -331,9 +331,12 @@ public class InputManager : MonoBehaviour
         catch (Exception e)
         {
             Debug.LogError($"[InputManager] 应用新绑定失败: {e}");
+            ResetRebindState();
+            finishCb?.Invoke(null);
+            return;
         }
 
-        // 无论成功或失败，这里都拿着自己的局部引用，不再依赖 _actionToRebind
+        // 这里拿着自己的局部引用，不再依赖 _actionToRebind
 
         displayName = string.Join(" + ",
                                   _comboControls.Select(c =>
@@ -413,7 +416,7 @@ public class InputManager : MonoBehaviour
         for (int k = indices.Count - 1; k >= 0; k--)
         {
             int i = indices[k];
-            action.ChangeBinding(i).Erase();
+            map.ChangeBinding(i).Erase();
         }
     }
 
@@ -509,8 +512,8 @@ public class InputManager : MonoBehaviour
                 }
             }
 
-            // Counts per action across its map. Reset compares this count against indices over the
-            // whole map.
+            // Counts per action across its map. Reset compares this count against the action's own
+            // binding indices.
             _baseBindingCounts[action.name] = count;
         }
     }
@@ -531,7 +534,7 @@ public class InputManager : MonoBehaviour
             var map = action.actionMap;
             if (map == null) return;
 
-            var allBindings = map.bindings;
+            var allBindings = action.bindings;
             for (int i = allBindings.Count - 1; i >= baseCount; i--)
             {
                 if (i < 0) break; // 防御性检查，避免索引负数
@@ -614,9 +617,9 @@ public class InputManager : MonoBehaviour
         int len = bindings.Count;
         for (int i = 0; i < len; i++)
         {
-            // Scans every binding in the map, not only this action's, and takes the first whose
-            // effective path is not empty.
-            if (!string.IsNullOrEmpty(bindings[i].effectivePath))
+            // Scans this action's bindings in the map and takes the first whose effective path is
+            // not empty.
+            if (bindings[i].action == action.name && !string.IsNullOrEmpty(bindings[i].effectivePath))
             {
                 bindingIndex = i;
                 break;

@@ -78,6 +78,18 @@ namespace UnityEngine.InputSystem
         public InputActionMap actionMap => m_Map.m_IsSingleton ? null : m_Map;
         public bool enabled => m_Enabled;
 
+        // The action's own bindings, in map order (composite heads and parts included).
+        public ReadOnlyArray<InputBinding> bindings
+        {
+            get
+            {
+                var own = new List<InputBinding>();
+                for (int i = 0; i < m_Map.m_Bindings.Count; i++)
+                    if (m_Map.BelongsTo(i, this)) own.Add(m_Map.m_Bindings[i]);
+                return new ReadOnlyArray<InputBinding>(own.ToArray());
+            }
+        }
+
         public void Enable()
         {
             if (m_Enabled) return;

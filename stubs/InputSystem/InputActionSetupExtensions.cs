@@ -56,6 +56,15 @@ namespace UnityEngine.InputSystem
             return new BindingSyntax(action.m_Map, mapIndex);
         }
 
+        // index counts every binding of the map.
+        public static BindingSyntax ChangeBinding(this InputActionMap map, int index)
+        {
+            if (map == null) throw new ArgumentNullException(nameof(map));
+            if (index < 0 || index >= map.m_Bindings.Count)
+                throw new ArgumentOutOfRangeException(nameof(index), $"Map '{map}' has no binding at index {index}");
+            return new BindingSyntax(map, index);
+        }
+
         private static int InsertAfterActionBindings(InputAction action, InputBinding binding)
         {
             var map = action.m_Map;
