@@ -9,6 +9,7 @@ public class InvincibleBuff : IBuffEffect
 {
     private bool _isInvincible;
     private GameObject _fx;
+    private static readonly Dictionary<FighterEntity, int> ActiveCounts = new Dictionary<FighterEntity, int>();
 
     // Buff信息
     public int BuffId => Detail.IdBuff;
@@ -35,6 +36,11 @@ public class InvincibleBuff : IBuffEffect
         _fx = FxManager.Instance.PlayEffect(Detail.FxPath, Target);
        // _isInvincible records that this instance set the flags, so Remove only clears what it
        // set.
+       if (!_isInvincible)
+       {
+           ActiveCounts.TryGetValue(Target, out var count);
+           ActiveCounts[Target] = count + 1;
+       }
        _isInvincible = true;
         Target.IsInvincible = true;
         // 无敌期间忽略击退
@@ -51,10 +57,19 @@ public class InvincibleBuff : IBuffEffect
         {
             // 移除无敌效果
             _isInvincible = false;
-            // The flags are plain booleans, not counted: removing one of two overlapping
-            // invincibility buffs clears invincibility for both.
-            Target.IsInvincible = false;
-            Target.IgnoreKnockBack = false;
+            // The flags are plain booleans, so active buffs per target are counted: only the
+            // last overlapping invincibility buff clears them.
+            ActiveCounts.TryGetValue(Target, out var count);
+            if (count > 1)
+            {
+                ActiveCounts[Target] = count - 1;
+            }
+            else
+            {
+                ActiveCounts.Remove(Target);
+                Target.IsInvincible = false;
+                Target.IgnoreKnockBack = false;
+            }
         }
     }
 
