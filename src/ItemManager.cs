@@ -70,6 +70,11 @@ public class ItemManager : MonoBehaviour
         var seenUuids = new HashSet<int>();
         foreach (var equip in itemList)
         {
+            if (equip == null)
+            {
+                continue;
+            }
+
             if (!seenUuids.Add(equip.uuid))
             {
                 Debug.LogWarning($"[ItemManager] Duplicate equipment UUID found: {equip.uuid}, Id: {equip.Id}");
