@@ -122,9 +122,14 @@ public class LegacyAutoRecruitTab : TabBase
     // 全量刷新所有职业的招募配置
     public void RefreshRecruitCons()
     {
-        // Each refresh adds a new window per list item without clearing the old ones, so
-        // _recruitConWindows grows by numItems on every call.
+        // Each refresh replaces the old windows with a new one per list item.
         LoadSettings(TavernManager.Instance.AutoRecruitSettings);
+
+        for (int i = 0; i < _recruitConWindows.Count; i++)
+        {
+            _recruitConWindows[i].StopAutoScroll();
+        }
+        _recruitConWindows.Clear();
 
         for (int i = 0; i < _recruitList.numItems; i++)
         {
@@ -133,6 +138,10 @@ public class LegacyAutoRecruitTab : TabBase
             LegacyRecruitConWindow recruitWindow = new LegacyRecruitConWindow(conWindow, setting, i + 1);
             _recruitConWindows.Add(recruitWindow);
             recruitWindow.SetClassType(i + 1);
+            if (_menu.visible)
+            {
+                recruitWindow.StartPassiveListAutoScrollIfNeeded();
+            }
         }
     }
 
