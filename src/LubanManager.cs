@@ -459,7 +459,7 @@ public class LubanManager : MonoBehaviour
     public int GetEquipForgeLevel(int equipId, int stageProgress)
     {
         // Stage progress is used directly as the chapter boss id. No boss gives 0.
-        var boss = GetChapterBossDetail(stageProgress);
+        var boss = _tables.ChapterBoss.GetOrDefault(stageProgress);
         if (boss == null) return 0;
         foreach (var ec in _tables.EquipmentCraft.DataList)
         {
