@@ -20,6 +20,7 @@ public class ObjectPoolManager : MonoBehaviour
         // 生命周期回调
         public Action<GameObject> OnSpawn; // 对象从池中取出时调用
         public Action<GameObject> OnDespawn; // 对象回池时调用
+        public Dictionary<GameObject, Action<GameObject>> DespawnCallbacks = new(); // 每个对象各自的回池回调
 
         public ObjectPool(GameObject prefab, Transform parent)
         {
@@ -99,7 +100,6 @@ public class ObjectPoolManager : MonoBehaviour
 
         // 更新回调与父节点
         pool.OnSpawn = onSpawn;
-        pool.OnDespawn = onDespawn;
         // The parent only applies to newly instantiated objects. Reused ones keep their current
         // parent.
         if (parentTransform != null) pool.ParentTransform = parentTransform;
@@ -120,6 +120,9 @@ public class ObjectPoolManager : MonoBehaviour
         instance.transform.rotation = rotation;
         // Position and rotation are set first so OnEnable already sees them.
         instance.SetActive(true);
+
+        if (onDespawn != null) pool.DespawnCallbacks[instance] = onDespawn;
+        else pool.DespawnCallbacks.Remove(instance);
 
         // 4. 触发出场回调
         pool.OnSpawn?.Invoke(instance);
@@ -149,7 +152,11 @@ public class ObjectPoolManager : MonoBehaviour
         }
 
         // 触发回池回调
-        pool.OnDespawn?.Invoke(obj);
+        if (pool.DespawnCallbacks.TryGetValue(obj, out Action<GameObject> despawnCallback))
+        {
+            pool.DespawnCallbacks.Remove(obj);
+            despawnCallback?.Invoke(obj);
+        }
 
         // 未超出容量上限则回池，否则销毁
         if (pool.PoolLimit <= 0 || pool.FreeObjects.Count < pool.PoolLimit)
