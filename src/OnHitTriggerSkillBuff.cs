@@ -28,6 +28,7 @@ public class OnHitTriggerSkillBuff : BlockBuff
         // Taken off explicitly on top of the base removal so the block callback can no longer
         // fire.
         Target.RemoveBlock(this);
+        Target.ImmuneCC = false;
     }
 
     public override bool CanBlockDamage => false;
