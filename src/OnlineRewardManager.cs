@@ -70,7 +70,7 @@ public class OnlineRewardManager : MonoBehaviour
     void Update()
     {
         if (!_initialized) return;
-        if (!_sessionActive) return;
+        if (!_sessionActive && _dailySessionStartTime == null) return;
 
         CheckDailyReset();
 
@@ -92,7 +92,7 @@ public class OnlineRewardManager : MonoBehaviour
     {
         if (!hasFocus) return;
         if (!_initialized) return;
-        if (!_sessionActive) return;
+        if (!_sessionActive && _dailySessionStartTime == null) return;
         CheckDailyReset(force: true);
         RefreshUI();
     }
@@ -102,7 +102,7 @@ public class OnlineRewardManager : MonoBehaviour
     // ---------------------------------------------------------------
     public void Initialize()
     {
-        if (_initialized) return;
+        if (_initialized) { SubscribeEvents(); return; }
         // With both channels disabled, nothing is subscribed and _initialized stays false, so
         // Update and all queries return early or return 0.
         if (!GlobalConfig.OnlineRewardEnabled && !GlobalConfig.DailyRewardEnabled) return;
@@ -118,6 +118,19 @@ public class OnlineRewardManager : MonoBehaviour
 
         // _subscribed prevents double registration when OnEnable runs again. OnDisable removes all
         // five handlers and clears the flag.
+        SubscribeEvents();
+
+        _initialized = true;
+        // No session runs until OnStartGameComplete, so time spent in menus before a game starts
+        // is not counted.
+        _sessionActive = false;
+        _sessionStartTime = null;
+        _dailySessionStartTime = null;
+        _lastTickTime = Time.unscaledTimeAsDouble;
+    }
+
+    private void SubscribeEvents()
+    {
         if (!_subscribed)
         {
             EventManager.Instance.RegisterEvent(EventType.OnStartGameComplete, OnStartGameComplete);
@@ -127,14 +140,6 @@ public class OnlineRewardManager : MonoBehaviour
             EventManager.Instance.RegisterEvent(EventType.OnNewDay, OnNewDayGameTick);
             _subscribed = true;
         }
-
-        _initialized = true;
-        // No session runs until OnStartGameComplete, so time spent in menus before a game starts
-        // is not counted.
-        _sessionActive = false;
-        _sessionStartTime = null;
-        _dailySessionStartTime = null;
-        _lastTickTime = Time.unscaledTimeAsDouble;
     }
 
     /// <summary>
@@ -217,8 +222,9 @@ public class OnlineRewardManager : MonoBehaviour
     private void OnNewDayGameTick()
     {
         if (!_initialized) return;
-        // Resets triggered by game days are skipped while no online session is running.
-        if (!_sessionActive) return; // session 中断期间不推进
+        // Resets triggered by game days are skipped while neither the online nor the daily session
+        // is running.
+        if (!_sessionActive && _dailySessionStartTime == null) return; // session 中断期间不推进
         CheckDailyReset(force: true);
         RefreshUI();
     }
