@@ -1323,6 +1323,7 @@ public class PanelBattle: MonoBehaviour
                 Camera cam = GameDriver.Instance != null ? GameDriver.Instance.GetCameraForShowTeam(_showTeamIndex) : Camera.main;
                 if (cam == null) break;
                 Vector3 enemyScreenPos = cam.WorldToScreenPoint(screenPos);
+                enemyScreenPos.y = Screen.height - enemyScreenPos.y;
                 Vector2 localPos = GRoot.inst.GlobalToLocal(enemyScreenPos);
 
                 // Y轴向上偏移55像素
