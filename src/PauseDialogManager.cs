@@ -216,12 +216,12 @@ public class PauseDialogManager : MonoBehaviour
 
         // 获取右侧第一个角色实体（对话发生位置）
         FighterEntity fighterEntity = CombatManager.Instance.GetFighterWithIndex(TeamSide.Right, 0, teamIndex);
-        // Leaving here keeps AI paused and the completion source pending, because
-        // CloseBattleDialog is never reached. The shade and click bindings are set further down,
-        // so they are not touched.
+        // Leaving here goes through CloseBattleDialog, which resumes AI and completes the
+        // completion source.
         if (fighterEntity == null)
         {
             Debug.LogError($"PauseDialogManager: ShowBattleDialog: {detail.StageId} is not a valid stageIndex");
+            CloseBattleDialog(teamIndex);
             yield break;
         }
 
@@ -238,6 +238,7 @@ public class PauseDialogManager : MonoBehaviour
         // The component is used by UpdateObjectText on the line above before this null check runs.
         if (comp == null)
         {
+            CloseBattleDialog(teamIndex);
             yield break;
         }
 
