@@ -112,7 +112,7 @@ public class MovementEffect : BaseSkillEffect
                     float parabolaOffset = -4f * parabolaHeight * Mathf.Pow(timeNormalized - 0.5f, 2) + parabolaHeight;
                     caster.transform.position = new Vector3(
                         caster.transform.position.x, // X保持插值结果
-                        originalStartY - parabolaOffset,       // Y加上抛物线偏移
+                        originalStartY + parabolaOffset,       // Y加上抛物线偏移
                         caster.transform.position.z
                     );
                 })
@@ -350,12 +350,14 @@ public class KnockBackEffect : BaseSkillEffect
             // or more also always passes.
             if (knockBackProbValue < UnityEngine.Random.Range(0f, 1f))
             {
+                Recycle();
                 return;
             }
         }
 
         if (targets == null || targets.Count == 0)
         {
+            Recycle();
             return;
         }
 
@@ -379,6 +381,7 @@ public class KnockBackEffect : BaseSkillEffect
         }
 
         ApplyKnockBack(caster, targets, force, knockBackDuration / 100f, stunDuration / 100f, ifApplyVertical);
+        Recycle();
     }
 
     /// <summary>
@@ -562,9 +565,9 @@ public class AoeContinuousDamageEffect : BaseSkillEffect
         else
         {
             // A default ability center means none is stored, and the first target's position is
-            // used, so an empty target list throws here.
+            // used, or the locked target's position when the target list is empty.
             animationPos = caster.CurrAbilityCenter == default
-                ? targets[0].gameObject.transform.position
+                ? (targets.Count > 0 ? targets[0].gameObject.transform.position : caster.LockedTarget.transform.position)
                 : caster.CurrAbilityCenter;
         }
         var animation =
@@ -686,8 +689,8 @@ public class TransfigureEffect : BaseSkillEffect
         {
             foreach (var target in targets)
             {
-                // duration / 100 is integer division, so Duration 150 gives a 1 second buff.
-                BuffManager.Instance.AddBuff(target, caster, buff, duration / 100, effect);//吃效率Buff
+                // Duration is in hundredths of a second, so Duration 150 gives a 1.5 second buff.
+                BuffManager.Instance.AddBuff(target, caster, buff, duration / 100f, effect);//吃效率Buff
             }
         }
     }
