@@ -418,8 +418,8 @@ public class PlayerBattleSkillManager
     /// </summary>
     public int GetRemainingCount(int showTeamIndex)
     {
-        // Unlike IsSkillReadyForTeam, this reads the skill with no null check.
-        return _teamRemainingUseCount.GetValueOrDefault(showTeamIndex, _skills[showTeamIndex].UseCount);
+        // An empty slot falls back to a count of 0.
+        return _teamRemainingUseCount.GetValueOrDefault(showTeamIndex, _skills[showTeamIndex]?.UseCount ?? 0);
     }
 
     public int GetTeamIdForTeam(int showTeamIndex)
