@@ -142,7 +142,7 @@ public class ProjectileEntity : MonoBehaviour
             }
         }
 
-        if (_duration == -1)
+        if (_duration == -1 || !_rb.simulated)
         {
             return;
         }
@@ -469,6 +469,7 @@ public class ProjectileEntity : MonoBehaviour
         DamageBreakdown = default;
         CanTrigger?.Clear();
         _duration = -1;
+        _maxDistance = 30f;
     }
 
     protected async UniTask ReturnToPoolAfterSeconds(float delayDuration)
