@@ -288,6 +288,8 @@ public class ParabolaProjectileEntity : ProjectileEntity
         if (other.CompareTag("Enviorment"))
         {
             if (other.GetComponentInParent<ProjectileBlocker>() != null) return;
+            if (!_isParabolaActive) return;
+            _isParabolaActive = false;
             StopProjectile();
             OnHitGround();
             ReturnToPoolAfterSeconds(500f);
