@@ -169,7 +169,7 @@ public class PvpManager : BaseStageManager
         // _enemyTeamNum reaches 3.
         bool ownTeamsRemain = _ownTeamNum < _currentTeamIds.Count;
         bool enemyTeamsRemain = _enemyTeamNum < _maxTeamNum;
-        if (!(ownTeamsRemain && enemyTeamsRemain))
+        if (_isForceEnd || !(ownTeamsRemain && enemyTeamsRemain))
         {
             return ContinueBattleStatus.Stop;
         }
