@@ -776,6 +776,7 @@ public class PvpView : Window
             for (int j = 0; j < 4; j++)
             {
                 GComponent cardCom = memberList.GetChildAt(j).asCom.GetChild("Comp_Icon").asCom;
+                cardCom.GetChild("icon").asLoader.url = "";
                 if (j < team.TeamMembersId.Count)
                 {
                     string memberId = team.TeamMembersId[j];
@@ -866,6 +867,7 @@ public class PvpView : Window
             for (int j = 0; j < 4; j++)
             {
                 GComponent cardCom = memberList.GetChildAt(j).asCom.GetChild("Comp_Icon").asCom;
+                cardCom.GetChild("icon").asLoader.url = "";
                 if (j < team.TeamMembersId.Count)
                 {
                     string fighterId = team.TeamMembersId[j];
