@@ -1034,6 +1034,7 @@ public class QuestTab : TabBase
         foreach (var reward in questDetail.Reward)
         {
             GComponent item = _rewardList.AddItemFromPool().asCom;
+            item.visible = true;
 
             if (reward.Index == 100)
             {
