@@ -41,9 +41,12 @@ public class RemainsEffect : BaseSkillEffect
             remainsSkillDetail = LubanManager.Instance.GetSkillDetail(skillIdParam);
         }
         var whichSide = false;
-        var VectorDis = caster.transform.position - caster.LockedTarget.transform.position;
-        // whichSide is true when the caster stands to the right of its locked target.
-        whichSide = VectorDis.normalized.x > 0;
+        if (caster.LockedTarget != null)
+        {
+            var VectorDis = caster.transform.position - caster.LockedTarget.transform.position;
+            // whichSide is true when the caster stands to the right of its locked target.
+            whichSide = VectorDis.normalized.x > 0;
+        }
 
         GameObject remains;
         // A zero ability center means no center is set, so the zone spawns on the first target
