@@ -165,7 +165,7 @@ public class SchoolWindow : Window
     {
         // Refused when the target is the current type, the level is below 10 or any material is
         // short.
-        if (!CheckRequirement(_curUpgrade)) return;
+        if (_curUpgrade == null || _curFighterObject == null || !CheckRequirement(_curUpgrade)) return;
         foreach (var t in _curUpgrade.RequireMaterial)
         {
             // Materials are removed only after every check passed.
