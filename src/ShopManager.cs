@@ -538,7 +538,11 @@ public class ShopManager : MonoBehaviour
             if (diff > TimeSpan.Zero) return diff;
 
             // 时间已过仍有下次补货：重算间隔并续期，避免一直显示 0
+            // A refill that is already due is left to TickRefillByTime, which refills and renews
+            // both deadlines; this getter neither refills nor raises events.
             RecalculateRefillInterval();
+            if (_currentRefillInterval > 0 && GetCurrentGameMinutes() >= _nextRefillGameMinutes)
+                return TimeSpan.Zero;
             SetNextRefillFromNow(ComputeRefillGameMinutes());
             return _nextRefillRealTime - DateTime.Now;
         }
