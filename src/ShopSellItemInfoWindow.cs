@@ -107,6 +107,7 @@ public class ShopSellItemInfoWindow : Window
         _sellSlider.value = 0;
         SellAmount = 1;
         SetInfo(detail, type, maxAmount, sellPrice, name, desc);
+        OnSellAmountChanged?.Invoke(_sellAmount);
     }
 
     public void HideWindow()
