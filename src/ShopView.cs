@@ -45,6 +45,7 @@ public class ShopView : ViewBase
     {
         RegisterListener();
         contentPane.visible = true;
+        Timers.inst.Add(1f, 0, UpdateRefreshTimeDisplayTimer);
         ShowCurrentTab();
         RefreshBuildingLevel();
     }
