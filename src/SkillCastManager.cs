@@ -325,9 +325,6 @@ public class SkillCastManager
         }
         finally
         {
-            // Thoát khỏi chuỗi skill
-            ExitSkillChain(caster);
-
             // Nếu là hủy hoặc chết, dọn tất cả hiệu ứng phát sóng
             if (effectiveToken.IsCancellationRequested || caster.IsDead())
             {
@@ -338,6 +335,11 @@ public class SkillCastManager
             if (caster.CurrentSkillToken == effectiveToken)
             {
                 caster.CurrentSkillToken = CancellationToken.None;
+            }
+
+            if (_skillTasks.TryGetValue(caster, out var storedCts) && storedCts == cts)
+            {
+                _skillTasks.Remove(caster);
             }
 
             cts.Dispose();
