@@ -169,8 +169,8 @@ public class SpellManager : MonoBehaviour
 
     public void ClearAllSpells(int showTeam)
     {
-        // Spells of other battles are skipped inside the loop, yet the final Clear still drops
-        // every type's set, so those spells are no longer tracked either.
+        // Spells of other battles are skipped inside the loop and stay tracked; only sets left
+        // empty are dropped at the end.
         foreach (var (type, spellSet) in activeSpells)
         {
             // 创建副本避免修改集合时出错
@@ -196,6 +196,7 @@ public class SpellManager : MonoBehaviour
             }
         }
 
-        activeSpells.Clear();
+        foreach (var type in new List<SpellType>(activeSpells.Keys))
+            if (activeSpells[type].Count == 0) activeSpells.Remove(type);
     }
 }
