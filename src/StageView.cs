@@ -51,7 +51,7 @@ public class StageView : Window
     private Transition _startFightTransition;
     private List<GComponent> _teamList = new();
     private List<int> _selectTeam = new();
-    private int _selectStageIndex;
+    private int _selectStageIndex = -1;
     /// <summary>
     /// -1 until a team's skill menu is opened.
     /// </summary>
@@ -236,6 +236,7 @@ public class StageView : Window
         // Applied after UnselectOwnTeam; the controller change runs OnBossStateChanged, which
         // loads the reward list for the mode now shown.
         SetBoss(isBossUnlocked && autoEnterBoss);
+        if (_stageStatusController.selectedIndex == 1) RefreshRewardList(bossDetail);
         RefreshPowerText();
         RefreshAbilityList();
         RefreshShowTeamButtonLock();
@@ -1214,8 +1215,8 @@ public class StageView : Window
             if (PlayerDataManager.Instance.Follower >= bossDetail.UnLockFans)
             {
                 EventManager.Instance.InvokeEvent(EventType.SwitchToBattleTab);
-                EventManager.Instance.InvokeEvent(EventType.SwitchShowBattleTeam, _selectShowTeamController.selectedIndex);
-                GlobalStageManager.Instance.EnterStage(_selectShowTeamController.selectedIndex, StageManagerType.Boss, _selectStageIndex, teams);
+                EventManager.Instance.InvokeEvent(EventType.SwitchShowBattleTeam, showTeamIndex);
+                GlobalStageManager.Instance.EnterStage(showTeamIndex, StageManagerType.Boss, _selectStageIndex, teams);
                 _menu.visible = false;
             }
             else
@@ -1241,8 +1242,8 @@ public class StageView : Window
             if (_forceEnds[showTeamIndex])
                 return;
             EventManager.Instance.InvokeEvent(EventType.SwitchToBattleTab);
-            EventManager.Instance.InvokeEvent(EventType.SwitchShowBattleTeam, _selectShowTeamController.selectedIndex);
-            GlobalStageManager.Instance.EnterStage(_selectShowTeamController.selectedIndex, StageManagerType.Hell, _selectStageIndex, teams);
+            EventManager.Instance.InvokeEvent(EventType.SwitchShowBattleTeam, showTeamIndex);
+            GlobalStageManager.Instance.EnterStage(showTeamIndex, StageManagerType.Hell, _selectStageIndex, teams);
             _menu.visible = false;
         }
     }
