@@ -79,8 +79,9 @@ public class StatAdjustBuff : IBuffEffect
         // 第二步：重新加上新计算的加成
         StackCount = stackCount;
         _buffStat = CreateBuffStat(StackCount);
-        // Apply also plays the visual effect again, so every Stack call starts one more effect
-        // while _fx keeps only the newest.
+        // Apply also plays the visual effect again, so the previous effect is returned first
+        // and _fx keeps only the newest.
+        FxManager.Instance.ReturnEffect(_fx);
         Apply();
         return true;
     }
