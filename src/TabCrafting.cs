@@ -320,7 +320,7 @@ public class TabCrafting : TabBase
         if (_equipmentList.numItems > 0)
         {
             // With a virtual list, child 0 is the first rendered button, not necessarily entry 0
-            // of the data; RefreshMaterialListInfo reads the recipe from this button's data.
+            // of the data; RefreshMaterialListInfo reads the recipe from _curEquipCraftDetail.
             _curEquipButton = _equipmentList.GetChildAt(0)?.asButton; // 取得第 0 個 item
         }
 
@@ -583,13 +583,12 @@ public class TabCrafting : TabBase
     }
 
     /// <summary>
-    /// The current button's data is used rather than _curEquipCraftDetail, so it is a no-op while
-    /// no button is selected.
+    /// The recipe is read from _curEquipCraftDetail; it is a no-op while no button is selected.
     /// </summary>
     private void RefreshMaterialListInfo()
     {
         if (_curEquipButton == null) return;
-        EquipmentCraftDetail? detail = _curEquipButton.data as EquipmentCraftDetail;
+        EquipmentCraftDetail? detail = _curEquipCraftDetail;
         var matList = detail.MaterialCraft;
 
         int currentNumber = _forgeNumber;
