@@ -1841,6 +1841,8 @@ public class TabEnchant : TabBase
     public void ResetState()
     {
         _selectedUuids.Clear();
+        if (_curEquipment != null)
+            _curEquipment.InEnchantLock = false;
         _curEquipment = null;
         ClearEnchantInfo();
         _autoAttrList.RemoveChildrenToPool();
