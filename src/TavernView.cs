@@ -24,6 +24,7 @@ public class TavernView : ViewBase
     private GButton _upgradeBtn;
     private Controller _pageController;
     private Controller _ungradeController;
+    private int _shownPageIndex = -1;
 
     public TavernView(GComponent com)
     {
@@ -83,6 +84,7 @@ public class TavernView : ViewBase
 
     private void ShowCurrentTab()
     {
+        _shownPageIndex = _pageController.selectedIndex;
         if (_pageController.selectedIndex == 0)
         {
             _recruitTab.ShowTab();
@@ -95,24 +97,27 @@ public class TavernView : ViewBase
 
     private void HideCurrentTab()
     {
-        if (_pageController.selectedIndex == 0)
+        if (_shownPageIndex == 0)
         {
             _recruitTab.HideTab();
         }
-        else if (_pageController.selectedIndex == 1)
+        else if (_shownPageIndex == 1)
         {
             _autoRecruitTab.HideTab();
         }
     }
 
     /// <summary>
-    /// At this point the controller already holds the new page, so HideCurrentTab hides the new
-    /// page's tab, not the previous one.
+    /// At this point the controller already holds the new page, so HideCurrentTab hides the tab
+    /// that was last shown, not the new page's tab.
     /// </summary>
     private void OnPageChanged()
     {
-        HideCurrentTab();
-        ShowCurrentTab();
+        if (contentPane.visible)
+        {
+            HideCurrentTab();
+            ShowCurrentTab();
+        }
         UpdateHintTooltip();
     }
 
