@@ -643,7 +643,8 @@ public class TeamBuildWindow : Window
             FighterObject fighter = button?.data as FighterObject;
             
             // A button's fighter is kept only if its TeamPosition still equals this slot. On a
-            // mismatch it is removed from its team, and the slot and button data are cleared.
+            // mismatch the slot and button data are cleared, and the fighter leaves its team
+            // unless it still belongs to this team at another slot.
             if (fighter != null && fighter.TeamPosition == i)
             {
                 // 按钮上存放有角色且位置匹配：确保 MemberList 同步
@@ -652,7 +653,7 @@ public class TeamBuildWindow : Window
             else
             {
                 // 按钮上为空或位置不匹配：清理 MemberList 和 GButton.data
-                if (fighter != null)
+                if (fighter != null && fighter.Team != teamNumber)
                 {
                     fighter.AddToTeam(-1, -1);
                 }
