@@ -302,12 +302,13 @@ public class TeamTab : TabBase
                     // The list is virtual and holds children only for rendered rows, so a row
                     // index can be outside the child range. The lookup stops here rather than read
                     // a missing child.
-                    if (_charList.selectedIndex < 0 || _charList.selectedIndex >= _charList.numChildren)
+                    var childIndex = _charList.ItemIndexToChildIndex(_charList.selectedIndex);
+                    if (childIndex < 0 || childIndex >= _charList.numChildren)
                     {
                         break;
                     }
 
-                    _curSelectCharButton = _charList.GetChildAt(_charList.selectedIndex)?.asButton;
+                    _curSelectCharButton = _charList.GetChildAt(childIndex)?.asButton;
                     break;
                 }
             }
