@@ -357,6 +357,7 @@ public class TestBattleUI : MonoBehaviour
                 if (Camera.main == null) break;
 
                 var screenPos = Camera.main.WorldToScreenPoint(worldPos);
+                screenPos.y = Screen.height - screenPos.y;
                 // Converts the screen point into GRoot's coordinate space so SetXY puts the icon
                 // under the fighter.
                 var localPoint = GRoot.inst.GlobalToLocal(screenPos);
