@@ -130,9 +130,24 @@ public class TowerBuffAbyssRageEffect : TowerBuffBase
 
     public override void Apply()
     {
-        // Restarting the stacks here does not take back boosts already granted, and this class has
-        // no Remove that clears them.
+        // Restarting the stacks here first takes back boosts already granted.
+        Remove();
         _elapsedTime = 0;
+        _stacks = 0;
+    }
+
+    public override void Remove()
+    {
+        if (Target == null || Param.Count < 1) return;
+
+        float val = Param[0];
+        for (int i = 0; i < _stacks; i++)
+        {
+            Target.RemoveBuffBoost(StatisticType.PhyAttPer, val);
+            Target.RemoveBuffBoost(StatisticType.ApAttPer, val);
+            Target.RemoveBuffBoost(StatisticType.PhyDefPer, val);
+            Target.RemoveBuffBoost(StatisticType.ApDefPer, val);
+        }
         _stacks = 0;
     }
 
