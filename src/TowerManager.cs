@@ -43,6 +43,8 @@ public class TowerManager : BaseStageManager
     /// </summary>
     private bool _isLastLevel => _towerDetail != null && _curLevel >= LubanManager.Instance.GetAllTowerDetail().Count;
 
+    private bool _ownTeamsExhausted => _ownTeamNum >= _maxTeamNum || _ownTeamNum >= _currentTeamIds.Count;
+
     private bool _isAutoBattle = false;
     private bool _lastBattleWasWin = false;
 
@@ -71,7 +73,7 @@ public class TowerManager : BaseStageManager
         if (_isBossLevel)
         {
             // Boss floor: one wave per EnemyIDAndLevel entry. _maxTeamNum also limits own teams in
-            // HandleBossBattleData, so losses allowed match the wave count.
+            // HandleBossBattleData, so losses allowed are at most the wave count.
             _maxTeamNum = _towerDetail.EnemyIDAndLevel.Count;
             _ownTeamNum = 0;
             _enemyTeamNum = 0;
@@ -207,7 +209,7 @@ public class TowerManager : BaseStageManager
         if (_isBossLevel)
         {
             // 敌方队伍数量满足就返回停止战斗
-            bool enemyTeamsRemain = _enemyTeamNum < _maxTeamNum;
+            bool enemyTeamsRemain = _enemyTeamNum < _maxTeamNum && !_ownTeamsExhausted;
             if (enemyTeamsRemain)
                 return ContinueBattleStatus.Continue;
             else
@@ -312,9 +314,8 @@ public class TowerManager : BaseStageManager
 
             _ownTeamNum++;
 
-            // Own teams are limited by the wave count, not by _currentTeamIds.Count; fewer chosen
-            // teams than waves would index past the list.
-            if (_ownTeamNum >= _maxTeamNum)
+            // Own teams are limited by the wave count and by _currentTeamIds.Count.
+            if (_ownTeamsExhausted)
             {
                 // Boss关卡失败时，刷新按钮状态并让其在战斗结束后立即开启
                 EventManager.Instance.InvokeEvent(EventType.RefreshBattleState);
@@ -322,6 +323,7 @@ public class TowerManager : BaseStageManager
             else
             {
                 _curFighterTeams = GetTeamFighters(_currentTeamIds[_ownTeamNum]);
+                _currentTeamIndex = _currentTeamIds[_ownTeamNum];
             }
         }
     }
@@ -365,7 +367,7 @@ public class TowerManager : BaseStageManager
         {
             if (_isBossLevel)
             {
-                if (_ownTeamNum >= _maxTeamNum)
+                if (_ownTeamsExhausted)
                 {
                     SetUIInfo();
                     await panel.PlayBattleAnim("BossLose");
