@@ -291,7 +291,7 @@ public class TrainingView : ViewBase
         {
             GComponent charCom = _charIconList.AddItemFromPool().asCom;
             CharacterDetail charDetail = LubanManager.Instance.GetCharacterDetail(detail.IdChar);
-            charCom.GetChild("Loader_Anim").asLoader.url = UIPackage.GetItemURL("MainPackage", charDetail.Path);
+            charCom.GetChild("Loader_Anim").asLoader.url = charDetail != null ? UIPackage.GetItemURL("MainPackage", charDetail.Path) : null;
             charCom.GetTransition("Play").Play();
             // Scrolls each newly added character into view as it appears.
             _charIconList.ScrollToView(counter, animate: true);
