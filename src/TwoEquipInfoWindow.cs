@@ -195,6 +195,12 @@ public class TwoEquipInfoWindow
 
 
         var AllGroup = attrCom.GetChild("Group_All").asGroup;
+        // The inner groups are measured before Group_All, so its bounds include their new sizes.
+        attrCom.GetChild("Group_Legend").asGroup.EnsureBoundsCorrect();
+        attrCom.GetChild("Group_Passive").asGroup.EnsureBoundsCorrect();
+        fixGroup.EnsureBoundsCorrect();
+        randomGroup.EnsureBoundsCorrect();
+        AllGroup.EnsureBoundsCorrect();
         // Must run after every group has been shown, hidden and resized, since Group_All's height
         // depends on them.
         attrCom.SetSize(attrCom.width,AllGroup.height);
