@@ -154,7 +154,7 @@ public static void SetTitle(GTextField textField,ItemDetail itemDetail)
         {
             // Looks up the button's child named "icon"; if it is absent, the null loader is
             // ignored by the overload.
-            SetIcon(button.GetChild("icon").asLoader,itemDetail); 
+            SetIcon(button.GetChild("icon")?.asLoader,itemDetail); 
         }
 
         /// <summary>
@@ -297,7 +297,7 @@ public static void SetTitle(GTextField textField,ItemDetail itemDetail)
                 float maxScroll = totalContentWidth - list.viewWidth;
     
                     // 转换为滚动百分比（0~1）
-                    float percX = targetPosX / maxScroll;
+                    float percX = maxScroll > 0 ? targetPosX / maxScroll : 0f;
                     // Example: 10 items 100 wide with a gap of 10 and a view of 430. Content is
                     // 1090, so maxScroll is 660. For index 7 with 4 visible, the start is 4,
                     // targetPosX is 440 and percX is about 0.667.
@@ -351,7 +351,7 @@ public static void SetTitle(GTextField textField,ItemDetail itemDetail)
                     float maxScroll = totalContentWidth - list.viewWidth;
 
                    // 转换为滚动百分比（0~1）
-                    float percX = targetPosX / maxScroll;
+                    float percX = maxScroll > 0 ? targetPosX / maxScroll : 0f;
                     // Same pixel-to-percentage conversion and clamping as in
                     // ScrollToViewRightMost.
                     percX = Mathf.Clamp01(percX); // 确保在0-1范围内
