@@ -165,8 +165,11 @@ public class UpgradeWindow : FairyGUI.Window
             return;
         }
 
-        // Only wood, stone and gold are removed here; ExtraCost items are not deducted in this
-        // method.
+        // Wood, stone, gold and ExtraCost items are removed here.
+        foreach (var material in _detail.ExtraCost)
+        {
+            ItemManager.Instance.RemoveItem(material.Id, material.Num, true);
+        }
         ItemManager.Instance.RemoveItem(5, _detail.WoodCost, true);
         ItemManager.Instance.RemoveItem(6, _detail.StoneCost, true);
         PlayerDataManager.Instance.MinusGold(_detail.GoldCost);
