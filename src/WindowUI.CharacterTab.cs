@@ -360,6 +360,10 @@ public class CharacterTab : TabBase
         var clickButton = obj?.asButton;
         if (_curSelectButton == clickButton)
         {
+            if (clickButton?.data is FighterObject clickedFighter)
+            {
+                _curSelectFighterId = clickedFighter.id;
+            }
             RefreshWindow();
             return;
         }
@@ -467,14 +471,15 @@ public class CharacterTab : TabBase
         
         try
         {
-            // In a virtual list numChildren counts only the created items, so an index inside
-            // numItems can still be out of range here; in that case null is returned.
-            if (index >= _charList.numChildren)
+            // In a virtual list only the created items are children, so the item index is mapped
+            // to a child index; an item without a created child gives null.
+            var childIndex = _charList.ItemIndexToChildIndex(index);
+            if (childIndex < 0 || childIndex >= _charList.numChildren)
             {
                 return null;
             }
             
-            var child = _charList.GetChildAt(index);
+            var child = _charList.GetChildAt(childIndex);
             return child?.asButton;
         }
         catch (System.Exception ex)
