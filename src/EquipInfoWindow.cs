@@ -314,7 +314,13 @@ public class EquipInfoWindow : Window
         _compAttr = menu.GetChild("Comp_Attr").asCom;
 
         // Sizes the stat panel to the measured height of all visible groups, so the popup shrinks
-        // when sections are hidden.
+        // when sections are hidden. The inner groups are measured before Group_All, so its bounds
+        // include their new sizes.
+        _groupLegendPassive.EnsureBoundsCorrect();
+        _groupPassive.EnsureBoundsCorrect();
+        _groupAttr.EnsureBoundsCorrect();
+        _groupRand.EnsureBoundsCorrect();
+        _groupAll.EnsureBoundsCorrect();
         _compAttr.SetSize(_compAttr.width, _groupAll.height);
 
         menu.InvalidateBatchingState();
