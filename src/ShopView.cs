@@ -48,6 +48,7 @@ public class ShopView : ViewBase
         Timers.inst.Add(1f, 0, UpdateRefreshTimeDisplayTimer);
         ShowCurrentTab();
         RefreshBuildingLevel();
+        RefreshGoldCurrency();
     }
 
     public void Hide()
