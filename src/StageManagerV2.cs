@@ -370,7 +370,7 @@ public class BossStageManager : BaseStageManager
             MaxTeam = _maxTeamNum,
             LeftTeamNum = _ownTeamNum,
             RightTeamNum = _enemyTeamNum,
-            OwnTeamId = (_ownTeamNum >= _maxTeamNum) ? 0 : _currentTeamIds[_ownTeamNum],
+            OwnTeamId = (_ownTeamNum >= _maxTeamNum || _ownTeamNum >= _currentTeamIds.Count) ? 0 : _currentTeamIds[_ownTeamNum],
             ShowTeamIndex = _showTeamIndex,
             StageType = StageManagerType.Boss,
             Area = _chapterDetail.Area,
@@ -409,7 +409,7 @@ public class BossStageManager : BaseStageManager
 
     public override ContinueBattleStatus GetContinueBattle()
     {
-        bool isOwnTeamInRange = _ownTeamNum < _maxTeamNum;
+        bool isOwnTeamInRange = _ownTeamNum < _maxTeamNum && _ownTeamNum < _currentTeamIds.Count;
         bool isEnemyTeamInRange = _enemyTeamNum < _maxTeamNum;
         if (!isOwnTeamInRange || !isEnemyTeamInRange)
         {
@@ -519,7 +519,7 @@ public class BossStageManager : BaseStageManager
             _ownTeamNum++;
             // Once own teams run out, the roster is left as is and GetContinueBattle stops the
             // chapter.
-            if (_ownTeamNum < _maxTeamNum)
+            if (_ownTeamNum < _maxTeamNum && _ownTeamNum < _currentTeamIds.Count)
             {
                 _curFighterTeams = GetTeamFighters(_currentTeamIds[_ownTeamNum]);
             }
@@ -559,7 +559,7 @@ public class BossStageManager : BaseStageManager
         }
         else
         {
-            if (_ownTeamNum >= _maxTeamNum)
+            if (_ownTeamNum >= _maxTeamNum || _ownTeamNum >= _currentTeamIds.Count)
             {
                 SetUIInfo();
                 await panel.PlayBattleAnim("BossLose");
