@@ -39,11 +39,12 @@ public class FullCritOnce : IBuffEffect
 
     public void Remove()
     {
-        FxManager.Instance.ReturnEffect(_fx);
         // The flags are cleared only while the buff is active, so a second Remove after expiry
         // leaves the target's flags untouched.
         if(_active)
         {
+            FxManager.Instance.ReturnEffect(_fx);
+            _fx = null;
             _active = false;
             Target.FullCrit = false;
             Target.FullCritOnce = false;

@@ -39,9 +39,10 @@ public class FullEvasionBuff : IBuffEffect
 
     public void Remove()
     {
-FxManager.Instance.ReturnEffect(_fx);
         if (_active)
         {
+            FxManager.Instance.ReturnEffect(_fx);
+            _fx = null;
             _active = false;
             Target.ForceFullEvasion = false;
         }

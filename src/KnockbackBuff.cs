@@ -57,11 +57,11 @@ Target.AddKnockBackBonus(-_appliedValue);
 
     public bool Update(float deltaTime)
     {
-        // Counts down its own duration and removes itself. Returning true reports expiry.
+        // Counts down its own duration. Returning true reports expiry, and BuffManager then removes
+        // the buff.
         Duration -= deltaTime;
         if (Duration <= 0f)
         {
-Remove();
             return true;
         }
         return false;
