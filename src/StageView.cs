@@ -1176,9 +1176,9 @@ public class StageView : Window
                 // This must run before EnterStage so the battle panel for the display slot exists
                 // when the stage starts.
                 UIManager.Instance.GetMainMenuController().GetPanelBattleBase(showTeamIndex);
-                EventManager.Instance.InvokeEvent(EventType.SwitchShowBattleTeam, _selectShowTeamController.selectedIndex);
+                EventManager.Instance.InvokeEvent(EventType.SwitchShowBattleTeam, showTeamIndex);
                 GlobalStageManager.Instance.EnterStage(
-                    _selectShowTeamController.selectedIndex,
+                    showTeamIndex,
                     StageManagerType.Normal,
                     _selectStageIndex,
                     new List<int> { teamIndex });

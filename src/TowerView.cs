@@ -1267,14 +1267,14 @@ public class TowerView : TabBase
 
         // 切换到战斗tab进入战斗
         EventManager.Instance.InvokeEvent(EventType.SwitchToBattleTab);
-        EventManager.Instance.InvokeEvent(EventType.SwitchShowBattleTeam, _selectShowTeamController.selectedIndex);
-        GlobalStageManager.Instance.EnterStage(_selectShowTeamController.selectedIndex, StageManagerType.Tower, _selectedLevel,
+        EventManager.Instance.InvokeEvent(EventType.SwitchShowBattleTeam, showTeamIndex);
+        GlobalStageManager.Instance.EnterStage(showTeamIndex, StageManagerType.Tower, _selectedLevel,
             idList);
 
         if(isAuto)
         {
             var manager = GlobalStageManager.Instance
-                .GetStageManager(_selectShowTeamController.selectedIndex, StageManagerType.Tower) as TowerManager;
+                .GetStageManager(showTeamIndex, StageManagerType.Tower) as TowerManager;
             // Auto mode is turned on only after EnterStage has created the tower manager for the
             // slot.
             manager?.SetAutoBattle(true);
