@@ -69,7 +69,7 @@ public class BuffManager : MonoBehaviour
                 if (param.TryGetValue($"HitBuffDuration{idx}", out var buffDuration))
                 {
                     // Configured durations are in hundredths of a second, e.g. 250 becomes 2.5 s.
-                    Instance.AddBuff(target, owner, buffDetail, buffDuration / 100);
+                    Instance.AddBuff(target, owner, buffDetail, buffDuration / 100f);
                 }
                 else
                 {

@@ -969,14 +969,13 @@ public class PassiveSkill
 		BuffDetail buffDetail = LubanManager.Instance.GetBuffDetail(_detail.Value["BuffId"]);
 		int duration;
 		// Duration is stored in hundredths of a second. Without it, the table duration is scaled
-		// up so that the division below restores it. Integer division drops any fraction, so 150
-		// becomes 1 second.
+		// up so that the division below restores it, so 150 becomes 1.5 seconds.
 		if (!_detail.Value.TryGetValue("Duration", out duration))
 		{
-			duration = (int)buffDetail.Duration * 100;
+			duration = (int)(buffDetail.Duration * 100);
 		}
 
-		BuffManager.Instance.AddBuff(target, caster, buffDetail, duration/100);
+		BuffManager.Instance.AddBuff(target, caster, buffDetail, duration/100f);
 	}
 
 	private void ApplyBoostStat(FighterEntity target)
