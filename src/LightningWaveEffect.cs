@@ -18,7 +18,11 @@ public class LightningWaveEffect : BaseSkillEffect
 
     public override void Execute(FighterEntity caster, List<FighterEntity> targets, cfg.Fighter.SkillDetail skillDetail, cfg.Fighter.SkillEffect effect, int tickCount, bool isAbility)
     {
-        if (caster.LockedTarget == null) return;
+        if (caster.LockedTarget == null)
+        {
+            Recycle();
+            return;
+        }
 
         // 闪电波基础 1 道 + 当前 Buff 层数
         int baseWaves = 1;

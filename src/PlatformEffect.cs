@@ -539,6 +539,7 @@ public class AoeContinuousDamageEffect : BaseSkillEffect
     {
         if (null == caster.LockedTarget)
         {
+            Recycle();
             return;
         }
         effect.Param.TryGetValue("Duration", out var duration);
