@@ -125,12 +125,12 @@ public class LegacyRecruitConWindow : Window
             btn.GetChild("icon").tooltips = LanguageManager.Instance.GetText(passDetail.DescKey);
             btn.data = passiveId;
             // 每个按钮单独绑定
-            btn.onClick.Add(() => { SetPassFilterList(btn); });
+            btn.onClick.Set(() => { SetPassFilterList(btn); });
         }
 
-        _menu.GetChild("SelectAllButton").asButton.onClick.Add(SetPassFilterAll);
-        _menu.GetChild("CanceAllButton").asButton.onClick.Add(CancelPassFilterAll);
-        _menu.GetChild("ConfirmButton").asButton.onClick.Add(ConfirmPassFilter);
+        _menu.GetChild("SelectAllButton").asButton.onClick.Set(SetPassFilterAll);
+        _menu.GetChild("CanceAllButton").asButton.onClick.Set(CancelPassFilterAll);
+        _menu.GetChild("ConfirmButton").asButton.onClick.Set(ConfirmPassFilter);
         _talentSliderList = _menu.GetChild("TalentSetList").asList;
 
         // 天赋上限基于酒馆等级，必须先计算
@@ -147,7 +147,7 @@ public class LegacyRecruitConWindow : Window
             // only rewritten when SetLevelList runs.
             int savedValue = (i < _setting.MinTalentLevels.Count) ? _setting.MinTalentLevels[i] : maxTalent;
             talentSlider.value = Mathf.Min(savedValue, maxTalent);
-            talentSlider.onChanged.Add(SetLevelList);
+            talentSlider.onChanged.Set(SetLevelList);
         }
 
         // Buttons level0..level6 set all six sliders to that grade. SetLevelAll does not clamp, so
@@ -158,7 +158,7 @@ public class LegacyRecruitConWindow : Window
             GButton btn = _menu.GetChild($"level{i}").asButton;
             if (btn != null)
             {
-                btn.onClick.Add(() => { SetLevelAll(index); });
+                btn.onClick.Set(() => { SetLevelAll(index); });
             }
         }
 
@@ -167,7 +167,7 @@ public class LegacyRecruitConWindow : Window
         _selectedController = _menu.GetController("Select");
         // The Select controller's onChanged is hooked, so setting its index in SyncFromSetting
         // also saves IsActive to the manager.
-        _selectedController.onChanged.Add(OnChangeSelected);
+        _selectedController.onChanged.Set(OnChangeSelected);
         _tipsController = _menu.GetController("Tips");
         _talentCapController = _menu.GetController("TalentCap");
         _selectAnimTran = _menu.GetTransition("SelectAnim");
