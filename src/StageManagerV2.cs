@@ -411,7 +411,7 @@ public class BossStageManager : BaseStageManager
     {
         bool isOwnTeamInRange = _ownTeamNum < _maxTeamNum && _ownTeamNum < _currentTeamIds.Count;
         bool isEnemyTeamInRange = _enemyTeamNum < _maxTeamNum;
-        if (!isOwnTeamInRange || !isEnemyTeamInRange)
+        if (_isForceEnd || !isOwnTeamInRange || !isEnemyTeamInRange)
         {
             return ContinueBattleStatus.Stop;
         }
