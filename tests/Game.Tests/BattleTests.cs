@@ -338,6 +338,42 @@ namespace Game.Tests
             }
 
             [Fact]
+            public void ABossGainsAFifthOnEachOfItsAttacksAndDefences()
+            {
+                var (_, boss) = Spawn();
+                var stat = boss.CurStat;
+                float phyAttack = stat.PhysicalAttack, apAttack = stat.ApAttack, phyDefence = stat.PhysicalDefense, apDefence = stat.ApDefense;
+                boss.SetUpBossMode();
+                Assert.Equal(phyAttack * 1.2f, boss.CurStat.PhysicalAttack, 1e-2f);
+                Assert.Equal(apAttack * 1.2f, boss.CurStat.ApAttack, 1e-2f);
+                Assert.Equal(phyDefence * 1.2f, boss.CurStat.PhysicalDefense, 1e-2f);
+                Assert.Equal(apDefence * 1.2f, boss.CurStat.ApDefense, 1e-2f);
+            }
+
+            [Fact]
+            public void OverlappingBuffsEndOnTheirOwnTimers()
+            {
+                var (owner, target) = Spawn();
+                // Two invincibilities from two owners: the shorter one ending leaves the longer one in force.
+                BuffManager.Instance.AddBuff(target, owner, LubanManager.Instance.GetBuffDetail(87));    // 3 s
+                BuffManager.Instance.AddBuff(target, target, LubanManager.Instance.GetBuffDetail(209));  // 1.5 s
+                var charge = LubanManager.Instance.GetBuffDetail(102);    // Lumin Charge: stacks without renewing its 8 s
+                BuffManager.Instance.AddBuff(target, owner, charge);
+                // A knockback buff (0.5 s) gives its bonus back once when it ends.
+                float knockBack = target.GetKnockBackBonus();
+                BuffManager.Instance.AddBuff(target, owner, LubanManager.Instance.GetBuffDetail(35));
+                Player.Program.Wait(2f);
+                Assert.True(target.IsInvincible);
+                Assert.Equal(knockBack, target.GetKnockBackBonus(), 1e-4f);
+                BuffManager.Instance.AddBuff(target, owner, charge);
+                Assert.Equal(2, BuffManager.Instance.GetBuffStack(target, 102));
+                Player.Program.Wait(2f);
+                Assert.False(target.IsInvincible);
+                Player.Program.Wait(4.5f);
+                Assert.False(BuffManager.Instance.HasBuff(target, 102));
+            }
+
+            [Fact]
             public void ABattleIsWonWhenTheOtherSideFalls()
             {
                 var (left, right) = Spawn();

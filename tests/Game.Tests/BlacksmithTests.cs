@@ -59,6 +59,11 @@ namespace Game.Tests
         {
             var game = new GameProcess();
             string output = game.Run(Commands(NewGameWithBlacksmith(allMaterials: true),
+                // Closed, opened and closed again, then gold from the debug menu: the gold shows when it reopens.
+                "click " + View + "closeButton", "wait 0.5", "click Panel_Main/Panel_Camp/Btn_BlackSmith", "wait 0.5",
+                "click " + View + "closeButton", "wait 0.5", ToggleDebugMenu, DebugItem(0), ToggleDebugMenu, "wait 0.5",
+                "click Panel_Main/Panel_Camp/Btn_BlackSmith", "wait 0.5",
+                "screen " + View + "Text_GoldCurrency",
                 // Wooden Staff: +1 +10 -1 +100, Max, then the slider to 0.6% of the most (504).
                 "click " + Craft + "EquipmentList/1",
                 "click " + Craft + "PlusButton", "click " + Craft + "+10Button", "click " + Craft + "MinusButton",
@@ -87,6 +92,7 @@ namespace Game.Tests
                 "click " + Craft + "ForgeButton", "wait 1",
                 "screen " + Craft + "ForgingList/0", CloseViewSaveAndExit));
 
+            Assert.Equal("10.0B", Text(Screen(output, View + "Text_GoldCurrency"), "Text_GoldCurrency"));
             Assert.Contains("x 111", Screen(output, Craft + "Slider_Build"));
             Assert.Contains("value=100 [0..100]", Screen(output, Craft + "Slider_Build", 1));
             Assert.Contains("x 504", Screen(output, Craft + "Slider_Build", 1));

@@ -135,6 +135,7 @@ namespace Game.Tests
             save = game.Save(0);
             Assert.Equal(4, (int)save["playerData"]["BuildingLevels"]["Tavern"]);
             Assert.Equal(999 - 480, (double)save["MaterialObjects"]["5"]);
+            Assert.Equal(999 - 2, (double)save["MaterialObjects"]["103"]);   // the magic crystals are taken too
         }
 
         [Fact]
@@ -435,6 +436,8 @@ namespace Game.Tests
                 "click " + Team + "ListMember/0/Btn_Kick", "wait 0.2",
                 "screen " + Team + "ListMember",
                 "screen " + Team + "TextCost",
+                // The member left in slot 2 moves to slot 1 and stays in the team.
+                "click " + Members + "1", "wait 0.1", "click " + Team + "ListMember/0", "wait 0.1",
             }, CloseViewSaveAndExit));
 
             Assert.Contains("\"16/20\"", Screen(output, Team + "TextCost"));
@@ -447,6 +450,7 @@ namespace Game.Tests
             var save = game.Save(0);
             var ids = save["TeamDict"]["0"]["TeamMembersId"].AsArray().Select(n => (string)n).Where(s => !string.IsNullOrEmpty(s)).ToList();
             var member = Assert.Single(ids);
+            Assert.Equal(member, (string)save["TeamDict"]["0"]["TeamMembersId"][0]);
             Assert.Equal(0, (int)save["FighterObjectDict"][member]["Team"]);
         }
 

@@ -174,6 +174,7 @@ namespace Game.Tests
             string detail = Screen(output, "Window_ShopItemDetail");
             Assert.Equal("Gemstone", TextAfter(detail, "Text_Name", "Text_Name"));
             int price = int.Parse(TextAfter(detail, "Text_Price", "Text_Price"));
+            Assert.Equal(price.ToString(), TextAfter(detail, "Text_TotalPrice", "Text_TotalPrice"));   // one gemstone's worth on opening
             Assert.Equal("x" + gems, TextAfter(Screen(output, "Window_ShopItemDetail/BuySlider"), "grip", "Text_Amount"));
             int total = int.Parse(TextAfter(Screen(output, Sell + "TotalPrice"), "TotalPrice", "TotalPrice"));
             Assert.True(total > 11 * price);
@@ -239,6 +240,18 @@ namespace Game.Tests
                 shop.LoadFromSave(stock, next, new Dictionary<(int, int), int> { [(Wood, WoodCost)] = 30 });
                 Assert.Equal(50, shop.GetAggregateStock(Wood, WoodCost, 0));
                 Assert.Empty(shop.ShoppingCart);
+            }
+
+            [Fact]
+            public void AnOverdueRestockStaysDue_WhenTheCountdownIsRead()
+            {
+                var shop = Shop();
+                Assert.True(shop.TryConsumeAggregateStock(Wood, WoodCost, 50, 0));
+                // A save whose restock fell due at minute 5 of the 10 played: the countdown reads zero until the tick restocks.
+                shop.LoadFromSave(shop.GetSaveData().DynamicStock, 5, null);
+                Assert.Equal(TimeSpan.Zero, shop.GetRefillRemainingTime());
+                Assert.Equal(5, shop.NextRefillGameMinutes);
+                Assert.Equal(0, shop.GetAggregateStock(Wood, WoodCost, 0));
             }
 
             [Fact]

@@ -209,6 +209,15 @@ namespace Game.Tests
             Assert.True((bool)save["playerData"]["ClassUnlockState"]["102"]);
             Assert.Equal(1, (int)save["playerData"]["TotalClassUnlockRankCount"]["2"]);
             Assert.Equal(7, (double)save["MaterialObjects"]["201"]);
+
+            // The Crusader needs a higher training ground: with its manuals at hand it still stays locked.
+            output = game.Run(StartGame, "wait 1", ToggleDebugMenu, "wait 0.2", DebugItem(4), ToggleDebugMenu, "wait 0.5",
+                "click Panel_Main/Panel_Camp/Btn_Training", "wait 1",
+                "click " + Gallery + "Comp_Fighter3", "wait 1.5",
+                "click " + Gallery + "Comp_CharInfo/Btn_Unlock", "wait 0.5",
+                "screen " + Gallery + "Comp_CharInfo/Btn_Unlock", "key Escape", "wait 0.1", "key Escape", "wait 0.1", ClickSaveAndExit);
+            Assert.Contains("grayed", Screen(output, Gallery + "Comp_CharInfo/Btn_Unlock"));
+            Assert.Null(game.Save(0)["playerData"]["ClassUnlockState"]["115"]);
         }
 
         [Fact]
