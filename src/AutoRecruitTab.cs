@@ -962,8 +962,8 @@ public class AutoRecruitTab : TabBase
             // The highest value in the level's Value list is turned into a rarity by
             // FighterTalent.GetTalentRare. An empty or missing row yields 0, which leaves the
             // slider max and controller page at 0.
-            int maxDimText = recruitDetail?.Value?.Count > 0 ? recruitDetail.Value.Max() : 0;
-            int maxRare = FighterTalent.GetTalentRare(maxDimText);
+            int maxTotalTalent = recruitDetail?.Value?.Count > 0 ? recruitDetail.Value.Max() : 0;
+            int maxRare = FighterTalent.GetTalentRare(maxTotalTalent);
             // Controller pages are zero-based while rarity is one-based, so maxRare 3 selects page
             // 2. A rarity of 0 or less falls back to page 0.
             _maxRareController.selectedIndex = Mathf.Max(0, maxRare - 1);

@@ -250,21 +250,21 @@ public class ParabolaProjectileEntity : ProjectileEntity
     private void UpdateParabola()
     {
         // 已飞行时间占总时长的比例
-        float duration = Time.time - _parabolaStartTime;
+        float elapsedTime = Time.time - _parabolaStartTime;
         // The progress ratio is clamped to 0..1, so a late frame snaps to the landing point rather
         // than overshooting it.
-        float elapsed = Mathf.Clamp01(duration / _parabolaDuration);
+        float progress = Mathf.Clamp01(elapsedTime / _parabolaDuration);
 
         Vector3 start = _parabolaStartPos;
         Vector3 end = _parabolaTargetPos;
 
         // X, Z 轴进行数学线性插值
-        float newX = Mathf.Lerp(start.x, end.x, elapsed);
-        float newZ = Mathf.Lerp(start.z, end.z, elapsed);
-        float baseY = Mathf.Lerp(start.y, end.y, elapsed);
+        float newX = Mathf.Lerp(start.x, end.x, progress);
+        float newZ = Mathf.Lerp(start.z, end.z, progress);
+        float baseY = Mathf.Lerp(start.y, end.y, progress);
 
         // 抛物线弧高
-        float arcY = -4f * _parabolaHeight * (elapsed - 0.5f) * (elapsed - 0.5f) + _parabolaHeight;
+        float arcY = -4f * _parabolaHeight * (progress - 0.5f) * (progress - 0.5f) + _parabolaHeight;
 
         float finalY = baseY + arcY;
 
@@ -272,7 +272,7 @@ public class ParabolaProjectileEntity : ProjectileEntity
         transform.position = new Vector3(newX, finalY, newZ);
 
         // 飞行结束
-        if (elapsed >= 1f)
+        if (progress >= 1f)
         {
             _isParabolaActive = false;
             OnHitGround();

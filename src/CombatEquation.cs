@@ -578,16 +578,16 @@ public static class CombatEquation
             float resisit =
                 Math.Clamp(1 - (resistanceI - attacktionI), 0f, 1.5f); // 最终抗性公式：1 - (抗性 - 穿透)
             // 4. 计算最终减免比
-            float reductionPercent = truDmg ? damage * levelDiffBonus : damage * defPercent * resisit * reductPercent * levelDiffBonus;
+            float damageAfterReduct = truDmg ? damage * levelDiffBonus : damage * defPercent * resisit * reductPercent * levelDiffBonus;
 
             // The buff modifier is applied per entry before the passive percentages, so those
             // percentages scale the buffed value.
-            reductionPercent = GetBuffDamageAfterReductionBonus(owner, reductionPercent);
+            damageAfterReduct = GetBuffDamageAfterReductionBonus(owner, damageAfterReduct);
 
             // 计算伤害
             float damageTrue = damage * (truePercentBonus + truePercentReduction) + (trueFlatBonus + trueFlatReduction);
-            float extraDamage = passiveFlatBonus + passiveFlatReduction + (reductionPercent) * (passivePercentBonus + passivePercentReduction);
-            float allDmg = damageTrue + extraDamage + reductionPercent;
+            float extraDamage = passiveFlatBonus + passiveFlatReduction + (damageAfterReduct) * (passivePercentBonus + passivePercentReduction);
+            float allDmg = damageTrue + extraDamage + damageAfterReduct;
             allDmg = Math.Max(0, allDmg);
             
             // The no-crit value is scaled by the entry's original no-crit ratio. Example: a 150

@@ -34,7 +34,7 @@ public class  FighterEntity : MonoBehaviour {
   protected Rigidbody2D _rb;
   protected Collider2D _collider;
   protected SpriteRenderer _rend;
-  protected SpriteRenderer _shaderRend;
+  protected SpriteRenderer _shadowRend;
   protected Transform _shadowTran;
   protected AnimHitHandler _animHit;
 
@@ -362,7 +362,7 @@ public class  FighterEntity : MonoBehaviour {
       _shadowTran = transform.Find("Model/Animator/Shadow");
     }
     if (_shadowTran != null) {
-      _shaderRend = _shadowTran.GetComponent<SpriteRenderer>();
+      _shadowRend = _shadowTran.GetComponent<SpriteRenderer>();
     }
     _animHit = animatorTran.gameObject.AddComponent<AnimHitHandler>();
     _animHit.SetFighterEntity(this);
@@ -824,7 +824,7 @@ public class  FighterEntity : MonoBehaviour {
     _lane = Mathf.RoundToInt(i);
 
     _rend.sortingLayerName = "Lane" + _sortingLayer;
-    _shaderRend.sortingLayerName = "Lane" + _sortingLayer;
+    _shadowRend.sortingLayerName = "Lane" + _sortingLayer;
   }
 
   public void ResetCharModelPos() {
@@ -2950,8 +2950,8 @@ public class  FighterEntity : MonoBehaviour {
     _animator.updateMode = mode;
   }
 
-  public void SetShader(bool status) {
-    _shaderRend.gameObject.SetActive(status);
+  public void SetShadowVisible(bool status) {
+    _shadowRend.gameObject.SetActive(status);
   }
 
   private void ApplyPassiveSkills(PassiveTrigger trigger) {

@@ -51,7 +51,7 @@ public class FighterKenshin : FighterEntity
         _shadowTran = transform.Find("Model/Animator/Shadow");
         if (_shadowTran != null)
         {
-            _shaderRend = _shadowTran.GetComponent<SpriteRenderer>();
+            _shadowRend = _shadowTran.GetComponent<SpriteRenderer>();
         }
         // AddComponent runs on every Awake, so the hit handler is created here rather than
         // expected on the prefab.

@@ -140,7 +140,7 @@ public static class FighterPowerCalculator
         float apDefReduction = 1 - (stat.ApDefense / (stat.ApDefense + stat.level * DEFENSE_ALPHA + DEFENSE_BETA));
         // This is the sum of both reduction factors, and the *2 below turns it into the inverse of
         // their average.
-        float avgDefReduction = (physDefReduction + apDefReduction);
+        float defReductionSum = (physDefReduction + apDefReduction);
 
         // 3. 闪避对生存的修正（闪避=少受伤害，等效增加血量）
         float evasionCorrection = 1 / (1 - stat.FinalEvasion);
@@ -149,7 +149,7 @@ public static class FighterPowerCalculator
         float resistanceCorrection = 1 / (1 - (stat.FinalResistance / 2));
 
         // With both reduction factors at 0.5, the result is baseHp*2/1.0, which doubles HP.
-        return baseHp * 2 / avgDefReduction * evasionCorrection * resistanceCorrection;
+        return baseHp * 2 / defReductionSum * evasionCorrection * resistanceCorrection;
     }
 
     /// <summary>

@@ -24,13 +24,13 @@ public class FighterShadowdancer : FighterEntity
         _rend.sortingLayerName = "Lane4";
         // Shadow must follow the body's sorting layer or it would draw under or over the wrong
         // lane.
-        _shaderRend.sortingLayerName = "Lane" + 4.ToString();
+        _shadowRend.sortingLayerName = "Lane" + 4.ToString();
     }
 
     private void SetBackLayer()
     {
         // Restores the fighter's own lane stored in _sortingLayer.
         _rend.sortingLayerName = "Lane" + _sortingLayer.ToString();
-        _shaderRend.sortingLayerName = "Lane" + _sortingLayer.ToString();
+        _shadowRend.sortingLayerName = "Lane" + _sortingLayer.ToString();
     }
 }

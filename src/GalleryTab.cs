@@ -447,9 +447,9 @@ public class GalleryTab : TabBase
             return;
         }
 
-        var isClassLocked = PlayerDataManager.Instance.GetClassUnlockState(info.FighterId);
+        var isClassUnlocked = PlayerDataManager.Instance.GetClassUnlockState(info.FighterId);
         // Status is 1 when GetClassUnlockState returns true for this fighter, otherwise 0.
-        _statusController.selectedIndex = isClassLocked ? 1 : 0;
+        _statusController.selectedIndex = isClassUnlocked ? 1 : 0;
 
         // 前置职业
         var baseClass = GetBaseClass(detail.Role);

@@ -378,7 +378,7 @@ public class EquipmentStat
     {
         // Everything below uses the mapped rarity, so an input of 6 behaves like 4 for
         // multipliers, roll odds and extra-attribute count.
-        var displayRare = GetParamRareForDisplayRare(equipRare);             
+        var paramRare = GetParamRareForDisplayRare(equipRare);             
         var detail = LubanManager.Instance.GetEquipmentDetail(equipmentId);
         var statDetail = LubanManager.Instance.GetEquipStatDetail(detail.IdEqType);
         
@@ -388,7 +388,7 @@ public class EquipmentStat
             float levelBonus = CalculateLevelBonus(attr, equipLevel, statDetail.EqType);
             // Each base attribute gets its own random quality rate and tier, so attributes on one
             // item can land in different tiers.
-            var tuple = EquipAttrProbCalculator.GetEquipRareRandomChange(displayRare);
+            var tuple = EquipAttrProbCalculator.GetEquipRareRandomChange(paramRare);
             float rate = tuple.Item1;
             int rare = tuple.Item2;
             int effectiveLevelRange = GetEffectiveLevelRange(equipmentId, equipLevel);
@@ -396,7 +396,7 @@ public class EquipmentStat
             // multiplier × the random rate × 1.1^(range-1). For example, 1.2 × 10 × 1 × 1.75 × 1.1
             // × 1.21 ≈ 27.95.
             attr.Value = levelBonus * GetModelStat(stat.Id) 
-                * stat.Value * GetRaretatMultiplier(displayRare) * rate * (float)Math.Pow(1.1, effectiveLevelRange - 1);
+                * stat.Value * GetRaretatMultiplier(paramRare) * rate * (float)Math.Pow(1.1, effectiveLevelRange - 1);
             attr.Rare = rare;
             Attributes.Add(attr);
         }
@@ -405,16 +405,16 @@ public class EquipmentStat
         // the raw type, including an unresolved random element type.
         var addedTypes = new HashSet<StatisticType>();
 
-        for (int i = 0; i < GetExtraAttrCount(displayRare); i++)
+        for (int i = 0; i < GetExtraAttrCount(paramRare); i++)
         {
-            var tup = GenerateUniqueExtraAttrCore(statDetail.EqType, displayRare, equipLevel, addedTypes);
+            var tup = GenerateUniqueExtraAttrCore(statDetail.EqType, paramRare, equipLevel, addedTypes);
             StatisticType randType = tup.Item1;
             float value = tup.Item2;
             var attr = new EquipAttr(randType, value);
-            var tuple = EquipAttrProbCalculator.GetEquipRareRandomChange(displayRare);
+            var tuple = EquipAttrProbCalculator.GetEquipRareRandomChange(paramRare);
             float rate = tuple.Item1;
             int rare = tuple.Item2;
-            attr.Value *= GetRaretatMultiplier(displayRare);
+            attr.Value *= GetRaretatMultiplier(paramRare);
             // 应用附魔词条的等级加成计算
             attr.Value *= CalculateLevelBonus(attr, equipLevel, statDetail.EqType);
             attr.Value *= rate;
@@ -463,7 +463,7 @@ public class EquipmentStat
     /// <returns></returns>
     public static EquipmentStat GetFactoryStatWithLevelRareBonus(int equipmentId, int level, int rare)
     {
-        var displayRare = GetParamRareForDisplayRare(rare);             
+        var paramRare = GetParamRareForDisplayRare(rare);             
         EquipmentStat ret = new EquipmentStat();
         var detail = LubanManager.Instance.GetEquipmentDetail(equipmentId);
         var statDetail = LubanManager.Instance.GetEquipStatDetail(detail.IdEqType);
@@ -475,7 +475,7 @@ public class EquipmentStat
             int effectiveLevelRange = GetEffectiveLevelRange(equipmentId, level);
             // The same scaling as a real roll, minus the random rate, so the result is the
             // deterministic midpoint rather than a drawn value.
-            attr.Value = levelBonus * GetModelStat(stat.Id) * stat.Value * GetRaretatMultiplier(displayRare) * (float)Math.Pow(1.1, effectiveLevelRange - 1);
+            attr.Value = levelBonus * GetModelStat(stat.Id) * stat.Value * GetRaretatMultiplier(paramRare) * (float)Math.Pow(1.1, effectiveLevelRange - 1);
             attr.Rare = 0;
             ret.Attributes.Add(attr);
         }
@@ -493,7 +493,7 @@ public class EquipmentStat
     /// </summary>
     public static EquipmentStat GetPreviewStatWithLevelRareBonus(int equipmentId, int level, int rare)
     {
-        var displayRare = GetParamRareForDisplayRare(rare);             
+        var paramRare = GetParamRareForDisplayRare(rare);             
         var ret = new EquipmentStat();
         var detail = LubanManager.Instance.GetEquipmentDetail(equipmentId);
         var statDetail = LubanManager.Instance.GetEquipStatDetail(detail.IdEqType);
@@ -504,7 +504,7 @@ public class EquipmentStat
             float levelBonus = CalculateLevelBonus(attr, level, statDetail.EqType);
             int effectiveLevelRange = GetEffectiveLevelRange(equipmentId, level);
             // Unlike the factory variant, random element types are left unresolved here.
-            attr.Value = levelBonus * GetModelStat(stat.Id) * stat.Value * GetRaretatMultiplier(displayRare) * (float)Math.Pow(1.1, effectiveLevelRange - 1);
+            attr.Value = levelBonus * GetModelStat(stat.Id) * stat.Value * GetRaretatMultiplier(paramRare) * (float)Math.Pow(1.1, effectiveLevelRange - 1);
             attr.Rare = 0;
             ret.Attributes.Add(attr);
         }
@@ -516,7 +516,7 @@ public class EquipmentStat
     /// </summary>
     public static EquipmentStat GetEnemyFactoryStatWithLevelRareBonus(int equipmentId, int level, int rare, MagicType type)
     {
-        var displayRare = GetParamRareForDisplayRare(rare);             
+        var paramRare = GetParamRareForDisplayRare(rare);             
         var ret = new EquipmentStat();
         var detail = LubanManager.Instance.GetEquipmentDetail(equipmentId);
         var statDetail = LubanManager.Instance.GetEquipStatDetail(detail.IdEqType);
@@ -527,7 +527,7 @@ public class EquipmentStat
         foreach (var stat in statDetail.Stats)
         {
             EquipAttr attr = new EquipAttr(stat.Id
-						,GetModelStat(stat.Id) * stat.Value * GetRaretatMultiplier(displayRare) *
+						,GetModelStat(stat.Id) * stat.Value * GetRaretatMultiplier(paramRare) *
                            (float)Math.Pow(1.1, effectiveLevelRange - 1));
 
             ret.Attributes.Add(attr);
@@ -541,7 +541,7 @@ public class EquipmentStat
 
         foreach (var attr in stats)
         {
-            attr.Value *= GetLevelBonus(attr, level, displayRare, statDetail.EqType);
+            attr.Value *= GetLevelBonus(attr, level, paramRare, statDetail.EqType);
 
 			attr.Value *= GlobalConfig.GetEnemyEquipFixedAttrMultiplier( rare);
             
@@ -632,7 +632,7 @@ public class EquipmentStat
 
     public static EquipmentStat GetEquipAfterLevelRareBonus(int equipmentId, EquipmentStat equipmentStat, int equipLevel, int equipRare = 0)
     {
-        var displayRare = GetParamRareForDisplayRare(equipRare);             
+        var paramRare = GetParamRareForDisplayRare(equipRare);             
         var detail = LubanManager.Instance.GetEquipmentDetail(equipmentId);
         var statDetail = LubanManager.Instance.GetEquipStatDetail(detail.IdEqType);
         
@@ -652,8 +652,8 @@ public class EquipmentStat
         // Only base attributes are rescaled. Copied extra attributes keep their values unchanged.
         foreach (var attr in ret.Attributes)
         {
-            attr.Value *= GetRaretatMultiplier(displayRare);
-            attr.Value *= GetLevelBonus(attr, equipLevel, displayRare, statDetail.EqType);
+            attr.Value *= GetRaretatMultiplier(paramRare);
+            attr.Value *= GetLevelBonus(attr, equipLevel, paramRare, statDetail.EqType);
         }
         return ret;
     }
@@ -745,12 +745,12 @@ public class EquipmentStat
         {
             equipRare = maxRare;
         }
-        int displayRare = GetParamRareForDisplayRare(equipRare);             
+        int paramRare = GetParamRareForDisplayRare(equipRare);             
         var ret = new EquipmentStat();
         var detail = LubanManager.Instance.GetEquipmentDetail(equipmentId);
         var statDetail = LubanManager.Instance.GetEquipStatDetail(detail.IdEqType);
         // One highest-tier rate and tier is shared by all base and extra attributes.
-        var tuple = EquipAttrProbCalculator.GetEquipRareRandomChangeHighestByRare(displayRare);
+        var tuple = EquipAttrProbCalculator.GetEquipRareRandomChangeHighestByRare(paramRare);
         float rate = tuple.Item1;
         int rare = tuple.Item2;
 
@@ -759,16 +759,16 @@ public class EquipmentStat
         {
             var attr = new EquipAttr(stat.Id, stat.Value);
             float levelBonus = CalculateLevelBonus(attr, equipLevel, statDetail.EqType);
-            attr.Value = levelBonus * GetModelStat(stat.Id) * stat.Value * GetRaretatMultiplier(displayRare) 
+            attr.Value = levelBonus * GetModelStat(stat.Id) * stat.Value * GetRaretatMultiplier(paramRare) 
                 * rate * (float)Math.Pow(1.1, effectiveLevelRange - 1);
             attr.Rare = rare;
             ret.Attributes.Add(attr);
         }
         // Random element types in this result are left unresolved.
-        ret.ExtraAttr = ret.GetAllExtraAttr(statDetail.EqType, displayRare, equipLevel);
+        ret.ExtraAttr = ret.GetAllExtraAttr(statDetail.EqType, paramRare, equipLevel);
         foreach (var attr in ret.ExtraAttr)
         {
-            attr.Value *= GetRaretatMultiplier(displayRare);
+            attr.Value *= GetRaretatMultiplier(paramRare);
             // 应用附魔词条的等级加成计算
             attr.Value *= CalculateLevelBonus(attr, equipLevel, statDetail.EqType);
             attr.Value *= rate;

@@ -305,7 +305,7 @@ public class GameInputHelper : MonoBehaviour
         PlayerDataManager.Instance.CompleteTowerLevel(InputIndex);
     }
     
-    private void AddQuest()
+    private void UnlockAchievementByKey()
     {
         SteamManager.UnlockAchievement(AchievementKey);
     }

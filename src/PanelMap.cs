@@ -574,14 +574,14 @@ public class PanelMap : MonoBehaviour
     private void RefreshBtnTower()
     {
         if (_btnTower == null) return;
-        Controller pvpController = _btnTower.GetController("InBattle");
+        Controller inBattleController = _btnTower.GetController("InBattle");
         Controller showTeamController = _btnTower.GetController("ShowTeam");
         bool found = false;
         for (int team = 0; team < 3; team++)
         {
             if (GlobalStageManager.Instance.GetCurrentStageType(team) == StageManagerType.Tower)
             {
-                pvpController.selectedIndex = 1;
+                inBattleController.selectedIndex = 1;
                 showTeamController.selectedIndex = team;
                 found = true;
                 break;
@@ -589,7 +589,7 @@ public class PanelMap : MonoBehaviour
         }
         if (!found)
         {
-            pvpController.selectedIndex = 0;
+            inBattleController.selectedIndex = 0;
             showTeamController.selectedIndex = 0;
         }
     }

@@ -306,7 +306,7 @@ public class PassengerManager : MonoBehaviour
         fighterEntity.SetAnimatorScaleTime(AnimatorUpdateMode.UnscaledTime);
         fighterEntity.ResetCharModelPos();
         fighterEntity.SetIsKinematic(false);
-        fighterEntity.SetShader(false);
+        fighterEntity.SetShadowVisible(false);
 
         _passengerRuntimeData[fighterEntity] = new PassengerRuntimeData
         {

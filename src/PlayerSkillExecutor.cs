@@ -311,7 +311,7 @@ public class PlayerSkillExecutor
         float avgThunderPenetration = ownTeam.Sum(a => a.CurStat.ThunderPenetration) / 4f;
 
         float damageRatio = skill.Parameter.Count > 1 ? skill.Parameter[1] : 1.5f;
-        float slowTime = skill.Parameter.Count > 2 ? skill.Parameter[2] : 1f;
+        float stunDuration = skill.Parameter.Count > 2 ? skill.Parameter[2] : 1f;
 
         float totalDamage = avgApAttack * damageRatio * (1f + avgThunderDamage);
 
@@ -346,7 +346,7 @@ public class PlayerSkillExecutor
                 e.PerformHit(hitParam);
             }
 
-            if (stunBuff != null) BuffManager.Instance.AddBuff(e, null, stunBuff, slowTime);
+            if (stunBuff != null) BuffManager.Instance.AddBuff(e, null, stunBuff, stunDuration);
         }
     }
 
@@ -366,10 +366,10 @@ public class PlayerSkillExecutor
         if (frontPositionAllies.Count == 0) return;
 
         float gatherToPosX;
-        var enemyFrontAllies = enemyTeam.Where(t => !t.IsDead()).ToList();
-        if (enemyFrontAllies.Count > 0)
+        var aliveEnemies = enemyTeam.Where(t => !t.IsDead()).ToList();
+        if (aliveEnemies.Count > 0)
         {
-            var enemiesSorted = enemyFrontAllies.OrderBy(t => t.posType).ToList();
+            var enemiesSorted = aliveEnemies.OrderBy(t => t.posType).ToList();
             var firstEnemy = enemiesSorted.First();
             gatherToPosX = firstEnemy.transform.position.x;
         }
@@ -862,7 +862,7 @@ public class PlayerSkillExecutor
         }
 
         int targetCount = Mathf.Max(1, (int)param[0]);
-        float teeth = param[1];
+        float stunDuration = param[1];
 
         var alivePlayers = players.Where(t => !t.IsDead()).ToList();
         var selected = alivePlayers.OrderBy(x => Random.value).Take(targetCount).ToList();
@@ -872,7 +872,7 @@ public class PlayerSkillExecutor
         {
             if (stunBuffDetail != null)
             {
-                BuffManager.Instance.AddBuff(e, null, stunBuffDetail, teeth);
+                BuffManager.Instance.AddBuff(e, null, stunBuffDetail, stunDuration);
             }
         }
     }

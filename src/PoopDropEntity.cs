@@ -213,11 +213,11 @@ public class PoopDropEntity : MonoBehaviour
 
         // 减速量按敌人当前的速度加成比例计算
         var cStat = enemy.CurStat;
-        float slowPerDisguise = cStat.SpeedBonusPer;
+        float speedBonusPer = cStat.SpeedBonusPer;
 
         // The slow scales with the enemy's SpeedBonusPer: at 0.9 and a bonus of 0.5, the SpeedPer
         // change is −0.45.
-        var slowAmt = -_slowPct * slowPerDisguise;
+        var slowAmt = -_slowPct * speedBonusPer;
         // The passive effect ID is used as the key, so a second drop refreshes the existing slow
         // instead of stacking.
         enemy.AddOrUpdateTempStat(_passiveEffectId, StatisticType.SpeedPer, slowAmt, _slowDuration);

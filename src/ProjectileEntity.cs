@@ -378,8 +378,8 @@ public class ProjectileEntity : MonoBehaviour
                 }
                 else if (knockDuration > 0)
                 {
-                    var stun = LubanManager.Instance.GetBuffDetail((int)BuffName.Vulnerable);
-                    BuffManager.Instance.AddBuff(target, Owner, stun, knockDuration / 100f);
+                    var vulnerable = LubanManager.Instance.GetBuffDetail((int)BuffName.Vulnerable);
+                    BuffManager.Instance.AddBuff(target, Owner, vulnerable, knockDuration / 100f);
                 }
             }
         }

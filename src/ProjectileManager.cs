@@ -71,13 +71,13 @@ public class ProjectileManager : MonoBehaviour
             return null;
         }
 
-        List<string> tileIDs = projectileDetail.Path;
-        string prefabPath = tileIDs[0];
+        List<string> prefabPaths = projectileDetail.Path;
+        string prefabPath = prefabPaths[0];
         GameObject prefab;
-        if (tileIDs.Count > 1)
+        if (prefabPaths.Count > 1)
         {
-            int randomIndex = Random.Range(0, tileIDs.Count);
-            prefabPath = tileIDs[randomIndex];
+            int randomIndex = Random.Range(0, prefabPaths.Count);
+            prefabPath = prefabPaths[randomIndex];
         }
 
         // A failed load is not cached, so each later cast for that type retries the load and logs

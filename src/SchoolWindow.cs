@@ -119,9 +119,9 @@ public class SchoolWindow : Window
     private void ShowDetailPreview(UpgradeInfo info)
     {
         _curUpgrade = info;
-        var url = LubanManager.Instance.GetCharacterDetail(info.FighterId).Path;
-        var path = UIPackage.GetItemURL("MainPackage", url);
-        _charLoader.url = path;
+        var path = LubanManager.Instance.GetCharacterDetail(info.FighterId).Path;
+        var url = UIPackage.GetItemURL("MainPackage", path);
+        _charLoader.url = url;
         // The base class is the entry with ClassRank 0, and its name fills the base class label.
         var baseInfo = _curClassDetail.UpgradeInfo.FirstOrDefault(obj => obj.ClassRank == 0);
         if (info == null || baseInfo == null)

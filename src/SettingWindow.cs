@@ -76,9 +76,9 @@ public class SettingWindow : Window
     }
     void InitComponent()
     {
-        GButton btnOutGame = menu.GetChild("Btn_Close").asButton; //返回主界面
-        btnOutGame.onClick.Add(OnClickLeaveGame);
-        void OnClickLeaveGame()
+        GButton btnClose = menu.GetChild("Btn_Close").asButton; //返回主界面
+        btnClose.onClick.Add(OnClickClose);
+        void OnClickClose()
         {
             // Any pending rebind is cancelled before closing, so a key pressed after the panel is
             // gone is not captured as the new binding.

@@ -500,15 +500,15 @@ public class TabDeploy : TabBase
         if (team == null)
             return false;
         
-        int teamCostSum = 0;
+        int memberCount = 0;
         foreach (string fighterId in team.TeamMembersId)
         {
             // This counts non-empty member IDs, not cost. Only empty strings count as vacant, so a
             // null entry counts as a member.
             if (fighterId != "")
-                teamCostSum++;
+                memberCount++;
         }
-        return teamCostSum > 0;
+        return memberCount > 0;
     }
 
     #endregion

@@ -1595,7 +1595,7 @@ public class TabEnchant : TabBase
     {
         if (_selectArrowController == null) return;
 
-        bool playSelectTransition = false;
+        bool showSelectArrow = false;
         // Without a selected equipment the arrow is always off.
         if (_modeController != null && _curEquipment != null)
         {
@@ -1603,22 +1603,22 @@ public class TabEnchant : TabBase
             {
                 case 0: // 正常附魔界面
                     // 词条列表
-                    playSelectTransition = _randAttrList != null && _randAttrList.selectedIndex == -1;
+                    showSelectArrow = _randAttrList != null && _randAttrList.selectedIndex == -1;
                     break;
                 case 1: // 附魔结果界面
                     // 附魔结果列表
-                    playSelectTransition = _enchantOptionList != null && _enchantOptionList.selectedIndex == -1;
+                    showSelectArrow = _enchantOptionList != null && _enchantOptionList.selectedIndex == -1;
                     break;
                 case 4: // 自动附魔结果界面
                     // 自动附魔结果列表
-                    playSelectTransition = _autoOptionList != null && _autoOptionList.selectedIndex == -1;
+                    showSelectArrow = _autoOptionList != null && _autoOptionList.selectedIndex == -1;
                     break;
                 default:
                     break;
             }
         }
 
-        _selectArrowController.selectedIndex = playSelectTransition ? 1 : 0;
+        _selectArrowController.selectedIndex = showSelectArrow ? 1 : 0;
     }
 
     /// <summary>

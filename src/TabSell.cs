@@ -1097,28 +1097,28 @@ public class TabSell : TabBase
 
     private void OnBoardItemRightClicked(EventContext context)
     {
-        ShopBoardItemSaveData btn = (context.data as GButton)?.data as ShopBoardItemSaveData;
-        if (btn == null) return;
+        ShopBoardItemSaveData boardItem = (context.data as GButton)?.data as ShopBoardItemSaveData;
+        if (boardItem == null) return;
 
         List<ShopBoardItemSaveData> boardItems = ShopManager.Instance.BoardItems;
         if (boardItems == null) return;
 
-        boardItems.Remove(btn);
+        boardItems.Remove(boardItem);
 
-        if (btn.IsEquipment && btn.Equipment != null)
+        if (boardItem.IsEquipment && boardItem.Equipment != null)
         {
-            bool added = ItemManager.Instance.AddEquipment(btn.Equipment, false);
+            bool added = ItemManager.Instance.AddEquipment(boardItem.Equipment, false);
             if (!added)
             {
-                boardItems.Add(btn);
+                boardItems.Add(boardItem);
                 UIManager.Instance.ShowErrorWindow(LanguageManager.Instance.GetText("BM/BagFull"));
                 return;
             }
             EventManager.Instance.InvokeEvent(EventType.RefreshEquipment);
         }
-        else if (btn.ItemId > 0 && btn.Amount > 0)
+        else if (boardItem.ItemId > 0 && boardItem.Amount > 0)
         {
-            ItemManager.Instance.AddItem(btn.ItemId, (int)btn.Amount);
+            ItemManager.Instance.AddItem(boardItem.ItemId, (int)boardItem.Amount);
             EventManager.Instance.InvokeEvent(EventType.RefreshMaterial);
         }
 

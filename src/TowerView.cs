@@ -573,9 +573,9 @@ public class TowerView : TabBase
                         
                         var characterId = fighter.Type; // 角色 ID
                             
-                        var dayOutfitDetail = LubanManager.Instance.GetCharacterDetail(characterId);
+                        var characterDetail = LubanManager.Instance.GetCharacterDetail(characterId);
 
-                        string iconPath = UIPackage.GetItemURL("MainPackage", "Icon_" + dayOutfitDetail.Path);
+                        string iconPath = UIPackage.GetItemURL("MainPackage", "Icon_" + characterDetail.Path);
                             
                         memberItem.asCom.GetChild("icon").asLoader.url = iconPath;
                         UIUtils.SetRank(memberItem, fighter.Rank);
@@ -583,7 +583,7 @@ public class TowerView : TabBase
                         memberList.GetChildAt(j).asCom.GetChild("Text_Level").asTextField.text = fighter.Level.ToString();
                         
                         //计算消耗
-                        memberCost += dayOutfitDetail.Cost;
+                        memberCost += characterDetail.Cost;
                     }
                     else
                     {

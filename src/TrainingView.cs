@@ -256,14 +256,14 @@ public class TrainingView : ViewBase
         {
             CoroutineHelper.Instance.StopCoroutine(_levelUpCoroutine);
         }
-        _levelUpCoroutine = CoroutineHelper.Instance.StartCoroutine(UniTaskLevelUpRoutine(args.Item2));
+        _levelUpCoroutine = CoroutineHelper.Instance.StartCoroutine(LevelUpRoutine(args.Item2));
     }
     
     /// <summary>
     /// Fills the icon list with characters whose recruit unlock level equals tarLevel, revealing
     /// one per second of real time so a paused time scale does not stall it.
     /// </summary>
-    private IEnumerator UniTaskLevelUpRoutine(int tarLevel)
+    private IEnumerator LevelUpRoutine(int tarLevel)
     {
         List<RecruitUnlockDetail> listRecruitDetail = LubanManager.Instance.GetAllRecruitUnlockDetail()
             .FindAll(x => x.Level == tarLevel);

@@ -9,7 +9,7 @@ public class TransFigBuffEffect : StatAdjustBuff
     int _newManaLock;
     int _ifPlayHit;
     int _endSkillId = -1;
-    int _skillEndId = -1;
+    int _onCastSkillId = -1;
     int _immobile;
     int _immuneCC = -1;
     int _setAIType = -1;
@@ -24,7 +24,7 @@ public class TransFigBuffEffect : StatAdjustBuff
         effect.Param.TryGetValue("AbilityID", out _newAbility);
         effect.Param.TryGetValue("OnManaLock", out _newManaLock);
         effect.Param.TryGetValue("IfPlayHit", out _ifPlayHit);
-        effect.Param.TryGetValue("OnCastSkill", out _skillEndId);
+        effect.Param.TryGetValue("OnCastSkill", out _onCastSkillId);
         effect.Param.TryGetValue("Immobile", out _immobile);
         // An absent SetAIType becomes 0, which passes the >=0 check and changes the AI type.
         effect.Param.TryGetValue("SetAIType", out _setAIType);

@@ -138,10 +138,10 @@ public class WindowTempStorage : Window
     {
         // Sort runs before filtering, so the filter keeps the sorted order.
         List<EquipmentObject> items = ItemManager.Instance.GetAllTempStorageItems();
-        var filterItems = SortItems(items);
+        var sortedItems = SortItems(items);
 
         // 过滤物品
-        _displayedItems = filterItems.Where(item => 
+        _displayedItems = sortedItems.Where(item => 
         {
             return !IsFiltered(item);
         }).ToList();

@@ -1105,8 +1105,8 @@ public class CharacterTab : TabBase
             // 达到等级上限时停止
             if (fighter.Level + i > currentLevelCap) break;
             
-            var nextLevelExploreExp = LubanManager.Instance.GetExpDetail(fighter.Level + i).ExpRequired;
-            expDifference += nextLevelExploreExp;
+            var nextLevelExp = LubanManager.Instance.GetExpDetail(fighter.Level + i).ExpRequired;
+            expDifference += nextLevelExp;
         }
 
         var upLevelTips = LanguageManager.Instance.GetText("CharacterUI/UpLevelTip");
@@ -1634,14 +1634,13 @@ public class CharacterTab : TabBase
         stats.AddEquipmentStats(fighter.Armor);
         stats.AddEquipmentStats(fighter.Accessory);
 
-        // The name reads inverted against the return: when physical attack is at least magic
-        // attack, only weapons carrying a physical attribute pass, otherwise only ones with a
-        // magic attribute. A tie counts as physical.
-        var prefersMagic = stats.PhysicalAttack >= stats.ApAttack;
+        // When physical attack is at least magic attack, only weapons carrying a physical attribute
+        // pass, otherwise only ones with a magic attribute. A tie counts as physical.
+        var prefersPhysical = stats.PhysicalAttack >= stats.ApAttack;
         var hasMagicAttribute = HasEquipAttribute(equip, StatisticType.ApAtt, StatisticType.ApAttPer);
         var hasPhysicalAttribute = HasEquipAttribute(equip, StatisticType.PhyAtt, StatisticType.PhyAttPer);
 
-        return prefersMagic ? hasPhysicalAttribute : hasMagicAttribute;
+        return prefersPhysical ? hasPhysicalAttribute : hasMagicAttribute;
     }
 
     private bool HasEquipAttribute(EquipmentObject equip, StatisticType mainType, StatisticType percentType)
