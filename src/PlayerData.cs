@@ -178,10 +178,10 @@ public class PlayerData
     public int DailyRewardLastClaimBeijingDay = 0;
     public int DailyRewardActivityId = 0;
 
-    // 转会存档标志:第二次导入时让玩家走开局,事后再导入当前存档数据(EPIC-1 三期)
+    // 转会存档标志:第二次导入时让玩家走开局,事后再导入当前存档数据
     public bool TransferSave = false;
 
-    // ========== 新手礼包首领战前置 (EPIC-1 三期) ==========
+    // ========== 新手礼包首领战前置 ==========
     // HasClaimedBeginerPack:礼包是否已领（首次导入触发 ApplyBeginerPack 后为 true）
     //   字段名沿用旧名（历史存档兼容）
     public bool HasClaimedBeginerPack = false;
@@ -190,7 +190,7 @@ public class PlayerData
     //   字段名沿用旧名（历史存档兼容）
     public bool HasEnsuredBeginerPackFighter = false;
 
-    // ========== EPIC-2：挂机战斗存档 ==========
+    // ========== 挂机战斗存档 ==========
     // 单列表追加，最多 4 条（与全局并行度对齐）。
     // 生命周期：领奖结算时进新 → 登录时剔除本队活跃条目 + append 新条目；
     //          新礼包录入时统一清空。仅 RoleType.Fighters 类型战斗进入。

@@ -189,7 +189,7 @@ public class SaveManager
                 // Read failures, parse failures, a null result and a missing file all end the same
                 // way: managers reset to empty and LoadGame still fires, so listeners always get
                 // exactly one LoadGame per load call.
-                Debug.LogError($"[SaveManager] LoadMainData 读盘失败 saveIndex={saveIndex}: {e}。按 A1 策略重置为空档。");
+                Debug.LogError($"[SaveManager] LoadMainData 读盘失败 saveIndex={saveIndex}: {e}。重置为空档。");
                 ResetAllManagersToEmptyState();
                 EventManager.Instance.InvokeEvent(EventType.LoadGame);
                 return;
@@ -202,7 +202,7 @@ public class SaveManager
             }
             catch (Exception e)
             {
-                Debug.LogError($"[SaveManager] LoadMainData 反序列化失败 saveIndex={saveIndex}: {e}。文件可能已损坏，按 A1 策略重置为空档。");
+                Debug.LogError($"[SaveManager] LoadMainData 反序列化失败 saveIndex={saveIndex}: {e}。文件可能已损坏，重置为空档。");
                 ResetAllManagersToEmptyState();
                 EventManager.Instance.InvokeEvent(EventType.LoadGame);
                 return;
@@ -210,7 +210,7 @@ public class SaveManager
 
             if (data == null)
             {
-                Debug.LogError($"[SaveManager] LoadMainData 反序列化结果为 null saveIndex={saveIndex}。按 A1 策略重置为空档。");
+                Debug.LogError($"[SaveManager] LoadMainData 反序列化结果为 null saveIndex={saveIndex}。重置为空档。");
                 ResetAllManagersToEmptyState();
                 EventManager.Instance.InvokeEvent(EventType.LoadGame);
                 return;
