@@ -288,7 +288,7 @@ public class BuffManager : MonoBehaviour
         {
             if (buff?.Detail != null)
             {
-                if (buff.Detail.BuffType == 4 || buff.Detail.BuffType == 110) // CC控制类、定身眩晕
+                if (buff.Detail.BuffType == (int)BuffType.Cc || buff.Detail.BuffType == (int)BuffType.Fear) // CC控制类、定身眩晕
                 {
                     controlKeys.Add((buffId, owner));
                 }

@@ -40,7 +40,7 @@ public class DefeatClassSummonTask : TaskInstance
             // If several effects have type 8, the last one wins.
             foreach (var item in skillDetail.SkillParam)
             {
-                if (item.EffectType == 8)
+                if (item.EffectType == (int)SkillEffectType.Summon)
                 {
                     _minionTarget = item.Param["EffectID"];
                 }

@@ -817,7 +817,7 @@ public class  FighterEntity : MonoBehaviour {
   private void SetCharModelPos(float i) {
     // Each lane shifts the model 0.1 per lane toward its team's side and 0.05 up. Example: lane 2
     // on team 0 gives (0.2, 0.1) and sorting layer "Lane2".
-    var value = (int)Team == 0 ? 0.1f : -0.1f;
+    var value = Team == TeamSide.Left ? 0.1f : -0.1f;
     _modelTran.localPosition = new Vector3(i * value, i * 0.05f, 0);
     // Higher lanes get lower sorting layers, so nearer units draw on top.
     _sortingLayer = Mathf.RoundToInt(4-i);
@@ -1288,7 +1288,7 @@ public class  FighterEntity : MonoBehaviour {
     if (_abilityTickCount == 0) {
       Mana = 0;
       _attackState = AttackState.AttackHit;
-      if ((int)Team == 0) {
+      if (Team == TeamSide.Left) {
         CombatManager.Instance.AddAbilityCount(_characterIndex, BattleTeamIndex);
       }
     }
@@ -1644,7 +1644,7 @@ public class  FighterEntity : MonoBehaviour {
       } else {
         // With no direction and no source, the unit is pushed toward its own side: left for team
         // 0, right otherwise.
-        knockBackDir = (int)Team == 0 ? Vector2.left : Vector2.right;
+        knockBackDir = Team == TeamSide.Left ? Vector2.left : Vector2.right;
       }
       
       _rb.velocity = Vector2.zero;
@@ -2605,9 +2605,9 @@ public class  FighterEntity : MonoBehaviour {
   
   public TeamSide GetSkillTargetTeam(SkillDetail detail) {
     if (detail.SkillTarget == 1) {
-      return (int)Team == 0 ? TeamSide.Right : TeamSide.Left;
+      return Team == TeamSide.Left ? TeamSide.Right : TeamSide.Left;
     }
-    return (int)Team == 0 ? TeamSide.Left : TeamSide.Right;
+    return Team == TeamSide.Left ? TeamSide.Left : TeamSide.Right;
   }
   
   protected void CastSkillHit(SkillDetail skillDetail, bool isAbility, int tickCount) {
@@ -3387,7 +3387,7 @@ public class  FighterEntity : MonoBehaviour {
     if (anim != null) {
       anim.transform.SetParent(transform);
       anim.transform.localPosition = Vector3.zero;
-      var value = (int)Team == 0 ? 0.1f : -0.1f;
+      var value = Team == TeamSide.Left ? 0.1f : -0.1f;
       anim.transform.localPosition = new Vector3(_lane * value, _lane * 0.05f, 0);
     }
   }
@@ -3402,7 +3402,7 @@ public class  FighterEntity : MonoBehaviour {
     if (anim != null) {
       anim.transform.SetParent(transform);
       anim.transform.localPosition = Vector3.zero;
-      var value = (int)Team == 0 ? 0.1f : -0.1f;
+      var value = Team == TeamSide.Left ? 0.1f : -0.1f;
       anim.transform.localPosition = new Vector3(_lane * value, _lane * 0.05f, 0);
     } 
     else {
@@ -3416,7 +3416,7 @@ public class  FighterEntity : MonoBehaviour {
     if (anim != null) {
       anim.transform.SetParent(transform);
       anim.transform.localPosition = Vector3.zero;
-      var value = (int)Team == 0 ? 0.1f : -0.1f;
+      var value = Team == TeamSide.Left ? 0.1f : -0.1f;
       anim.transform.localPosition = new Vector3(_lane * value, _lane * 0.05f, 0);
     } 
     else {
@@ -3528,12 +3528,12 @@ public class  FighterEntity : MonoBehaviour {
   }
 
   public void SetOffset(GameObject obj) {
-    var value = (int)Team == 0 ? 0.1f : -0.1f;
+    var value = Team == TeamSide.Left ? 0.1f : -0.1f;
     obj.transform.localPosition = new Vector3(_lane * value, _lane * 0.05f, 0);
   }
 
   public Vector3 GetOffset() {
-    var value = (int)Team == 0 ? 0.1f : -0.1f;
+    var value = Team == TeamSide.Left ? 0.1f : -0.1f;
     var offset = new Vector3(_lane * value, _lane * 0.05f, 0);
     return offset;
   }
@@ -3561,7 +3561,7 @@ public class  FighterEntity : MonoBehaviour {
     if (anim != null) {
       anim.transform.SetParent(transform);
       anim.transform.localPosition = Vector3.zero;
-      var value = (int)Team == 0 ? 0.1f : -0.1f;
+      var value = Team == TeamSide.Left ? 0.1f : -0.1f;
       anim.transform.localPosition = new Vector3(_lane * value, _lane * 0.05f, 0);
     }
   }
@@ -3569,7 +3569,7 @@ public class  FighterEntity : MonoBehaviour {
   private Tween _colorTween;
 
   private void PlayDotAnim(DamageSourceType type) {
-    var preColor = (int)Team == 0 ? Color.white : GlobalConfig.EnemyLabelColor;
+    var preColor = Team == TeamSide.Left ? Color.white : GlobalConfig.EnemyLabelColor;
     var targetColor = _rend.color;
     switch (type) {
       case DamageSourceType.Fire:

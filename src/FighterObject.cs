@@ -88,9 +88,9 @@ public class FighterObject : IEquatable<FighterObject>
     {
         switch (slotIndex)
         {
-            case 0: _localWeapon = equip; break;
-            case 1: _localArmor = equip; break;
-            case 2: _localAccessory = equip; break;
+            case EquipPart.Weapon: _localWeapon = equip; break;
+            case EquipPart.Armor: _localArmor = equip; break;
+            case EquipPart.Accessory: _localAccessory = equip; break;
         }
     }
 
@@ -340,7 +340,7 @@ public class FighterObject : IEquatable<FighterObject>
                 equipRarity,
                 EquipmentStat.GetEnemyFactoryStatWithLevelRareBonus(equipIds[0], level, equipRarity, magicType)
             );
-            fighterObject.SetLocalEquip(0, equipment);
+            fighterObject.SetLocalEquip(EquipPart.Weapon, equipment);
         }
         
         if (equipIds.Count >= 2 && equipIds[1] > 0)
@@ -351,7 +351,7 @@ public class FighterObject : IEquatable<FighterObject>
                 equipRarity,
                 EquipmentStat.GetEnemyFactoryStatWithLevelRareBonus(equipIds[1], level, equipRarity, magicType)
             );
-            fighterObject.SetLocalEquip(1, equipment);
+            fighterObject.SetLocalEquip(EquipPart.Armor, equipment);
         }
         
         if (equipIds.Count >= 3 && equipIds[2] > 0)
@@ -362,7 +362,7 @@ public class FighterObject : IEquatable<FighterObject>
                 equipRarity,
                 EquipmentStat.GetEnemyFactoryStatWithLevelRareBonus(equipIds[2], level, equipRarity, magicType)
             );
-            fighterObject.SetLocalEquip(2, equipment);
+            fighterObject.SetLocalEquip(EquipPart.Accessory, equipment);
         }
     }
 

@@ -54,7 +54,7 @@ public class GameDriver : MonoBehaviour
         gameObject.AddComponent<InputManager>().Init();
         SteamManager.Bootstrap();
         // The chosen language, before the start panel shows it (InitializeMainMenu loads its texts again).
-        LanguageManager.Instance.LoadLanguage((LanguageType)PlayerPrefs.GetInt("Language", 2));
+        LanguageManager.Instance.LoadLanguage((LanguageType)PlayerPrefs.GetInt("Language", (int)LanguageType.En));
 
         for (int i = 0; i < SHOW_TEAM_COUNT; i++)
         {

@@ -371,7 +371,7 @@ public class MainMenuController : MonoBehaviour
         AudioManager.Instance.SetEffectMuted(true); // 主菜单 使用Music模块播音乐
         
         // Language index 2 is used when no choice has been saved.
-        int language = PlayerPrefs.GetInt("Language", 2);
+        int language = PlayerPrefs.GetInt("Language", (int)LanguageType.En);
         LanguageManager.Instance.LoadLanguage((LanguageType)language);
 
         var btnExtend = _frontPanel.GetChild("Btn_Extend").asButton;

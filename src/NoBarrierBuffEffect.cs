@@ -91,7 +91,7 @@ public class PaladinAbilityBuffEffect : BlockBuff
         if (hitTarget)
         {
             hitTarget.OnKnockBack(1.5f);
-            var buffDetail = LubanManager.Instance.GetBuffDetail(6);
+            var buffDetail = LubanManager.Instance.GetBuffDetail((int)BuffName.Stun);
             BuffManager.Instance.AddBuff(hitTarget, Owner, buffDetail, 2f);
             direction = (hitTarget.transform.position - Owner.transform.position).normalized.x;
         }

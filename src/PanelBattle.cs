@@ -1157,7 +1157,7 @@ public class PanelBattle: MonoBehaviour
 
         _isBossRewardController.selectedIndex = reward.Mode;
         _equipMenuController.selectedIndex = 0;
-        if (reward.Mode == 1)
+        if (reward.Mode == (int)BattleMode.Hell)
         {
             _equipPreLevelText.asTextField.text = "Lv." + reward.EquipPreLevel;
             _equipPostLevelText.asTextField.text = "Lv." + reward.EquipPostLevel;
@@ -1631,7 +1631,7 @@ public class PanelBattle: MonoBehaviour
         CancelPostBattleUiFlow();
         // Mode 1 is a two-step flow: the first press switches to the equipment page (EquMenu 1),
         // and the second press ends the reward.
-        if (_battleReward.Mode == 1 && _equipMenuController.selectedIndex == 0)
+        if (_battleReward.Mode == (int)BattleMode.Hell && _equipMenuController.selectedIndex == 0)
         {
             _equipMenuController.selectedIndex = 1;
         }
@@ -1809,7 +1809,7 @@ public class PanelBattle: MonoBehaviour
 
         // Mode 1 shows the equipment page for a further 3 s, so a full auto advance there takes 6
         // s.
-        if (_battleReward.Mode == 1 && _equipMenuController.selectedIndex == 0)
+        if (_battleReward.Mode == (int)BattleMode.Hell && _equipMenuController.selectedIndex == 0)
         {
             _equipMenuController.selectedIndex = 1;
             await UniTask.Delay(AUTO_REWARD_CONTINUE_WAIT_TIME);

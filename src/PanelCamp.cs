@@ -568,8 +568,7 @@ public class PanelCamp:MonoBehaviour
         // Chapters are scanned in order from 1 to 47 and the scan stops at the first ready one, so
         // the lowest ready chapter is the one challenged. Chapters with no boss detail are
         // skipped.
-        const int maxChapter = 47;
-        for (int chapter = 1; chapter <= maxChapter; chapter++)
+        for (int chapter = 1; chapter <= GlobalConfig.MAX_CHAPTER; chapter++)
         {
             var bossDetail = LubanManager.Instance.GetChapterBossDetail(chapter);
             if (bossDetail == null) continue;

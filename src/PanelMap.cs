@@ -101,9 +101,9 @@ public class PanelMap : MonoBehaviour
 
         _mapCoreOriginalPos = new Vector2(_mapCore.x, _mapCore.y);
 
-        // The bound 46 must match the stage count of 47 used in RefreshIconState, which indexes
-        // _locationList[i - 1] for i up to 47.
-        for (int i = 0; i <= 46; i++)
+        // The bound must match the MAX_CHAPTER stages used in RefreshIconState, which indexes
+        // _locationList[i - 1] for i up to MAX_CHAPTER.
+        for (int i = 0; i < GlobalConfig.MAX_CHAPTER; i++)
         {
             GButton func_Location = _mapCore.GetChild($"Btn_Location{i}").asButton;
             int index = i;
@@ -287,7 +287,7 @@ public class PanelMap : MonoBehaviour
         }
 
 
-        for (int i = 1; i <= 47; i++)
+        for (int i = 1; i <= GlobalConfig.MAX_CHAPTER; i++)
         {
             ChapterDetail chapterDetail = LubanManager.Instance.GetChapterDetail(i);
             bool isUnLocked = PlayerDataManager.Instance.GetMapUnlockState(i);

@@ -335,8 +335,7 @@ public class PauseDialogManager : MonoBehaviour
         }
 
         int boundTeam = teamIndex; // 闭包捕获
-        const int typingSpeedMs = 30; // 逐字速度（毫秒/字）
-        _battleTypingCoroutine[teamIndex] = StartCoroutine(BattleTypewriterEffect(targetText, typingSpeedMs, boundTeam));
+        _battleTypingCoroutine[teamIndex] = StartCoroutine(BattleTypewriterEffect(targetText, DEFAULT_TYPING_SPEED_MS, boundTeam));
 
         // The auto-skip timer starts only after typing finishes. A click that skips the typing
         // stops this coroutine, which is why OnBattleDialogClicked starts the timer again itself.

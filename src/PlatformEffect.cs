@@ -408,7 +408,7 @@ public class KnockBackEffect : BaseSkillEffect
             }
             if (stunDuration > 0)
             {
-                var buffDetail = LubanManager.Instance.GetBuffDetail(6); //眩晕
+                var buffDetail = LubanManager.Instance.GetBuffDetail((int)BuffName.Stun); //眩晕
                 BuffManager.Instance.AddBuff(target, caster, buffDetail, stunDuration);
             }
             else
@@ -467,7 +467,7 @@ public class KnockBackEffect : BaseSkillEffect
             {
                 if (stunDuration > 0)
                 {
-                    var buffDetail = LubanManager.Instance.GetBuffDetail(6); //眩晕
+                    var buffDetail = LubanManager.Instance.GetBuffDetail((int)BuffName.Stun); //眩晕
                     BuffManager.Instance.AddBuff(target, caster, buffDetail, stunDuration);
                 }
                 else

@@ -268,9 +268,9 @@ public class PlayerDataManager : MonoBehaviour
         BuildingUpgradeDetail buildingDetail = LubanManager.Instance.GetBuildingUpgradeDetail(GetBuildingLevel(building) + 1);
         if (buildingDetail == null) return false;
 
-        // Materials 5 and 6 are compared against the row's wood and stone costs respectively.
-        if (ItemManager.Instance.GetMaterialQuantity(5) < buildingDetail.WoodCost) return false;
-        if (ItemManager.Instance.GetMaterialQuantity(6) < buildingDetail.StoneCost) return false;
+        // Wood and stone are compared against the row's wood and stone costs respectively.
+        if (ItemManager.Instance.GetMaterialQuantity((int)ThinginType.Wood) < buildingDetail.WoodCost) return false;
+        if (ItemManager.Instance.GetMaterialQuantity((int)ThinginType.Rock) < buildingDetail.StoneCost) return false;
         if (GoldCurrency < buildingDetail.GoldCost) return false;
         // Every extra material must be covered. The first shortfall fails the whole check.
         foreach (UpgradeMaterial material in buildingDetail.ExtraCost)

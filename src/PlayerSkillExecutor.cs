@@ -318,7 +318,7 @@ public class PlayerSkillExecutor
         // Shuffles by a random key, then takes three. With fewer than three living enemies, all of
         // them are chosen.
         var selected = enemies.OrderBy(x => Random.value).Take(3).ToList();
-        var stunBuff = LubanManager.Instance.GetBuffDetail(6);
+        var stunBuff = LubanManager.Instance.GetBuffDetail((int)BuffName.Stun);
         foreach (var e in selected)
         {
             float thunderPenetrationReducedResistance = Mathf.Max(0, e.CurStat.ThunderResistance - avgThunderPenetration);
@@ -796,7 +796,7 @@ public class PlayerSkillExecutor
             case 6:
                 // 虚空幻影: 所有敌人 = 虚空幻影（闪避率）
                 ApplyTowerBuffToTargets(GetTeamMembers(GetEnemyTeam(), teamIndex),
-                    t => new TowerBuffPhantomEffect(null, t, null, 10f) { BuffId = TowerBuffIdBase + 6, }, param, iconPath);
+                    t => new TowerBuffPhantomEffect(null, t, null, TowerBuffPhantomEffect.PhantomDuration) { BuffId = TowerBuffIdBase + 6, }, param, iconPath);
                 break;
 
             case 7:
@@ -813,7 +813,7 @@ public class PlayerSkillExecutor
             case 9:
                 // 血之契约: 所有敌人 = 暴击率
                 ApplyTowerBuffToTargets(GetTeamMembers(GetEnemyTeam(), teamIndex),
-                    t => new TowerBuffBloodPactEffect(null, t, null, 8f) { BuffId = TowerBuffIdBase + 9, }, param, iconPath);
+                    t => new TowerBuffBloodPactEffect(null, t, null, TowerBuffBloodPactEffect.BloodPactDuration) { BuffId = TowerBuffIdBase + 9, }, param, iconPath);
                 break;
 
             case 10:
@@ -867,7 +867,7 @@ public class PlayerSkillExecutor
         var alivePlayers = players.Where(t => !t.IsDead()).ToList();
         var selected = alivePlayers.OrderBy(x => Random.value).Take(targetCount).ToList();
 
-        var stunBuffDetail = LubanManager.Instance.GetBuffDetail(6);
+        var stunBuffDetail = LubanManager.Instance.GetBuffDetail((int)BuffName.Stun);
         foreach (var e in selected)
         {
             if (stunBuffDetail != null)

@@ -241,17 +241,17 @@ public class PvpManager : BaseStageManager
 
         if (source.Weapon != null)
         {
-            enemyFighter.SetLocalEquip(0, CreateEquipmentCopy(source.Weapon));
+            enemyFighter.SetLocalEquip(EquipPart.Weapon, CreateEquipmentCopy(source.Weapon));
         }
 
         if (source.Armor != null)
         {
-            enemyFighter.SetLocalEquip(1, CreateEquipmentCopy(source.Armor));
+            enemyFighter.SetLocalEquip(EquipPart.Armor, CreateEquipmentCopy(source.Armor));
         }
 
         if (source.Accessory != null)
         {
-            enemyFighter.SetLocalEquip(2, CreateEquipmentCopy(source.Accessory));
+            enemyFighter.SetLocalEquip(EquipPart.Accessory, CreateEquipmentCopy(source.Accessory));
         }
 
         return enemyFighter;

@@ -417,9 +417,9 @@ public class RecruitTab : TabBase
             var numText = btn.GetChild("Text_Num")?.asTextField;
             if (numText != null)
             {
-                // Item id 700 never shows a count. Other items show their quantity only when it is
-                // above zero.
-                if (itemId == 700)
+                // The plain water (WineItemIdStart) never shows a count. Other items show their
+                // quantity only when it is above zero.
+                if (itemId == TavernManager.WineItemIdStart)
                 {
                     numText.text = string.Empty;
                 }

@@ -246,9 +246,8 @@ public class SettingWindow : Window
     void ShowBugReport()
     {
         var languageType = LanguageManager.Instance.CurrentLanguage;
-        // A language value of 0, or ZhT, opens the Chinese feedback page; every other language
-        // gets the English one.
-        bool chinese = (int) languageType == 0 ||
+        // ZhS or ZhT opens the Chinese feedback page; every other language gets the English one.
+        bool chinese = languageType == LanguageType.ZhS ||
                         languageType == LanguageType.ZhT ;
         Application.OpenURL(chinese ? "https://feedback.example/zh": "https://feedback.example/en");
     }

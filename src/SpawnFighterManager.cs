@@ -203,13 +203,12 @@ public class SpawnFighterManager : MonoBehaviour
         }
 
         int? minionType = detail?.IdChar;
-        // Named baseX but used as the Y band: battle index times 200, the same value as
-        // SPAWN_Y_OFFSET_PER_TEAM.
-        float baseX = owner.BattleTeamIndex * 200f;
+        // The Y band: battle index times SPAWN_Y_OFFSET_PER_TEAM.
+        float teamYOffset = owner.BattleTeamIndex * SPAWN_Y_OFFSET_PER_TEAM;
         
         // Left minions appear SpawnOffset to the right of the owner and Right minions to the left,
         // both at the owner's battle height.
-        Vector3 spawnPosition = team == TeamSide.Left ? new Vector3(owner.transform.position.x + detail!.SpawnOffset, SPAWN_BASE_Y + baseX, 0) : new Vector3(owner.transform.position.x - detail!.SpawnOffset, SPAWN_BASE_Y + baseX, 0);
+        Vector3 spawnPosition = team == TeamSide.Left ? new Vector3(owner.transform.position.x + detail!.SpawnOffset, SPAWN_BASE_Y + teamYOffset, 0) : new Vector3(owner.transform.position.x - detail!.SpawnOffset, SPAWN_BASE_Y + teamYOffset, 0);
 
         GameObject minionObject = GetMinionFromPool((MinionTypes)minionType!);
         minionObject.transform.position = spawnPosition;
@@ -266,7 +265,7 @@ public class SpawnFighterManager : MonoBehaviour
 
             // Clones stop being made beyond depth 3, so chains of clones copying clones stay
             // bounded.
-            if (FighterEntity.GetNextCloneDepth(owner) > 3)
+            if (FighterEntity.GetNextCloneDepth(owner) > FighterEntity.MaxCloneDepth)
             {
                 return null;
             }
@@ -278,13 +277,13 @@ public class SpawnFighterManager : MonoBehaviour
                 return null;
             }
 
-            float baseX = owner.BattleTeamIndex * 200f;
+            float teamYOffset = owner.BattleTeamIndex * SPAWN_Y_OFFSET_PER_TEAM;
             // The clone stands at least 0.8 units from its base X, or 20% of the owner's height
             // when that is larger: a height of 5 gives an offset of 1.
             float offsetCore = Mathf.Max(0.8f, owner.height * 0.2f);
             Vector3 spawnPosition = owner.Team == TeamSide.Left
-                ? new Vector3((posTarget != null ? posTarget.transform.position.x : owner.transform.position.x) + offsetCore, SPAWN_BASE_Y + baseX, 0)
-                : new Vector3((posTarget != null ? posTarget.transform.position.x : owner.transform.position.x) - offsetCore, SPAWN_BASE_Y + baseX, 0);
+                ? new Vector3((posTarget != null ? posTarget.transform.position.x : owner.transform.position.x) + offsetCore, SPAWN_BASE_Y + teamYOffset, 0)
+                : new Vector3((posTarget != null ? posTarget.transform.position.x : owner.transform.position.x) - offsetCore, SPAWN_BASE_Y + teamYOffset, 0);
 
             GameObject obj = GetFighterFromPool(charType);
             obj.transform.position = spawnPosition;
@@ -369,7 +368,7 @@ public class SpawnFighterManager : MonoBehaviour
         baseX = math.clamp(baseX, -10, 10);
         // Y follows the owner's battle band; Z is taken from whichever entity the turret is
         // anchored to.
-        float yOffset = SPAWN_BASE_Y + owner.BattleTeamIndex * 200f;
+        float yOffset = SPAWN_BASE_Y + owner.BattleTeamIndex * SPAWN_Y_OFFSET_PER_TEAM;
         var posByPosType = detail.PosType == 1 ? target.transform.position : owner.transform.position;
         turretObject.transform.position = new Vector3(baseX, yOffset, posByPosType.z);
         TurretEntity turretEntity = turretObject.GetComponent<TurretEntity>();

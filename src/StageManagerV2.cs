@@ -632,7 +632,7 @@ public class BossStageManager : BaseStageManager
         
         // The next chapter's level is clamped to chapter 47. At chapter 47 the pre and post levels
         // come from the same row.
-        int equipPostLevel = LubanManager.Instance.GetChapterBossDetail(Math.Min(_bossDetail.IdChapter + 1, 47)).ChapLevel;
+        int equipPostLevel = LubanManager.Instance.GetChapterBossDetail(Math.Min(_bossDetail.IdChapter + 1, GlobalConfig.MAX_CHAPTER)).ChapLevel;
         
         // 创建奖励并发送到UI
         BattleReward battleReward = new BattleReward

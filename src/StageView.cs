@@ -1039,9 +1039,9 @@ public class StageView : Window
         if (index < 0 || index >= _teamList.Count) return;
         var team = FighterManager.Instance.GetTeam(index.ToString());
         var statusController = _teamList[index].asCom.GetController("Status");
-        // A missing team falls to state 0 and is handled as the first case; a missing team in
+        // A missing team falls to Idle and is handled as the first case; a missing team in
         // Battle state cannot reach the ShowTeam line.
-        switch (team?.State ?? 0)
+        switch (team?.State ?? TeamState.Idle)
         {
             case TeamState.Idle:
                 statusController.selectedIndex = 0;

@@ -129,7 +129,7 @@ public class TabDeploy : TabBase
             
             FighterTeam prevTeam = FighterManager.Instance.GetTeam(_selectTeamIndex.ToString());
             // A missing team falls back to state 0, which the switch treats as Idle.
-            TeamState prevState = (TeamState)((int?)prevTeam?.State ?? 0);
+            TeamState prevState = prevTeam?.State ?? TeamState.Idle;
             
             prevItem.GetController("Select").selectedIndex = 0;
             Controller prevStatus = prevItem.GetController("Status");
@@ -356,7 +356,7 @@ public class TabDeploy : TabBase
         Controller statusController = teamItem.GetController("Status");
         
         FighterTeam team = FighterManager.Instance.GetTeam(index.ToString());
-        TeamState currentState = (TeamState)((int?)team?.State ?? 0);
+        TeamState currentState = team?.State ?? TeamState.Idle;
         
         // 再次点击取消选中
         if (_selectTeamIndex == index)
@@ -383,7 +383,7 @@ public class TabDeploy : TabBase
             {
                 GComponent prevItem = _teamList[_selectTeamIndex];
                 FighterTeam prevTeam = FighterManager.Instance.GetTeam(_selectTeamIndex.ToString());
-                TeamState prevState = (TeamState)((int?)prevTeam?.State ?? 0);
+                TeamState prevState = prevTeam?.State ?? TeamState.Idle;
                 
                 prevItem.GetController("Select").selectedIndex = 0;
                 Controller prevStatus = prevItem.GetController("Status");
@@ -869,7 +869,7 @@ public class TabDeploy : TabBase
         FighterTeam team = FighterManager.Instance.GetTeam(index.ToString());
         
         Controller statusController = _teamList[index].GetController("Status");
-        switch ((TeamState)((int?)team?.State ?? 0))
+        switch (team?.State ?? TeamState.Idle)
         {
             case TeamState.Idle:
                 statusController.selectedIndex = 0;

@@ -36,9 +36,9 @@ public class TavernManager : MonoBehaviour
         }
     }
     // 酒水基础售价（对应 wineIndex）
-    [SerializeField] private int[] _wineBasePrices = new int[8] { 50, 100, 100, 100, 100, 100, 100, 100 };
+    [SerializeField] private int[] _wineBasePrices = new int[WineSlotCount] { 50, 100, 100, 100, 100, 100, 100, 100 };
     // 酒水槽槽位描述键（如 "Recruit/Wine1"）
-    [SerializeField] private string[] _wineDescKeys = new string[8]
+    [SerializeField] private string[] _wineDescKeys = new string[WineSlotCount]
     {
         "Recruit/Wine1", "Recruit/Wine2", "Recruit/Wine3", "Recruit/Wine4",
         "Recruit/Wine5", "Recruit/Wine6", "Recruit/Wine7", "Recruit/Wine8"

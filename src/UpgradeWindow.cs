@@ -87,7 +87,7 @@ public class UpgradeWindow : FairyGUI.Window
         // The first three rows are always wood (item 5), stone (item 6) and gold (item 1 icon), in
         // that order.
         var wood = _materialList.AddItemFromPool().asCom;
-        var woodNum = ItemManager.Instance.GetMaterialQuantity(5);
+        var woodNum = ItemManager.Instance.GetMaterialQuantity((int)ThinginType.Wood);
         var needWoodNum = _detail.WoodCost;
         var textWoodNum = wood.GetChild("Text_Num").asTextField;
         var textWoodNeedNum = wood.GetChild("Text_Need").asTextField;
@@ -96,18 +96,18 @@ public class UpgradeWindow : FairyGUI.Window
         // A count turns red when it is below the cost; the confirm state below comes from
         // PlayerDataManager checks.
         textWoodNum.color = woodNum >= needWoodNum ? UnityEngine.Color.white : UnityEngine.Color.red;
-        var woodUrl = LubanManager.Instance.GetItemDetail(5).IconLocation;
+        var woodUrl = LubanManager.Instance.GetItemDetail((int)ThinginType.Wood).IconLocation;
         UIUtils.SetIcon(wood.GetChild("Icon").asLoader, woodUrl);
 
         var stone = _materialList.AddItemFromPool().asCom;
-        var stoneNum = ItemManager.Instance.GetMaterialQuantity(6);
+        var stoneNum = ItemManager.Instance.GetMaterialQuantity((int)ThinginType.Rock);
         var needStoneNum = _detail.StoneCost;
         var textStoneNum = stone.GetChild("Text_Num").asTextField;
         var textStoneNeedNum = stone.GetChild("Text_Need").asTextField;
         textStoneNum.text = TextUtil.FormatNumberToKm(stoneNum);
         textStoneNeedNum.text = $"/{needStoneNum}";
         textStoneNum.color = stoneNum >= needStoneNum ? UnityEngine.Color.white : UnityEngine.Color.red;
-        var stoneUrl = LubanManager.Instance.GetItemDetail(6).IconLocation;
+        var stoneUrl = LubanManager.Instance.GetItemDetail((int)ThinginType.Rock).IconLocation;
         UIUtils.SetIcon(stone.GetChild("Icon").asLoader, stoneUrl);
 
         var gold = _materialList.AddItemFromPool().asCom;
@@ -170,8 +170,8 @@ public class UpgradeWindow : FairyGUI.Window
         {
             ItemManager.Instance.RemoveItem(material.Id, material.Num, true);
         }
-        ItemManager.Instance.RemoveItem(5, _detail.WoodCost, true);
-        ItemManager.Instance.RemoveItem(6, _detail.StoneCost, true);
+        ItemManager.Instance.RemoveItem((int)ThinginType.Wood, _detail.WoodCost, true);
+        ItemManager.Instance.RemoveItem((int)ThinginType.Rock, _detail.StoneCost, true);
         PlayerDataManager.Instance.MinusGold(_detail.GoldCost);
         var curLevel = PlayerDataManager.Instance.GetBuildingLevel(_curType);
         var newLevel = _detail.Level;
