@@ -588,8 +588,7 @@ public class AudioManager : MonoBehaviour
     public void PlayCampEffect(string location, float volume = 1f)
     {
         if (location == null) return;
-        string path = location;
-        AudioClip clip = GetAudioClip(path);
+        AudioClip clip = GetAudioClip(location);
         if (clip != null)
         {
             PlayCampEffect(clip, volume);

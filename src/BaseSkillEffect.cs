@@ -444,7 +444,7 @@ public class AOESpellEffect : BaseSkillEffect
             );
             // The target list is rebuilt around the first target and does not use the passed-in
             // list.
-            spell.Targets = CombatManager.Instance.GetFighterInAreaByTeam(targets[0],false,(float)(radius/100f));
+            spell.Targets = CombatManager.Instance.GetFighterInAreaByTeam(targets[0],false,radius/100f);
             // 传Damage，允许加IsPen，也就是无视伤害
             spell.DamageBreakdown = damageResult;
             // 传暴击信息给法术实体

@@ -135,8 +135,7 @@ public class BuffManager : MonoBehaviour
         }
 
         // 创建并应用新Buff
-        var effectToPass = effect;
-        var newBuff = BuffFactory.CreateBuff(detail, target, owner, duration, effectToPass);
+        var newBuff = BuffFactory.CreateBuff(detail, target, owner, duration, effect);
         newBuff.Apply();
 
         // 保存到字典
@@ -547,8 +546,7 @@ public class BuffManager : MonoBehaviour
         }
 
         var durationMultiplier = GetDurationMultiplier(owner, target, detail);
-        var finalDuration = baseDuration * durationMultiplier;
-        return finalDuration;
+        return baseDuration * durationMultiplier;
     }
 
     /// <summary>

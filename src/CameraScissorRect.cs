@@ -427,9 +427,7 @@ public class CameraScissorRect : MonoBehaviour
 
             // 转换坐标
             // CalculateAdjustedMaskRect has already converted pixels to normalized values.
-            var finalRect = adjustedRect;
-
-            maskEffect.maskRect = finalRect;
+            maskEffect.maskRect = adjustedRect;
             maskEffect.maskColor = maskColor;
             maskEffect.customMaterial = customMaskMaterial;
             maskEffect.UpdateMaskParameters();

@@ -27,7 +27,7 @@ public static class CombatEquation
         // exists the indexer throws KeyNotFoundException.
         if (!Param.TryGetValue("Multiplier" + tickCount, out multiplier))
         {
-            multiplier = (int)Param["Multiplier"];
+            multiplier = Param["Multiplier"];
         }
 
         // 如果技能已经自带元素属性，则使用元素攻击（物攻和魔攻）
@@ -251,7 +251,7 @@ public static class CombatEquation
         int multiplier;
         if (!Param.TryGetValue("Multiplier" + tickCount, out multiplier))
         {
-            multiplier = (int)Param["Multiplier"];
+            multiplier = Param["Multiplier"];
         }
 
         // 计算基础攻击力
@@ -872,7 +872,7 @@ public static class CombatEquation
         int multiplier;
         if (!Param.TryGetValue("Multiplier" + tickCount, out multiplier))
         {
-            multiplier = (int)Param["Multiplier"];
+            multiplier = Param["Multiplier"];
         }
         
         // Heals always scale with ApAttack, whatever the skill type.

@@ -288,7 +288,7 @@ public class EquipAttrProbCalculator : MonoBehaviour
                 if (randomPoint < currentWeight)
                 {
                     // 计算属性的战力值
-                    var value = GlobalConfig.GetAttributeValue((cfg.Fighter.StatisticType)attr.Type) * RandBasicPercent * (float)Math.Pow((double)(1.1f), levelRange - 1);
+                    var value = GlobalConfig.GetAttributeValue(attr.Type) * RandBasicPercent * (float)Math.Pow((double)(1.1f), levelRange - 1);
                     return (attr.Type, value);
                 }
             }
@@ -364,7 +364,7 @@ public class EquipAttrProbCalculator : MonoBehaviour
         }
         // Same scaling as GetExtraAttrProb, so both paths give equal values for the same stat and
         // level.
-        return EquipAttrProbCalculator.RandBasicPercent * GlobalConfig.GetAttributeValue((cfg.Fighter.StatisticType)type) * (float)Math.Pow((double)(1.1f), levelRange - 1);
+        return EquipAttrProbCalculator.RandBasicPercent * GlobalConfig.GetAttributeValue(type) * (float)Math.Pow((double)(1.1f), levelRange - 1);
     }
     /// <summary>
     ///  根据概率，随机获得装备稀有度 1-5 1(白) 2(绿) 3(蓝) 4(紫) 5(金)

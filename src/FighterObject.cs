@@ -170,8 +170,7 @@ public class FighterObject : IEquatable<FighterObject>
         
         try
         {
-            int levelCap = detail.BfLevelCap;
-            return levelCap;
+            return detail.BfLevelCap;
         }
         catch 
         {

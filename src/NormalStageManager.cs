@@ -230,7 +230,7 @@ public class NormalStageManager : BaseStageManager
 		else
 		{
 			EventManager.Instance.InvokeEvent(EventType.FarmStageFail,
-			(_chapterDetail.IdChapter, (int)_showTeamIndex));
+			(_chapterDetail.IdChapter, _showTeamIndex));
 			RecordRoutineBattleEvent(isWin, record);
 			_curStageProgress = 0; // 失败后从第一小关从新开始
 		}

@@ -845,7 +845,7 @@ public class PlayerSkillExecutor
                 continue;
             }
             var effect = factory(target);
-            BuffManager.Instance.AddBuff(target, (TowerBuffBase)(object)effect, effect.Duration, iconPath, param);
+            BuffManager.Instance.AddBuff(target, (TowerBuffBase)effect, effect.Duration, iconPath, param);
         }
     }
 

@@ -355,14 +355,14 @@ public class SettingWindow : Window
         // This is the inverse of the slider mapping: 0 gives 0.5, 50 gives 0.75 and 100 gives 1.
         // While dragging, only the field is updated; nothing is saved or applied until the grip is
         // released.
-        _currentScale = 0.5f + (((float)sliderValue) / 100f) * 0.5f;
+        _currentScale = 0.5f + (sliderValue / 100f) * 0.5f;
     }
     void OnScaleSliderEndDrag(EventContext context)
     {
         float sliderValue = (float)_scaleSlider.value;
         // Recomputed on release rather than trusting the last onChanged value, then saved and
         // broadcast once per drag instead of on every move.
-        _currentScale = 0.5f + (((float)sliderValue) / 100f) * 0.5f;
+        _currentScale = 0.5f + (sliderValue / 100f) * 0.5f;
         PlayerPrefs.SetFloat("ScaleSetting", _currentScale);
         PlayerPrefs.Save();
         ApplyScale();

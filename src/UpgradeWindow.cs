@@ -196,8 +196,7 @@ public class UpgradeWindow : FairyGUI.Window
 
     private void ShowTargetUI()
     {
-        var buildingType = _curType;
-        UIManager.Instance.ShowView(buildingType);
+        UIManager.Instance.ShowView(_curType);
     }
 
     private void SetConfirmButtonInteractable(bool interactable)

@@ -34,8 +34,7 @@ public class UseGoldTask : TaskInstance
         if (progress.TryGetValue("Amount", out var amount))
         {
             // The value must be boxed as an int for this unboxing cast to work.
-            int currentAmount = (int)amount;
-            _currentAmount += currentAmount;
+            _currentAmount += (int)amount;
             // Clamping keeps the display at most the target: 80 spent plus 50 against a target of
             // 100 shows 100.
             _currentAmount = Math.Min(_currentAmount, _targetAmount);
