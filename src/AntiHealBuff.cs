@@ -12,8 +12,6 @@ public class AntiHealBuff : IBuffEffect
 
     private GameObject _fx;
 
-    private static readonly Dictionary<FighterEntity, int> _activeCounts = new Dictionary<FighterEntity, int>();
-
     public int BuffId => Detail.IdBuff;
     public BuffDetail Detail { get; }
     public FighterEntity Target { get; }
@@ -34,8 +32,7 @@ public class AntiHealBuff : IBuffEffect
     {
 _fx = FxManager.Instance.PlayEffect(Detail.FxPath, Target);
         // Counts overlapping anti-heal buffs per target.
-        _activeCounts.TryGetValue(Target, out var count);
-        _activeCounts[Target] = count + 1;
+        BuffManager.Instance.IncreaseControlCount(Target, "AntiHeal");
         Target.CanHeal = false;
     }
 
@@ -43,13 +40,11 @@ _fx = FxManager.Instance.PlayEffect(Detail.FxPath, Target);
     {
 FxManager.Instance.ReturnEffect(_fx);
         // Healing is re-enabled only when the last anti-heal buff on the target is removed.
-        _activeCounts.TryGetValue(Target, out var count);
-        if (count > 1)
+        BuffManager.Instance.DecreaseControlCount(Target, "AntiHeal");
+        if (BuffManager.Instance.IsStateBlocked(Target, "AntiHeal"))
         {
-            _activeCounts[Target] = count - 1;
             return;
         }
-        _activeCounts.Remove(Target);
         Target.CanHeal = true;
     }
 

@@ -9,7 +9,6 @@ public class InvincibleBuff : IBuffEffect
 {
     private bool _isInvincible;
     private GameObject _fx;
-    private static readonly Dictionary<FighterEntity, int> ActiveCounts = new Dictionary<FighterEntity, int>();
 
     // Buff信息
     public int BuffId => Detail.IdBuff;
@@ -38,8 +37,7 @@ public class InvincibleBuff : IBuffEffect
        // set.
        if (!_isInvincible)
        {
-           ActiveCounts.TryGetValue(Target, out var count);
-           ActiveCounts[Target] = count + 1;
+           BuffManager.Instance.IncreaseControlCount(Target, "Invincible");
        }
        _isInvincible = true;
         Target.IsInvincible = true;
@@ -59,14 +57,9 @@ public class InvincibleBuff : IBuffEffect
             _isInvincible = false;
             // The flags are plain booleans, so active buffs per target are counted: only the
             // last overlapping invincibility buff clears them.
-            ActiveCounts.TryGetValue(Target, out var count);
-            if (count > 1)
+            BuffManager.Instance.DecreaseControlCount(Target, "Invincible");
+            if (!BuffManager.Instance.IsStateBlocked(Target, "Invincible"))
             {
-                ActiveCounts[Target] = count - 1;
-            }
-            else
-            {
-                ActiveCounts.Remove(Target);
                 Target.IsInvincible = false;
                 Target.IgnoreKnockBack = false;
             }
