@@ -4,7 +4,6 @@
 /// </summary>
 public class MinstrelBuffEffect : StatAdjustBuff
 {
-    System.Collections.Generic.Dictionary<cfg.Fighter.StatisticType, float> _buffStat;
     public MinstrelBuffEffect(cfg.Fighter.BuffDetail detail, FighterEntity target, FighterEntity owner, float duration) : base(detail, target, owner, duration)
     {
         _buffStat = CreateBuffStat(owner);

@@ -8,7 +8,7 @@ using UnityEngine;
 public class StatAdjustBuff : IBuffEffect
 {
     // 使用字典存储关联状态
-    private Dictionary<StatisticType, float> _buffStat;
+    protected Dictionary<StatisticType, float> _buffStat;
     /// <summary>
     /// Effect handle from FxManager; Remove returns it to the manager.
     /// </summary>
