@@ -178,8 +178,6 @@ public class PanelCamp:MonoBehaviour
     private void RefreshBuildingLevel()
     {
         var level = PlayerDataManager.Instance.GetBuildingLevel(BuildingType.BoneFire);
-        if (level < 0) return;
-
         _bonfireBtn.GetController("Status").selectedIndex = GetBuildingSelectIndex(level);
         // Handlers are cleared before one is added, so repeated refreshes don't stack several
         // click actions on one button.
