@@ -49,6 +49,10 @@ public abstract class BaseSkillEffect : ISkillEffect
         // The caster is unregistered before _caster is cleared, because the unregister call needs
         // it.
         SkillCastManager.Instance?.UnregisterActiveEffect(_caster, this);
+        foreach (var coroutine in _activeCoroutines)
+        {
+            CoroutineHelper.Instance.StopManagedCoroutine(coroutine);
+        }
         _activeCoroutines.Clear();
         _cleanupActions.Clear();
         _caster = null;
@@ -89,7 +93,10 @@ public abstract class BaseSkillEffect : ISkillEffect
     // 技能强制中断时调用：遍历并移除所有正在运行的效果
     public virtual void Interrupt()
     {
-        // Coroutines are only forgotten here and are not stopped.
+        foreach (var coroutine in _activeCoroutines)
+        {
+            CoroutineHelper.Instance.StopManagedCoroutine(coroutine);
+        }
         _activeCoroutines.Clear();
 
         // Cleanups run newest first, so later registrations are undone before the earlier ones
