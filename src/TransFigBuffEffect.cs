@@ -19,15 +19,16 @@ public class TransFigBuffEffect : StatAdjustBuff
     public TransFigBuffEffect(cfg.Fighter.BuffDetail detail, FighterEntity target, FighterEntity owner, float duration, cfg.Fighter.SkillEffect effect) : base(detail, target, owner, duration)
     {
         // Keys missing from Param leave 0, which is out-parameter behaviour, not the -1
-        // initialisers, so absent ids read as 0 and skip the >0 checks.
+        // initialisers, so absent ids read as 0 and skip the >0 checks. SetAIType, checked >=0,
+        // keeps -1 when it is absent.
         effect.Param.TryGetValue("SkillID", out _newSkill);
         effect.Param.TryGetValue("AbilityID", out _newAbility);
         effect.Param.TryGetValue("OnManaLock", out _newManaLock);
         effect.Param.TryGetValue("IfPlayHit", out _ifPlayHit);
         effect.Param.TryGetValue("OnCastSkill", out _onCastSkillId);
         effect.Param.TryGetValue("Immobile", out _immobile);
-        // An absent SetAIType becomes 0, which passes the >=0 check and changes the AI type.
-        effect.Param.TryGetValue("SetAIType", out _setAIType);
+        if (!effect.Param.TryGetValue("SetAIType", out _setAIType))
+            _setAIType = -1;
         effect.Param.TryGetValue("EndSkill", out _endSkillId);
         effect.Param.TryGetValue("CanCC", out _immuneCC);
         effect.Param.TryGetValue("EndPassive", out _endPassiveId);
