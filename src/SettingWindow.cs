@@ -156,15 +156,15 @@ public class SettingWindow : Window
         GButton toggleTopButton = toggleTopCom.GetChild("Toggle").asButton;
         toggleTopButton.onClick.Add(ToggleTopmost);
         _topMostController = toggleTopCom.GetController("Toggle");
-        // The handle is taken once, when the window is built, from whatever window is in the
-        // foreground at that moment. Topmost updates do nothing while it is zero.
+        // The handle is taken once, when the window is built: the foreground or active window,
+        // only if it belongs to this process. Topmost updates do nothing while it is zero.
         try
         {
-            _windowHandle = GetForegroundWindow();
+            _windowHandle = GetGameWindowHandle();
         }
         catch (Exception e)
         {
-            Debug.LogWarning($"[SettingWindow] GetForegroundWindow failed: {e.Message}");
+            Debug.LogWarning($"[SettingWindow] GetGameWindowHandle failed: {e.Message}");
         }
 
         GComponent toggleTransparencyCom = settingComp.GetChild("Toggle_TranMode").asCom;
