@@ -1311,8 +1311,8 @@ public class UIManager : MonoBehaviour
 
         HideAllCenterViews();
 
-        // Creating the view here also shows it; when it already exists it stays hidden by
-        // HideAllCenterViews and only its tab is switched.
+        // Creating the view here also shows it; when it already exists, the training view's own
+        // ShowClassChangeTabWithFighter shows it again after HideAllCenterViews.
         if (_trainingView == null)
         {
             ShowTrainingView();
