@@ -93,11 +93,7 @@ public abstract class BaseSkillEffect : ISkillEffect
     // 技能强制中断时调用：遍历并移除所有正在运行的效果
     public virtual void Interrupt()
     {
-        foreach (var coroutine in _activeCoroutines)
-        {
-            CoroutineHelper.Instance.StopManagedCoroutine(coroutine);
-        }
-        _activeCoroutines.Clear();
+        // The managed coroutines are stopped by the Recycle call at the end.
 
         // Cleanups run newest first, so later registrations are undone before the earlier ones
         // they may depend on.
